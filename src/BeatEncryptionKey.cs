@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class BeatEncryptionKey : MonoBehaviour {
+  private static BeatEncryptionKey mInstance;
+
+  public static BeatEncryptionKey Instance {
+    get {
+      if (null == mInstance) {
+        mInstance = FindObjectOfType(typeof(BeatEncryptionKey)) as BeatEncryptionKey;
+        if (null == mInstance) {
+          var baseObject = new GameObject("_BeatEncryptionKey");
+          mInstance = baseObject.AddComponent<BeatEncryptionKey>();
+        }
+      }
+      return mInstance;
+    }
+  }
+
+  public List<byte> encryptionKey = new List<byte>();
+  public List<byte> encryptionIV = new List<byte>();
+
+  public bool IsLoaded { get; private set; }
+
+  public GameObject eventHandler;
+  public string functionName = "OnKeyLoad";
+  public bool loadOnAwake;
+
+  private void Awake() {
+    // Destoryを防止
+    DontDestroyOnLoad(gameObject);
+
+    if (loadOnAwake) {
+      Load();
+    }
+  }
+
+  public void Load() {
+    IsLoaded = false;
+    if (!BeatPrefs.ExistsSessionId()) {
+      Debug.LogWarning("NO SESSION ID");
+      return;
+    }
+    BeatAssetBundleLoader.Instance.LoadEncryptionKey(LoadEncryptionKeyCallback);
+  }
+
+  public void Load(GameObject eventHandler_, string functionName_) {
+    eventHandler = eventHandler_;
+    functionName = functionName_;
+    Load();
+  }
+
+  public void LoadEncryptionKeyCallback(SAAssetBundleLoader.Result loaderResult) {
+    encryptionKey.Clear();
+    encryptionIV.Clear();
+
+    if (loaderResult.data == null) {
+      Debug.LogError("mainAsset is null.");
+      BeatMessageBox.ShowError(loaderResult);
+      return;
+    }
+
+    TextAsset mainAsset = (TextAsset)loaderResult.data;
+    string jsonText = mainAsset.text;
+
+    // Parsing
+    char[] cs = { '\r', '\n' };
+    string[] kids = jsonText.Split(cs, StringSplitOptions.RemoveEmptyEntries);
+    if (kids.Length < 2) {
+      Debug.LogError("invalid format: " + jsonText);
+      return;
+    }
+
+    char[] divs = { ',' };
+    string[] keys = kids[0].Split(divs);
+    foreach (string k in keys) {
+      encryptionKey.Add(byte.Parse(k));
+    }
+
+    string[] ivs = kids[1].Split(divs);
+    foreach (string iv in ivs) {
+      encryptionIV.Add(byte.Parse(iv));
+    }
+
+    IsLoaded = true;
+
+    // 渡されているなら送信
+    if (eventHandler) {
+      eventHandler.SendMessage(functionName);
+    }
+  }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class FeverGaugeCtrl : MonoBehaviour {
+
+	SimpleMainUpdate m_MainComponent;
+	UIFilledSprite m_UiFillSprite;
+
+	// Use this for initialization
+	void Start () {
+		m_MainComponent = GameObject.Find("MainGameUpdate").GetComponent<SimpleMainUpdate>();
+		m_UiFillSprite = GetComponent<UIFilledSprite>();
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		m_UiFillSprite.fillAmount = m_MainComponent.GetFeverGauge();
+	}
+}

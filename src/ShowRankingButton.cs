@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ShowRankingButton : MonoBehaviour {
+
+
+	void OnClick () {
+        Application.LoadLevel("RankingMusicList");
+	}
+}
