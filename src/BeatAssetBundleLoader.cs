@@ -53,11 +53,11 @@ public class BeatAssetBundleLoader : SAAssetBundleLoader
 		this.Load(callback: callback,
 			url: url,
 			version: bundleVersion,
-			needToCache: false,
+			useCache: false,
 			fileName: fileName,
 			assetName: null,
 			obj: null,
-			clearCacheNow: false);
+			encrypted: false);
 	}
 
 	// ゲーム用プレイ音楽
@@ -74,11 +74,11 @@ public class BeatAssetBundleLoader : SAAssetBundleLoader
 		this.Load(callback: callback,
 			url: url,
 			version: bundleVersion,
-			needToCache: true,
+			useCache: true,
 			fileName: fileName,
 			assetName: null,
 			obj: null,
-			clearCacheNow: true);
+			encrypted: true);
 	}
 
 	// ゲーム用プレイ音楽のURLを生成
@@ -117,11 +117,11 @@ public class BeatAssetBundleLoader : SAAssetBundleLoader
 		this.Load(callback: callback,
 			url: url,
 			version: bundleVersion,
-			needToCache: true,
+			useCache: true,
 			fileName: fileName,
 			assetName: assetName,
 			obj: null,
-			clearCacheNow: false);
+			encrypted: false);
 	}
 
 	// カード画像
@@ -162,11 +162,11 @@ public class BeatAssetBundleLoader : SAAssetBundleLoader
 		this.Load(callback: callback,
 			url: url,
 			version: bundleVersion,
-			needToCache: true,
+			useCache: true,
 			fileName: fileName,
 			assetName: null,
 			obj: obj,
-			clearCacheNow: false);
+			encrypted: false);
 	}
 
 	// 楽曲画像
@@ -201,11 +201,11 @@ public class BeatAssetBundleLoader : SAAssetBundleLoader
 		this.Load(callback: callback,
 			url: url,
 			version: bundleVersion,
-			needToCache: true,
+			useCache: true,
 			fileName: fileName,
 			assetName: null,
 			obj: obj,
-			clearCacheNow: false);
+			encrypted: false);
 	}
 
 	// ショップ商品画像
@@ -234,11 +234,11 @@ public class BeatAssetBundleLoader : SAAssetBundleLoader
 		this.Load(callback: callback,
 			url: url,
 			version: bundleVersion,
-			needToCache: true,
+			useCache: true,
 			fileName: fileName,
 			assetName: null,
 			obj: obj,
-			clearCacheNow: false);
+			encrypted: false);
 	}
 
 	// タイトル画像
@@ -254,11 +254,11 @@ public class BeatAssetBundleLoader : SAAssetBundleLoader
 		this.Load(callback: callback,
 			url: url,
 			version: bundleVersion,
-			needToCache: true,
+			useCache: true,
 			fileName: fileName,
 			assetName: null,
 			obj: obj,
-			clearCacheNow: false);
+			encrypted: false);
 	}
 
 	protected override byte[] DecryptAssetBundle(byte[] encryptedData)
@@ -312,10 +312,10 @@ public class BeatAssetBundleLoader : SAAssetBundleLoader
 		this.Load(callback: callback,
 			url: url,
 			version: version,
-			needToCache: false,
+			useCache: false,
 			fileName: fileName,
 			assetName: assetName,
 			obj: null,
-			clearCacheNow: false);
+			encrypted: false);
 	}
 }

@@ -43,7 +43,7 @@ public class MyPageController : SceneController {
         var showTipsOnLoad= FindObjectOfType(typeof(ShowTipsOnLoad)) as ShowTipsOnLoad;
         if (showTipsOnLoad != null) {
             Destroy(showTipsOnLoad.gameObject);
-            BeatAPI.Instance.GetTipsList(GetTipsListCallback);
+            BeatAPI.Instance.GetTipsList(GetTipsListCallback, false);
             return;
         }
         
@@ -92,7 +92,7 @@ public class MyPageController : SceneController {
         _userInfo = (UserInfo)response;
 
         if (_userInfo.my_user_card_id != 0) {
-            BeatAPI.Instance.GetCardList(GetCardListCallback);
+            BeatAPI.Instance.GetCardList(GetCardListCallback, false);
         } else {
             RegisterNotification();
         }
@@ -102,7 +102,7 @@ public class MyPageController : SceneController {
     {
         if (response.Success) {
             _cardList = (CardList)response;
-            BeatAPI.Instance.GetCardDetail(_userInfo.GetMyCardId(), GetCardDetailCallback);         
+            BeatAPI.Instance.GetCardDetail(_userInfo.GetMyCardId(), GetCardDetailCallback, false);         
         } else {
             BeatMessageBox.ShowError(response);
         }     
@@ -158,7 +158,7 @@ public class MyPageController : SceneController {
                 BeatPrefs.SetLoginDateCount(loginBonus.login_day_count);
                 BeatMessageBox.Show(loginBonus.login_message);
             }
-            BeatAPI.Instance.GetMessageList(GetMessageListCallback);
+            BeatAPI.Instance.GetMessageList(GetMessageListCallback, false);
         } else {
             BeatMessageBox.ShowError(response);
         }
@@ -192,7 +192,7 @@ public class MyPageController : SceneController {
         NGUIExUILoading.Close(true);
         int userCardId = _userInfo.GetMyCardId();
         if (userCardId != 0) {
-            BeatAssetBundleLoader.Instance.LoadCardImage(LoadCardImageBundleCallback, userCardId, (int)_cardList.Get(userCardId).last_changed_time_original);
+            BeatAssetBundleLoader.Instance.LoadCardImage(LoadCardImageBundleCallback, userCardId, (int)_cardList.Get(userCardId).last_changed_time_original, null);
         }
         UpdateUI();
         ModalManager.Instance.Initialize(); // Initialize after Login/GetUserInfo is finished

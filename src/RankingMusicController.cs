@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZDatabase;
 
 /// <summary>
 /// 曲別ランキングのシーンを制御するコントローラー
@@ -29,7 +28,7 @@ public class RankingMusicController : SceneController
         {
             NGUIExUILoading.Show(true);
             // 楽曲一覧を取得
-            BeatAPI.Instance.GetMusicList(GetMusicListCallback, useCache: false, forceCaching: true);
+            BeatAPI.Instance.GetMusicList(GetMusicListCallback, false);
         }
     }
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using ZDatabase;
 
 /// <summary>
 /// 曲別ランキングの詳細シーンを制御するコントローラー
@@ -42,7 +41,7 @@ public class RankingMusicDetailController : SceneController
             _selectedMusicId = controller.SelectedMusicId;
             _selectedMusicTitle = controller.SelectedMusicTitle;
             // 自分のユーザー情報とカードの一覧を取得
-            BeatAPI.Instance.GetCardList(GetCardListCallback, useCache: true, forceCaching: true);
+            BeatAPI.Instance.GetCardList(GetCardListCallback, true);
         }
     }
 
@@ -64,7 +63,7 @@ public class RankingMusicDetailController : SceneController
         if (reverse == false)
         {
             Debug.Log("RankingMusicDetailController.OnTransitionEnd()");
-            BeatAPI.Instance.GetCardList(GetCardListCallback, useCache: true, forceCaching: true);
+            BeatAPI.Instance.GetCardList(GetCardListCallback, true);
         }
     }
 
@@ -73,7 +72,7 @@ public class RankingMusicDetailController : SceneController
         if (response.Success)
         {
             _cardList = (CardList)response;
-            BeatAPI.Instance.GetUserInfo(GetUserInfoCallback, useCache: true, forceCaching: true);
+            BeatAPI.Instance.GetUserInfo(GetUserInfoCallback, true);
         }
         else
         {
@@ -128,9 +127,9 @@ public class RankingMusicDetailController : SceneController
         BeatUtil.RemoveChildren(userRankingItemHolder.gameObject);
         _userRanking = _topRanking = null;
 
-        NGUIExUILoading.Show(useFade: true);
+        NGUIExUILoading.Show();
         // トップランキングを取得
-        BeatAPI.Instance.GetRanking(_selectedMusicId, _selectedPeriod, 0, 10, GetRankingTopCallback, useCache: true);
+        BeatAPI.Instance.GetRanking(_selectedMusicId, _selectedPeriod, 0, 10, GetRankingTopCallback);
     }
 
     private void GetRankingTopCallback(BeatAPIResponse response)
@@ -260,7 +259,7 @@ public class RankingMusicDetailController : SceneController
         topRankingDraggableCamera.gameObject.SetActive(true);
         userRankingDraggableCamera.gameObject.SetActive(true);
 
-        NGUIExUILoading.Close(useFade: true);
+        NGUIExUILoading.Close();
     }
 
     private void LoadCardImageBundleCallback(SAAssetBundleLoader.Result result)

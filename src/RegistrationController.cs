@@ -58,7 +58,7 @@ public class RegistrationController : SceneController
         }
         
         string nickname = registerNicknameInput.text;
-        BeatAPI.Instance.Login(nickname, LoginCallback, isOneshot: true);
+        BeatAPI.Instance.Login(nickname, LoginCallback);
     }
 
     private void LoginCallback(BeatAPIResponse response)
@@ -72,7 +72,7 @@ public class RegistrationController : SceneController
             }
             else
             {
-                BeatAPI.Instance.Invite(invitationId, InvitationCallback, isOneshot: true);
+                BeatAPI.Instance.Invite(invitationId, InvitationCallback);
             }
         }
         else
@@ -105,7 +105,7 @@ public class RegistrationController : SceneController
         
         string nickname = restoreNicknameInput.text;
         string password = restorePasswordInput.text;
-        BeatAPI.Instance.Restore(nickname, password, RestoreCallback, isOneshot: true);
+        BeatAPI.Instance.Restore(nickname, password, RestoreCallback);
     }
 
     private void RestoreCallback(BeatAPIResponse response)

@@ -1,0 +1,107 @@
+// The typed commands of the host, standing in for the touch screen: tap, type, slide, check, drag, key,
+// touch, release, wait, show, quit.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+public class Commands
+{
+	readonly TextWriter output;
+
+	public Commands(TextWriter output)
+	{
+		this.output = output;
+	}
+
+	/// <summary>Runs one command line; false once the user asked to quit.</summary>
+	public bool Run(string line)
+	{
+		string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#")) return true;
+		string arg = words.Length > 1 ? words[1] : "";
+		string rest = words.Length > 2 ? words[2] : "";
+		switch (words[0]) {
+		case "quit":
+			return false;
+		case "wait":
+			Engine.Run(Number(arg));
+			return true;
+		case "show":
+			output.Write(Show.Scene());
+			return true;
+		case "key":
+			Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true), rest != "up");
+			break;
+		case "touch":
+			string[] xy = rest.Split(' ');
+			Input.SetTouch(int.Parse(arg), Number(xy[0]), Number(xy[1]));
+			break;
+		case "release":
+			Input.ReleaseTouch(int.Parse(arg));
+			break;
+		default:
+			GameObject go = Find(arg);
+			if (go == null) {
+				output.WriteLine("no object " + arg);
+				return true;
+			}
+			Act(words[0], go, rest);
+			break;
+		}
+		Engine.Step();
+		return true;
+	}
+
+	void Act(string command, GameObject go, string rest)
+	{
+		switch (command) {
+		case "tap":
+			UICamera.Notify(go, "OnPress", true);
+			Engine.Step();
+			UICamera.Notify(go, "OnPress", false);
+			UICamera.Notify(go, "OnClick", null);
+			break;
+		case "type":
+			go.GetComponent<UIInput>().text = rest;
+			break;
+		case "slide":
+			go.GetComponent<UISlider>().sliderValue = Number(rest);
+			break;
+		case "check":
+			go.GetComponent<UICheckbox>().isChecked = rest == "on";
+			break;
+		case "drag":
+			string[] d = rest.Split(' ');
+			Vector2 step = new Vector2(Number(d[0]), Number(d[1])) / 5f;
+			UICamera.Notify(go, "OnPress", true);
+			for (int i = 0; i < 5; i++) {
+				Engine.Step();
+				UICamera.Notify(go, "OnDrag", step);
+			}
+			Engine.Step();
+			UICamera.Notify(go, "OnPress", false);
+			break;
+		default:
+			output.WriteLine("unknown command " + command);
+			break;
+		}
+	}
+
+	static float Number(string text)
+	{
+		return float.Parse(text, CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>
+	/// The active object of that name (or path end "Parent/Child"); one with an enabled collider, as a
+	/// button has, comes first.
+	/// </summary>
+	public static GameObject Find(string name)
+	{
+		var found = Engine.SceneObjects.Where(go => go.activeInHierarchy && Show.Path(go).EndsWith(name)
+			&& (Show.Path(go) == name || Show.Path(go).EndsWith("/" + name))).ToList();
+		return found.FirstOrDefault(go => go.collider != null && go.collider.enabled) ?? found.FirstOrDefault();
+	}
+}

@@ -1,0 +1,66 @@
+// The host's `show`: prints the live scene as a player would see it (labels, inputs, sprites, textures,
+// sliders, checkboxes, buttons, the message box and the loading overlay), one object a line.
+using System.Collections.Generic;
+using System.Text;
+using System.Text.RegularExpressions;
+using UnityEngine;
+
+public static class Show
+{
+	public static string Scene()
+	{
+		var text = new StringBuilder("scene " + Application.loadedLevelName + "\n");
+		foreach (GameObject go in Engine.SceneObjects) {
+			if (!go.activeInHierarchy || Hidden(go)) continue;
+			string line = Describe(go);
+			if (line.Length > 0) text.Append(new string(' ', 2 * Depth(go))).Append(go.name).Append(':').Append(line).Append('\n');
+		}
+		return text.ToString();
+	}
+
+	public static string Path(GameObject go)
+	{
+		Transform parent = go.transform.parent;
+		return parent == null ? go.name : Path(parent.gameObject) + "/" + go.name;
+	}
+
+	static int Depth(GameObject go)
+	{
+		return go.transform.parent == null ? 0 : 1 + Depth(go.transform.parent.gameObject);
+	}
+
+	// A message box or loading overlay is shown by moving it to its show position.
+	static bool Hidden(GameObject go)
+	{
+		for (Transform t = go.transform; t != null; t = t.parent) {
+			var box = t.GetComponent<NGUIExMessageBox>();
+			if (box != null && t.localPosition != box.showPosition) return true;
+			var loading = t.GetComponent<NGUIExUILoading>();
+			if (loading != null && t.localPosition != loading.showPosition) return true;
+		}
+		return false;
+	}
+
+	static string Describe(GameObject go)
+	{
+		var parts = new List<string>();
+		if (go.GetComponent<NGUIExMessageBox>() != null) parts.Add("[message box]");
+		if (go.GetComponent<NGUIExUILoading>() != null) parts.Add("[loading]");
+		var label = go.GetComponent<UILabel>();
+		if (label != null) parts.Add("\"" + Regex.Replace(label.text ?? "", @"\[[0-9a-fA-F]{6}\]|\[-\]", "") + "\"");
+		var input = go.GetComponent<UIInput>();
+		if (input != null) parts.Add("input \"" + input.text + "\"");
+		var filled = go.GetComponent<UIFilledSprite>();
+		var sprite = go.GetComponent<UISprite>();
+		if (sprite != null) parts.Add("sprite " + sprite.spriteName + (filled != null ? " fill " + filled.fillAmount.ToString("0.00") : ""));
+		var texture = go.GetComponent<UITexture>();
+		if (texture != null) parts.Add("texture " + (texture.mainTexture != null ? texture.mainTexture.name : "none"));
+		var slider = go.GetComponent<UISlider>();
+		if (slider != null) parts.Add("slider " + slider.sliderValue.ToString("0.00"));
+		var checkbox = go.GetComponent<UICheckbox>();
+		if (checkbox != null) parts.Add("checkbox " + (checkbox.isChecked ? "on" : "off"));
+		var button = go.GetComponent<UIButton>();
+		if (button != null) parts.Add(button.enabled ? "button" : "button (disabled)");
+		return parts.Count == 0 ? "" : " " + string.Join(" ", parts);
+	}
+}
