@@ -10,6 +10,8 @@ static class Program
 	static int Main(string[] args)
 	{
 		SceneTable.Install();
+		// The game's log goes to standard error; what a player would see (OpenURL...) to standard output.
+		Engine.Output = line => (line.StartsWith("[") ? Console.Error : Console.Out).WriteLine(line);
 		Engine.LoadScene(args.Length > 0 ? args[0] : BeatConfig.StartSceneName);
 		var lines = new BlockingCollection<string>();
 		new Thread(() => {

@@ -68,6 +68,8 @@ public static partial class SceneTable
 					value = Array.CreateInstance(type.GetElementType(), 0);
 				} else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) {
 					value = Activator.CreateInstance(type);
+				} else if (typeof(NGUIExMessageBox).IsAssignableFrom(type)) {
+					value = c.transform.root.GetComponentInChildren(type);
 				} else if (depth < 2 && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !unspecific.Contains(type))) {
 					var child = new GameObject(f.Name);
 					child.transform.parent = c.transform;

@@ -47,7 +47,7 @@ public static class Show
 		if (go.GetComponent<NGUIExMessageBox>() != null) parts.Add("[message box]");
 		if (go.GetComponent<NGUIExUILoading>() != null) parts.Add("[loading]");
 		var label = go.GetComponent<UILabel>();
-		if (label != null) parts.Add("\"" + Regex.Replace(label.text ?? "", @"\[[0-9a-fA-F]{6}\]|\[-\]", "") + "\"");
+		if (label != null) parts.Add("\"" + Regex.Replace(label.text ?? "", @"\[[0-9a-fA-F]{6}\]|\[-\]", "").Replace("\n", "\\n") + "\"");
 		var input = go.GetComponent<UIInput>();
 		if (input != null) parts.Add("input \"" + input.text + "\"");
 		var filled = go.GetComponent<UIFilledSprite>();

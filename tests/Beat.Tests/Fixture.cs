@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -10,11 +11,15 @@ using Xunit;
 
 /// <summary>
 /// One server stand-in for the whole test run on a free loopback port, reached as the client's HTTP proxy
-/// (the setting the README's start uses), and a fresh engine and data folder for each test.
+/// (the setting the README's start uses), the host's scene table, and a fresh engine and data folder for
+/// each test. Tests drive the game with the host's own commands.
 /// </summary>
 public abstract class Fixture : IDisposable
 {
 	static readonly IDisposable server;
+	protected readonly StringBuilder log = new StringBuilder();
+	readonly StringWriter output = new StringWriter();
+	readonly Commands commands;
 
 	static Fixture()
 	{
@@ -24,13 +29,16 @@ public abstract class Fixture : IDisposable
 		listener.Stop();
 		server = BeatServer.Server.Start(port);
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+		SceneTable.Install();
 	}
 
 	protected Fixture()
 	{
 		Engine.Reset();
 		Engine.DataPath = Path.Combine(Path.GetTempPath(), "beat-tests", Guid.NewGuid().ToString("N"));
+		Engine.Output = line => { lock (log) log.AppendLine(line); };
 		new GameObject("Language").AddComponent<NGUIExLocalization>();
+		commands = new Commands(output);
 	}
 
 	public void Dispose()
@@ -45,5 +53,40 @@ public abstract class Fixture : IDisposable
 		var www = new WWW(BeatConfig.ApiServer + pathAndQuery);
 		for (int i = 0; i < 500 && !www.isDone; i++) Thread.Sleep(10);
 		return www;
+	}
+
+	/// <summary>A new player made on the server, whose session the game then uses; returns its nickname.</summary>
+	protected static string Register()
+	{
+		string name = "p" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		BeatPrefs.SetSessionId(((LoginResult)new LoginResult().CreateNew(Get("users/login?nickname=" + name))).sid);
+		return name;
+	}
+
+	/// <summary>Loads a scene as the host's start does and runs its first frame.</summary>
+	protected static void Load(string scene)
+	{
+		Engine.LoadScene(scene);
+		Engine.Step();
+	}
+
+	/// <summary>Runs host commands, one a line; returns what they printed (show...).</summary>
+	protected string Run(params string[] lines)
+	{
+		var before = output.ToString().Length;
+		foreach (string line in lines) commands.Run(line);
+		return output.ToString().Substring(before);
+	}
+
+	protected static bool WaitFor(Func<bool> condition, float seconds = 10f)
+	{
+		return Engine.RunUntil(condition, seconds);
+	}
+
+	/// <summary>The text of the active label on the object of that name, or null.</summary>
+	protected static string Label(string name)
+	{
+		GameObject go = Commands.Find(name);
+		return go == null ? null : go.GetComponent<UILabel>().text;
 	}
 }
