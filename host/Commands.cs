@@ -70,17 +70,24 @@ public class Commands
 			go.GetComponent<UISlider>().sliderValue = Number(rest);
 			break;
 		case "check":
-			go.GetComponent<UICheckbox>().isChecked = rest == "on";
+			if (go.GetComponent<UICheckbox>().isChecked != (rest == "on")) UICamera.Notify(go, "OnClick", null);
 			break;
 		case "drag":
+			// The finger (touch 0, the mouse) starts on the object, may hold still, then moves with the drag.
 			string[] d = rest.Split(' ');
 			Vector2 step = new Vector2(Number(d[0]), Number(d[1])) / 5f;
+			Camera eye = UICamera.mainCamera;
+			Vector3 at = eye != null ? eye.WorldToScreenPoint(go.transform.position) : Vector3.zero;
+			Input.SetTouch(0, at.x, at.y);
 			UICamera.Notify(go, "OnPress", true);
+			if (d.Length > 2) Engine.Run(Number(d[2]));
 			for (int i = 0; i < 5; i++) {
 				Engine.Step();
+				Input.SetTouch(0, at.x + step.x * (i + 1), at.y + step.y * (i + 1));
 				UICamera.Notify(go, "OnDrag", step);
 			}
 			Engine.Step();
+			Input.ReleaseTouch(0);
 			UICamera.Notify(go, "OnPress", false);
 			break;
 		default:
@@ -95,13 +102,17 @@ public class Commands
 	}
 
 	/// <summary>
-	/// The active object of that name (or path end "Parent/Child"); one with an enabled collider, as a
-	/// button has, comes first.
+	/// The active object of that name (or path end "Parent/Child"; "NAME#N" the Nth of them in show's order);
+	/// else a visible one with an enabled collider, as a button has, comes first.
 	/// </summary>
 	public static GameObject Find(string name)
 	{
+		int nth = 0, hash = name.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
 		var found = Engine.SceneObjects.Where(go => go.activeInHierarchy && Show.Path(go).EndsWith(name)
 			&& (Show.Path(go) == name || Show.Path(go).EndsWith("/" + name))).ToList();
-		return found.FirstOrDefault(go => go.collider != null && go.collider.enabled) ?? found.FirstOrDefault();
+		if (nth > 0) return nth <= found.Count ? found[nth - 1] : null;
+		return found.FirstOrDefault(go => !Show.Hidden(go) && go.collider != null && go.collider.enabled)
+			?? found.FirstOrDefault(go => go.collider != null && go.collider.enabled) ?? found.FirstOrDefault();
 	}
 }

@@ -123,6 +123,7 @@ public static partial class SceneTable
 	{
 		var root = Obj(name, null, typeof(UIRoot), typeof(NGUIExLocalization));
 		var camera = Add<Camera>(root, "Camera");
+		camera.tag = "MainCamera";
 		camera.orthographic = true;
 		camera.orthographicSize = 1f;
 		camera.gameObject.AddComponent<UICamera>();

@@ -1,5 +1,6 @@
 // The host's `show`: prints the live scene as a player would see it (labels, inputs, sprites, textures,
-// sliders, checkboxes, buttons, the message box and the loading overlay), one object a line.
+// sliders, checkboxes, buttons, web pages, playing sounds, the message box and the loading overlay), one
+// object a line.
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -30,7 +31,7 @@ public static class Show
 	}
 
 	// A message box or loading overlay is shown by moving it to its show position.
-	static bool Hidden(GameObject go)
+	public static bool Hidden(GameObject go)
 	{
 		for (Transform t = go.transform; t != null; t = t.parent) {
 			var box = t.GetComponent<NGUIExMessageBox>();
@@ -47,7 +48,11 @@ public static class Show
 		if (go.GetComponent<NGUIExMessageBox>() != null) parts.Add("[message box]");
 		if (go.GetComponent<NGUIExUILoading>() != null) parts.Add("[loading]");
 		var label = go.GetComponent<UILabel>();
-		if (label != null) parts.Add("\"" + Regex.Replace(label.text ?? "", @"\[[0-9a-fA-F]{6}\]|\[-\]", "").Replace("\n", "\\n") + "\"");
+		if (label != null) {
+			parts.Add("\"" + Regex.Replace(label.text ?? "", @"\[[0-9a-fA-F]{6}\]|\[-\]", "").Replace("\n", "\\n") + "\"");
+			Color32 c = label.color;
+			if (c.r != 255 || c.g != 255 || c.b != 255) parts.Add(string.Format("color {0:x2}{1:x2}{2:x2}", c.r, c.g, c.b));
+		}
 		var input = go.GetComponent<UIInput>();
 		if (input != null) parts.Add("input \"" + input.text + "\"");
 		var filled = go.GetComponent<UIFilledSprite>();
@@ -55,12 +60,19 @@ public static class Show
 		if (sprite != null) parts.Add("sprite " + sprite.spriteName + (filled != null ? " fill " + filled.fillAmount.ToString("0.00") : ""));
 		var texture = go.GetComponent<UITexture>();
 		if (texture != null) parts.Add("texture " + (texture.mainTexture != null ? texture.mainTexture.name : "none"));
+		var renderer = go.GetComponent<MeshRenderer>();
+		if (renderer != null && renderer.sharedMaterial != null && renderer.sharedMaterial.mainTexture != null) parts.Add("texture " + renderer.sharedMaterial.mainTexture.name);
 		var slider = go.GetComponent<UISlider>();
 		if (slider != null) parts.Add("slider " + slider.sliderValue.ToString("0.00"));
 		var checkbox = go.GetComponent<UICheckbox>();
-		if (checkbox != null) parts.Add("checkbox " + (checkbox.isChecked ? "on" : "off"));
+		if (checkbox != null) parts.Add("checkbox " + (checkbox.isChecked ? "on" : "off") + (checkbox.enabled ? "" : " (disabled)"));
 		var button = go.GetComponent<UIButton>();
 		if (button != null) parts.Add(button.enabled ? "button" : "button (disabled)");
+		var web = go.GetComponent<WebViewObject>();
+		if (web != null) parts.Add("web page " + web.url + (web.status != 0 ? " (" + web.status + ", \"" + web.title + "\", " + web.textLength + " chars)" : " (loading)")
+			+ (web.visible ? "" : " hidden") + " margins " + web.left + "," + web.top + "," + web.right + "," + web.bottom);
+		var audio = go.GetComponent<AudioSource>();
+		if (audio != null && audio.isPlaying && audio.clip != null) parts.Add("playing " + audio.clip.name);
 		return parts.Count == 0 ? "" : " " + string.Join(" ", parts);
 	}
 }

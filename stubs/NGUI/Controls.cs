@@ -95,6 +95,8 @@ public class UICheckbox : MonoBehaviour
 				(eventReceiver != null ? eventReceiver : gameObject).SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
 		}
 	}
+
+	void OnClick() { if (enabled) isChecked = !isChecked; }
 }
 
 public class UIInput : MonoBehaviour

@@ -1,6 +1,7 @@
 // Stand-in for the game server's logic: players, songs, cards, shop, messages and rankings kept in memory, every answer computed from the request and that state.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -65,12 +66,25 @@ namespace BeatServer
 			};
 		}
 
+		// Where the players are kept between starts (none: in memory only).
+		public string SavePath;
+		static readonly JsonSerializerOptions Store = new JsonSerializerOptions { IncludeFields = true };
+
+		public void LoadPlayers()
+		{
+			if (!File.Exists(SavePath)) return;
+			_players.AddRange(JsonSerializer.Deserialize<List<Player>>(File.ReadAllText(SavePath), Store));
+			foreach (Player p in _players) _sids[p.Sid] = p;
+		}
+
 		public byte[] Api(string path, Query q)
 		{
 			try {
 				Func<Query, object> f;
 				if (!_api.TryGetValue(path, out f)) throw new ApiError(404, "No such API: " + path);
-				return JsonSerializer.SerializeToUtf8Bytes(f(q), Json);
+				byte[] answer = JsonSerializer.SerializeToUtf8Bytes(f(q), Json);
+				if (SavePath != null) File.WriteAllText(SavePath, JsonSerializer.Serialize(_players, Store));
+				return answer;
 			} catch (ApiError e) {
 				return ErrorBody(e);
 			}

@@ -18,24 +18,25 @@ namespace BeatServer
 		static int Main(string[] args)
 		{
 			int port;
-			if (args.Length != 1 || !int.TryParse(args[0], out port)) {
-				Console.Error.WriteLine("usage: Server <port>");
+			if (args.Length < 1 || !int.TryParse(args[0], out port)) {
+				Console.Error.WriteLine("usage: Server <port> [players file]");
 				return 2;
 			}
-			Start(port);
+			Start(port, args.Length > 1 ? args[1] : null);
 			Console.WriteLine("server listening on 127.0.0.1:" + port);
 			Thread.Sleep(Timeout.Infinite);
 			return 0;
 		}
 
-		public static IDisposable Start(int port)
+		public static IDisposable Start(int port, string savePath = null)
 		{
 			var builder = WebApplication.CreateSlimBuilder();
 			builder.Logging.ClearProviders();
 			builder.Services.AddSingleton<IHostLifetime, NoLifetime>();
 			builder.WebHost.UseUrls("http://127.0.0.1:" + port);
 			var app = builder.Build();
-			var game = new Game();
+			var game = new Game { SavePath = savePath };
+			game.LoadPlayers();
 			app.Run(c => Answer(game, c));
 			app.StartAsync().Wait();
 			return app;

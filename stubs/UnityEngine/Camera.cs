@@ -18,12 +18,12 @@ namespace UnityEngine
 		{
 			get { return FindObjectsOfType(typeof(Camera)).Cast<Camera>().Where(c => c.enabled).ToArray(); }
 		}
-		/// <summary>The first enabled camera tagged or named MainCamera, else the first enabled camera.</summary>
+		/// <summary>The first enabled camera tagged or named MainCamera; null when there is none, as in Unity.</summary>
 		public static Camera main
 		{
 			get {
 				Camera[] all = allCameras;
-				return all.FirstOrDefault(c => c.tag == "MainCamera" || c.name == "MainCamera") ?? all.FirstOrDefault();
+				return all.FirstOrDefault(c => c.tag == "MainCamera" || c.name == "MainCamera");
 			}
 		}
 
