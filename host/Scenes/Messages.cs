@@ -1,0 +1,57 @@
+// The host's message scenes: the inbox (with its first-visit tutorial) and its item prefab, and one message with
+// its present; back by the scene history.
+using UnityEngine;
+
+public static partial class SceneTable
+{
+	[Scene]
+	static void Message()
+	{
+		GameObject root = UI();
+		var inbox = Obj("Message", root, typeof(BeatSceneLogger));
+		var controller = inbox.AddComponent<MessageController>();
+		controller.draggableCamera = Add<UIDraggableCamera>(root, "MessageCamera");
+		controller.itemHolder = Add<NGUIExUIGrid>(inbox, "Items");
+		controller.itemHolder.cellHeight = 120f;
+		BackButtonIn(inbox);
+		var tutorial = Obj("Tutorial", root, typeof(TutorialController));
+		Add<UISprite>(tutorial, "TutorialImage").spriteName = "tutorial_message";
+		Button(tutorial, "TutorialCloseButton", tutorial, "OnClose");
+	}
+
+	[Prefab("Prefabs/Item(Message)")]
+	static GameObject MessageItemPrefab()
+	{
+		var item = Obj("Item(Message)", null, typeof(BoxCollider), typeof(UIButton), typeof(UIDragCamera));
+		item.AddComponent<UIButtonMessage>().functionName = "OnClickItem";
+		var message = item.AddComponent<MessageItem>();
+		var mark = item.AddComponent<NGUIExUIActivator>();
+		mark.spriteOnEnabled = Add<UISprite>(item, "NewMark");
+		mark.spriteOnEnabled.spriteName = "icon_new";
+		mark.spriteOnDisabled = Add<UISprite>(item, "OpenedMark");
+		Label(item, "Label(Sender)");
+		message.date = Label(item, "Label(Date)");
+		message.body = Label(item, "Label(Body)");
+		message.body.lineWidth = 20;
+		return item;
+	}
+
+	[Scene]
+	static void MessageDetail()
+	{
+		GameObject root = UI();
+		var detail = Obj("MessageDetail", root, typeof(BeatSceneLogger));
+		var controller = detail.AddComponent<MessageDetailController>();
+		controller.messageLabel = Label(detail, "MessageLabel");
+		controller.cardImage = Add<UITexture>(detail, "CardImage");
+		controller.cardImage.transform.localScale = new Vector3(360f, 480f, 1f);
+		controller.itemImage = Add<UITexture>(detail, "ItemImage");
+		BackButtonIn(detail);
+	}
+
+	/// <summary>A BackButton: back through the scene history that the scenes' BeatSceneLoggers keep.</summary>
+	static GameObject BackButtonIn(GameObject parent)
+	{
+		return Obj("BackButton", parent, typeof(BoxCollider), typeof(UIButton), typeof(BackButton));
+	}
+}
