@@ -30,7 +30,7 @@ public class AnimationController : MonoBehaviour {
 		_animation = GetComponent<Animation>();
 	}
 
-	void OnEnabled(){
+	void OnEnable(){
 		EnableObjects(false,enabledAtLast);
 		if(!autoNext && textures.Length>1){
 			EnableObjects(true,disableAtLast);
