@@ -4,6 +4,6 @@ public class ShowRankingButton : MonoBehaviour {
 
 
 	void OnClick () {
-        Application.LoadLevel("RankingMusicList");
+        ModalManager.Instance.ShowModal("RankingMusicList");
 	}
 }

@@ -1,0 +1,94 @@
+// The host's ranking modals (RankingMusicList, RankingDetail) and their row prefabs.
+using UnityEngine;
+
+public static partial class SceneTable
+{
+	[Scene]
+	static void RankingMusicList()
+	{
+		GameObject root = RankingModal("RankingMusicList", "RankingListPanel");
+		GameObject panel = root.transform.Find("RankingListPanel").gameObject;
+		var c = root.AddComponent<RankingMusicController>();
+		c.draggableCamera = Add<UIDraggableCamera>(panel, "ListCamera");
+		c.itemHolder = RankingGrid(panel, "ItemHolder");
+		Button(panel, "SortScoreButton", root, "OnSortScore");
+		Button(panel, "SortNameButton", root, "OnSortAlphabetic");
+		Button(panel, "SortReleaseButton", root, "OnSortReleaseTime");
+		Obj("ListCloseButton", panel, typeof(BoxCollider), typeof(UIButton), typeof(CloseButton));
+	}
+
+	[Scene]
+	static void RankingDetail()
+	{
+		GameObject root = RankingModal("RankingDetail", "RankingDetailPanel");
+		GameObject panel = root.transform.Find("RankingDetailPanel").gameObject;
+		var c = root.AddComponent<RankingMusicDetailController>();
+		c.title = Label(panel, "MusicTitle");
+		c.topRankingDraggableCamera = Add<UIDraggableCamera>(panel, "TopCamera");
+		c.topRankingItemHolder = RankingGrid(panel, "TopRanking");
+		c.userRankingDraggableCamera = Add<UIDraggableCamera>(panel, "UserCamera");
+		c.userRankingItemHolder = RankingGrid(panel, "UserRanking");
+		Button(panel, "TodayButton", root, "OnSortToday");
+		Button(panel, "WeekButton", root, "OnSortWeek");
+		Button(panel, "MonthButton", root, "OnSortMonth");
+		c.backButton = Obj("BackButton", panel, typeof(BoxCollider), typeof(UIButton));
+		var back = c.backButton.AddComponent<BackButton>();
+		back.isBackToPreviousModal = true;
+		back.previousModalName = "RankingMusicList";
+		Obj("DetailCloseButton", panel, typeof(BoxCollider), typeof(UIButton), typeof(CloseButton));
+	}
+
+	[Prefab("Prefabs/Ranking/Item(RankingList)")]
+	static GameObject RankingListRow()
+	{
+		var row = Obj("Item(RankingList)", null, typeof(BoxCollider), typeof(UIButton), typeof(UIDragCamera));
+		row.AddComponent<UIButtonMessage>().functionName = "OnClickItem";
+		var item = row.AddComponent<RankingListItem>();
+		item.titleLabel = Label(row, "Title");
+		item.scoreLabel = Label(row, "Score");
+		item.thumbnail = Add<UITexture>(row, "Thumbnail");
+		return row;
+	}
+
+	[Prefab("Prefabs/Ranking/Item(Ranking)")]
+	static GameObject RankingRow()
+	{
+		var row = Obj("Item(Ranking)", null, typeof(BoxCollider), typeof(UIDragCamera));
+		var item = row.AddComponent<RankingItem>();
+		item.changeColorTargets = new[] { Add<UISprite>(row, "Frame") };
+		item.changeColorTargets[0].spriteName = "ranking_frame";
+		item.rankLabel = Label(row, "Rank");
+		item.nicknameLabel = Label(row, "Nickname");
+		item.levelLabel = Label(row, "Level");
+		item.cardLevelLabel = Label(row, "CardLevel");
+		item.scoreLabel = Label(row, "Score");
+		item.thumbnail = Add<UITexture>(row, "Thumbnail");
+		item.labelsColor = new Color32(255, 210, 0, 255);
+		return row;
+	}
+
+	// A modal scene's root: named as the scene, its own UI (an untagged "Modal Camera", loading, message box),
+	// a ModalController, and a panel that slides in from below, reporting to the root.
+	static GameObject RankingModal(string name, string panelName)
+	{
+		GameObject root = UI(name);
+		root.AddComponent<NGUIExScalableUIRoot>();
+		root.AddComponent<ModalController>();
+		Camera camera = root.GetComponentInChildren<Camera>();
+		camera.name = "Modal Camera";
+		camera.tag = "Untagged";
+		var slide = Obj(panelName, root).AddComponent<SATransition>();
+		slide.type = SATransition.TransitionType.SlideVertical;
+		slide.duration = 0.4f;
+		slide.initialPosition = new Vector2(0f, -960f);
+		slide.eventHandler = root;
+		return root;
+	}
+
+	static UIGrid RankingGrid(GameObject parent, string name)
+	{
+		var grid = Add<UIGrid>(parent, name);
+		grid.cellHeight = 100f;
+		return grid;
+	}
+}
