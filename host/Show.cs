@@ -68,6 +68,8 @@ public static class Show
 		if (checkbox != null) parts.Add("checkbox " + (checkbox.isChecked ? "on" : "off") + (checkbox.enabled ? "" : " (disabled)"));
 		var button = go.GetComponent<UIButton>();
 		if (button != null) parts.Add(button.enabled ? "button" : "button (disabled)");
+		var widget = go.GetComponent<UIWidget>();
+		if (widget != null && !widget.enabled) parts.Add("(hidden)");
 		var web = go.GetComponent<WebViewObject>();
 		if (web != null) parts.Add("web page " + web.url + (web.status != 0 ? " (" + web.status + ", \"" + web.title + "\", " + web.textLength + " chars)" : " (loading)")
 			+ (web.visible ? "" : " hidden") + " margins " + web.left + "," + web.top + "," + web.right + "," + web.bottom);

@@ -1,5 +1,7 @@
 // Stand-in for NGUI 2.x's event camera, buttons, slider, checkbox, input, drag cameras, grid and root.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -207,7 +209,7 @@ public class UIGrid : MonoBehaviour
 			Transform t = transform.GetChild(i);
 			if (t.gameObject.activeSelf) list.Add(t);
 		}
-		list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		list = list.OrderBy(t => t.name, StringComparer.Ordinal).ToList();
 		int perLine = maxPerLine > 0 ? maxPerLine : 1;
 		for (int i = 0; i < list.Count; i++)
 			list[i].localPosition = new Vector3(cellWidth * (i % perLine), -cellHeight * (i / perLine), list[i].localPosition.z);
