@@ -2,6 +2,7 @@
 // sliders, checkboxes, buttons, web pages, playing sounds, the message box and the loading overlay), one
 // object a line.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -75,6 +76,7 @@ public static class Show
 			+ (web.visible ? "" : " hidden") + " margins " + web.left + "," + web.top + "," + web.right + "," + web.bottom);
 		var audio = go.GetComponent<AudioSource>();
 		if (audio != null && audio.isPlaying && audio.clip != null) parts.Add("playing " + audio.clip.name);
+		if (go.GetComponent<XffectComponent>() != null) parts.Add(string.Format(CultureInfo.InvariantCulture, "effect at {0:0.00},{1:0.00}", go.transform.position.x, go.transform.position.y));
 		return parts.Count == 0 ? "" : " " + string.Join(" ", parts);
 	}
 }

@@ -79,6 +79,12 @@ public class UISlider : IgnoreTimeScale
 				(eventReceiver != null ? eventReceiver : gameObject).SendMessage(functionName, v, SendMessageOptions.DontRequireReceiver);
 		}
 	}
+
+	// A receiver set in the scene hears the starting value once.
+	void Start()
+	{
+		if (eventReceiver != null && !string.IsNullOrEmpty(functionName)) eventReceiver.SendMessage(functionName, mValue, SendMessageOptions.DontRequireReceiver);
+	}
 }
 
 public class UICheckbox : MonoBehaviour
