@@ -127,7 +127,9 @@ public static partial class SceneTable
 		camera.orthographic = true;
 		camera.orthographicSize = 1f;
 		camera.gameObject.AddComponent<UICamera>();
-		Add<NGUIExUILoading>(root, "Loading");
+		var loading = Add<NGUIExUILoading>(root, "Loading");
+		(loading.tips = Label(loading.gameObject, "Tips")).gameObject.SetActive(false);
+		(loading.tipsFrame = Add<UISprite>(loading.gameObject, "TipsFrame")).gameObject.SetActive(false);
 		var box = Add<BeatMessageBox>(root, "MessageBox");
 		box.messageLabel = Label(box.gameObject, "Message");
 		box.closeButton = Button(box.gameObject, "CloseButton", box.gameObject, "OnClose");
