@@ -26,6 +26,8 @@ public class BeatEncryptionKey : MonoBehaviour {
   public GameObject eventHandler;
   public string functionName = "OnKeyLoad";
   public bool loadOnAwake;
+  // 読み込み中に別の呼び出し元が来ても、それぞれに通知する
+  private readonly List<KeyValuePair<GameObject, string>> _handlers = new List<KeyValuePair<GameObject, string>>();
 
   private void Awake() {
     // Destoryを防止
@@ -46,8 +48,7 @@ public class BeatEncryptionKey : MonoBehaviour {
   }
 
   public void Load(GameObject eventHandler_, string functionName_) {
-    eventHandler = eventHandler_;
-    functionName = functionName_;
+    _handlers.Add(new KeyValuePair<GameObject, string>(eventHandler_, functionName_));
     Load();
   }
 
@@ -88,6 +89,13 @@ public class BeatEncryptionKey : MonoBehaviour {
     // 渡されているなら送信
     if (eventHandler) {
       eventHandler.SendMessage(functionName);
+    }
+    var handlers = _handlers.ToArray();
+    _handlers.Clear();
+    foreach (var handler in handlers) {
+      if (handler.Key) {
+        handler.Key.SendMessage(handler.Value);
+      }
     }
   }
 }

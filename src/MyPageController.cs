@@ -55,7 +55,7 @@ public class MyPageController : SceneController {
     {
         if (response.Success) {
             TipsList tipsList = (TipsList)response;
-            NGUIExUILoading.ShowWithTips(tipsList.GetTips());
+            NGUIExUILoading.ShowWithTips(tipsList.GetTips(), true);
         } else {
             NGUIExUILoading.Show(true);           
         }

@@ -43,7 +43,7 @@ public class StaminaManager : MonoBehaviour
 				if (!_updatingNow) {
 					Stamina.RecoverOne ();
 				
-					if (retry.Retrying == false && retry.CanRetry ) {
+					if (retry.CanRetry) {
 						_updatingNow = true;
 						
 						BeatAPI.Instance.GetStamina(0, GetStaminaCallback, false);

@@ -1,4 +1,5 @@
 // The host's MyPage scene: the hub every later screen comes back to.
+using System.Linq;
 using UnityEngine;
 
 public static partial class SceneTable
@@ -7,8 +8,23 @@ public static partial class SceneTable
 	static void MyPage()
 	{
 		GameObject root = UI();
-		var page = Obj("MyPage", root, typeof(SAQuit));
+		Obj("Quit", root, typeof(SAQuit));
+		var page = Obj("MyPage", root);
+		page.AddComponent<BeatSceneLogger>().rootScene = true;
 		var controller = page.AddComponent<MyPageController>();
+		GameObject card = controller.cardBase = Obj("CardBase", page);
+		controller.cardImage = Add<UITexture>(card, "CardImage");
+		controller.cardLevel = Label(card, "CardLevel");
+		controller.nextCardLevel = Add<UISlider>(card, "NextCardLevel");
+		controller.nextCardLevelLabel = Label(card, "NextCardLevelLabel");
+		var stamina = controller.staminaIndicator = Add<BeatStaminaIndicatorController>(page, "Stamina");
+		stamina.staminaRecoveryTime = Label(stamina.gameObject, "RecoveryTime");
+		stamina.indicators = Enumerable.Range(1, Stamina.MaxValue).Select(i => {
+			var pip = Add<NGUIExIndicator>(stamina.gameObject, "Pip" + i);
+			pip.gameObject.AddComponent<UISprite>().spriteName = "stamina_off";
+			(pip.indicatorOn = Add<UISprite>(pip.gameObject, "On").gameObject).GetComponent<UISprite>().spriteName = "stamina_on";
+			return pip;
+		}).ToArray();
 		controller.chargeButton = Activated(Button(page, "ChargeButton", page, "OnCharge"));
 		controller.playButton = Activated(Button(page, "PlayButton", page, "OnPlay"));
 		controller.messageButton = Activated(Button(page, "MessageButton", page, "OnShowMessage"));
@@ -18,5 +34,6 @@ public static partial class SceneTable
 		Button(page, "RankingButton", page, "OnShowRanking");
 		var modals = Obj("ModalManager", root).AddComponent<ModalManager>();
 		modals.popupSceneName = new[] { "Shop", "RankingMusicList" };
+		Bgm(BeatBGMSelector.BgmType.Favorite);
 	}
 }

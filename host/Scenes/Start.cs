@@ -1,4 +1,5 @@
-// The host's scenes of the start: Title, Introduction, Agreement and Registration.
+// The host's scenes of the start: Title, Introduction, Agreement, Registration and News.
+using System;
 using UnityEngine;
 
 public static partial class SceneTable
@@ -6,18 +7,26 @@ public static partial class SceneTable
 	[Scene]
 	static void Title()
 	{
-		var title = Obj("Title", UI());
+		GameObject root = UI();
+		var title = Obj("Title", root);
 		var controller = title.AddComponent<TitleController>();
 		controller.jacketImage = Add<UITexture>(title, "JacketImage");
-		Button(title, "StartButton", title, "OnStart");
+		// The loading overlay and the message box hide the start button while they show.
+		var menu = Obj("Menu", title);
+		Button(menu, "StartButton", title, "OnStart");
+		root.GetComponentInChildren<NGUIExUILoading>().disableOnShow = root.GetComponentInChildren<BeatMessageBox>().disableOnShow = menu;
+		Bgm(BeatBGMSelector.BgmType.Title);
 	}
 
 	[Scene]
 	static void Introduction()
 	{
 		var intro = Obj("Introduction", UI());
-		intro.AddComponent<IntroductionController>();
+		var controller = intro.AddComponent<IntroductionController>();
+		(controller.introductionTitle = Add<UISprite>(intro, "IntroductionTitle")).spriteName = "introduction_title";
+		(controller.howToPlayTitle = Add<UISprite>(intro, "HowToPlayTitle")).spriteName = "how_to_play_title";
 		Button(intro, "StartButton", intro, "OnStart");
+		Bgm(BeatBGMSelector.BgmType.Default);
 	}
 
 	[Scene]
@@ -25,7 +34,9 @@ public static partial class SceneTable
 	{
 		var agreement = Obj("Agreement", UI());
 		agreement.AddComponent<AgreementController>();
+		WebPage(agreement, "agreement");
 		Button(agreement, "AgreeButton", agreement, "OnAgree");
+		Bgm(BeatBGMSelector.BgmType.Default);
 	}
 
 	[Scene]
@@ -41,6 +52,60 @@ public static partial class SceneTable
 		controller.registerButton = Activated(Button(registration, "RegisterButton", registration, "OnRegister"));
 		controller.restoreButton = Activated(Button(registration, "RestoreButton", registration, "OnRestore"));
 		root.GetComponentInChildren<BeatMessageBox>().startBeatButton.GetComponent<UIButtonMessage>().target = registration;
+		Bgm(BeatBGMSelector.BgmType.Default);
+	}
+
+	// The day's news page and Next to MyPage; the push token Title asked for arrives here (Title object).
+	[Scene]
+	static void News()
+	{
+		var news = Obj("News", UI());
+		news.AddComponent<NewsController>().dontShowCheckBox = Add<UICheckbox>(news, "DontShowCheckBox");
+		WebPage(news, "news");
+		Button(news, "NextButton", news, "OnNext");
+		Bgm(BeatBGMSelector.BgmType.Default);
+		TitlePush();
+	}
+
+	static void WebPage(GameObject parent, string page)
+	{
+		var view = Add<NGUIExWebView>(parent, "WebView");
+		view.Url = new Uri(new Uri(BeatConfig.ApiServer), "/pages/" + page).ToString();
+		view.transform.localScale = new Vector3(560f, 640f, 1f);
+	}
+
+	/// <summary>Title's push part past its genuine-app check: the token goes to a disabled TitleController.</summary>
+	static void TitlePush()
+	{
+		Obj("SAPushNotificationManager", null, typeof(SAPushNotificationManager));
+		Obj("Title").AddComponent<TitleController>().enabled = false;
+		Obj("TokenQuery", null, typeof(TokenQuery));
+	}
+
+	class TokenQuery : MonoBehaviour
+	{
+		void Start()
+		{
+			SAPushNotificationManager manager = SAPushNotificationManager.Instance;
+			manager.eventReceiver = GameObject.Find("Title");
+			manager.ClearNotifications();
+			manager.QueryDeviceToken();
+		}
+
+		void Update()
+		{
+			if (SAPushNotificationManager.Instance.NeedTokenPolling) SAPushNotificationManager.Instance.CheckDeviceToken();
+		}
+	}
+
+	/// <summary>The BGM player (kept across scenes, its default clip a silent minute) and the scene's choice of music.</summary>
+	static void Bgm(BeatBGMSelector.BgmType type)
+	{
+		var audio = Obj("BGM", null, typeof(BeatAudioController)).GetComponent<BeatAudioController>();
+		audio.defaultBgm = AudioClip.Create("default_bgm", 44100 * 60, 1, 44100);
+		audio._audioSourceBGM = Add<AudioSource>(audio.gameObject, "BGMSource");
+		audio._audioSourceBGM.loop = true;
+		Obj("BGMSelector").AddComponent<BeatBGMSelector>().type = type;
 	}
 
 	static UIInput TextInput(GameObject parent, string name)
