@@ -1433,6 +1433,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 								SoundFadeOut(i);
 								ResetCombo();
 								SetJudgeLabel(m_missText);
+								AddJudgeCount(NoteJudgeRank.NoJudge);
 								LifeDecrease();
 								int dscore = m_MusicalScore[i].stockHoldScore;
 								if (m_bFeverFlg) {
