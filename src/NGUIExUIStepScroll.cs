@@ -130,7 +130,7 @@ public class NGUIExUIStepScroll : MonoBehaviour {
 				
 				if (indicator != null)
 				{
-					indicator.SetIndicators(++_currentPage);
+					indicator.SetIndicators(_currentPage += count);
 				}
 				
 				return true;
@@ -162,7 +162,7 @@ public class NGUIExUIStepScroll : MonoBehaviour {
 				
 				if (indicator != null)
 				{
-					indicator.SetIndicators(--_currentPage);
+					indicator.SetIndicators(_currentPage -= count);
 				}
 				
 				return true;
