@@ -12,6 +12,7 @@ public static class Show
 	public static string Scene()
 	{
 		var text = new StringBuilder("scene " + Application.loadedLevelName + "\n");
+		if (GUI.drawnFrame == Time.frameCount && GUI.drawnAlpha > 0f) text.Append(string.Format(CultureInfo.InvariantCulture, "screen faded {0:0.00}\n", GUI.drawnAlpha));
 		foreach (GameObject go in Engine.SceneObjects) {
 			if (!go.activeInHierarchy || Hidden(go)) continue;
 			string line = Describe(go);
@@ -54,6 +55,8 @@ public static class Show
 			Color32 c = label.color;
 			if (c.r != 255 || c.g != 255 || c.b != 255) parts.Add(string.Format("color {0:x2}{1:x2}{2:x2}", c.r, c.g, c.b));
 		}
+		var tween = go.GetComponent<TweenPosition>();
+		if (tween != null && tween.enabled) parts.Add(string.Format(CultureInfo.InvariantCulture, "moving at {0:0},{1:0}", go.transform.localPosition.x, go.transform.localPosition.y));
 		var input = go.GetComponent<UIInput>();
 		if (input != null) parts.Add("input \"" + input.text + "\"");
 		var filled = go.GetComponent<UIFilledSprite>();

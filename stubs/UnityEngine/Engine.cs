@@ -102,6 +102,7 @@ namespace UnityEngine
 			Application.targetFrameRate = -1;
 			Application.loadedLevelName = "";
 			Application.loadedLevel = 0;
+			SetScreen(640, 960);
 		}
 
 		// Start (msg null), Update, LateUpdate and OnGUI for the enabled components of active objects.

@@ -103,7 +103,10 @@ namespace UnityEngine
 	{
 		public static Color color { get; set; } = Color.white;
 		public static int depth { get; set; }
-		public static void DrawTexture(Rect position, Texture image) { }
+		// Nothing is drawn; the alpha of the last texture drawn, and its frame, are kept for the host's show.
+		public static float drawnAlpha { get; private set; }
+		public static int drawnFrame { get; private set; } = -1;
+		public static void DrawTexture(Rect position, Texture image) { if (image != null) { drawnAlpha = color.a; drawnFrame = Time.frameCount; } }
 	}
 
 	public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
