@@ -80,7 +80,9 @@ public class UISlicedSprite : UISprite
 
 public class UIFilledSprite : UISprite
 {
-	public float fillAmount = 1f;
+	[SerializeField] float mFillAmount = 1f;
+
+	public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp01(value); } }
 
 	public override Type type { get { return Type.Filled; } }
 }

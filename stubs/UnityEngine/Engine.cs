@@ -49,7 +49,7 @@ namespace UnityEngine
 			int fps = Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;
 			double wait = nextFrame - Time.Now;
 			if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
-			nextFrame = Math.Max(nextFrame + 1.0 / fps, Time.Now);
+			nextFrame = Math.Max(nextFrame, Time.Now) + 1.0 / fps;
 			Time.Advance();
 			Input.BeginFrame();
 			var now = loads.ToArray();
