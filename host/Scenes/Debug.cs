@@ -1,5 +1,6 @@
 // The host's debug scenes: MainMenu (SimpleMenu, the two songs of the Resources fallbacks), EffectTest (the effect viewer
-// over PlayBeat's effects) and Inventory (NGUI's inventory example: equipped items, a random item, equipment slots).
+// over PlayBeat's effects), StreamingAudio (a song streamed from the server) and Inventory (NGUI's inventory example:
+// equipped items, a random item, equipment slots).
 using System.Linq;
 using UnityEngine;
 
@@ -42,6 +43,18 @@ public static partial class SceneTable
 		(test.__SelectEffectLabel = Label(page, "SelectEffectLabel")).gameObject.SetActive(false);
 		(test.__UPCursor = Button(page, "UPCursor", page, "SelectUp")).SetActive(false);
 		(test.__DOWNCursor = Button(page, "DOWNCursor", page, "SelectDown")).SetActive(false);
+	}
+
+	// The streaming player of its own URL (the server's musics/audio answers song 1 as WAV), replaying when the song ends.
+	[Scene]
+	static void StreamingAudio()
+	{
+		var page = Obj("StreamingAudio", UI(), typeof(AudioSource));
+		page.GetComponent<AudioSource>().playOnAwake = false;
+		var player = page.AddComponent<SAStreamingAudio>();
+		player.audioType = AudioType.WAV;
+		player.loop = true;
+		Button(page, "PlayButton", page, "Play");
 	}
 
 	// Database 1: a weapon, two shields and a helmet; the player starts with the sword and the helmet (ids 65536 + id16).

@@ -1,6 +1,8 @@
 // The host's PlayBeat scene: the rhythm game (SimpleMainUpdate on "MainGameUpdate"; the input camera sees the 640x960
-// screen as 6.4x9.6 with three lane areas in its lower half; EffectManager and its camera are kept across scenes), and
-// the note, lane, sound, result and effect prefabs it and the play set-up load.
+// screen as 6.4x9.6 with three lane areas in its lower half; EffectManager and its camera are kept across scenes; the
+// HUD's fills, equalizer and FPS label; the field's sprites), and the note, lane, sound (with its waveform bars), result
+// and effect prefabs it and the play set-up load.
+using System.Linq;
 using UnityEngine;
 
 public static partial class SceneTable
@@ -85,6 +87,22 @@ public static partial class SceneTable
 		game.m_imageChanger = Add<ImageAutoChanger>(hud, "Background");
 		game.m_imageChanger.view = new[] { game.m_imageChanger.gameObject.AddComponent<UITexture>() };
 		game.m_equalizer = Add<EqualizerWindow>(hud, "Equalizer");
+		game.m_equalizer.gauges = new[] { 64, 250, 1000, 4000, 16000 }.Select(f => new EqualizerWindow.SpectrumGauge { frequency = f, sprite = BeatFill(game.m_equalizer.gameObject, "Band" + f, "equalizer") }).ToArray();
+		var equalizerSwitch = Obj("EqualizerSwitch", hud, typeof(BoxCollider)).AddComponent<UICheckbox>();
+		equalizerSwitch.eventReceiver = game.m_equalizer.gameObject;
+		equalizerSwitch.isChecked = true;
+		BeatFill(hud, "FeverFill", "fever_fill").gameObject.AddComponent<FeverGaugeCtrl>();
+		BeatFill(hud, "LifeFill", "life_fill").gameObject.AddComponent<LifeGaugeController>();
+		Label(hud, "Fever", "FEVER").gameObject.AddComponent<UIFever>();
+		var fps = Label(hud, "FPS");
+		fps.gameObject.AddComponent<GUIText>();
+		fps.gameObject.AddComponent<DispFPS>().fpsTextLabel = fps;
+		Add<UITiledSprite>(hud, "FieldFrame").spriteName = "field_frame";
+		var judgeLine = BeatField(go, "JudgeLine", null, new Vector3(0f, -2.4f, 0f)).AddComponent<SpriteAnim>();
+		judgeLine.material = BeatSheet("field_atlas", 512);
+		judgeLine.spriteBottom = new Vector2(512f, 64f);
+		var glow = BeatField(go, "LaneGlow", BeatSheet("field_glow", 256), new Vector3(0f, 0f, 1f)).AddComponent<AnimationTiledTexture>();
+		glow.allRows = glow.allColumns = glow.animationTimes = glow.animationRows = 4;
 		game.m_NowScoreLabel = Label(hud, "Score");
 		game.m_HoldScoreLabel = Label(hud, "HoldScore");
 		game.m_TimeGauge = Add<UIFilledSprite>(hud, "TimeGauge");
@@ -117,6 +135,25 @@ public static partial class SceneTable
 		Label(game.m_CountDown, "CountDownLabel");
 		game.m_CountDown.SetActive(false);
 		Obj("fadeout", null, typeof(fadeOut)).GetComponent<fadeOut>().hideObj = hud;
+	}
+
+	static UIFilledSprite BeatFill(GameObject parent, string name, string sprite)
+	{
+		var fill = Add<UIFilledSprite>(parent, name);
+		fill.spriteName = sprite;
+		return fill;
+	}
+
+	static Material BeatSheet(string name, int size) { return new Material((Shader)null) { name = name, mainTexture = new Texture2D(size, size) { name = name } }; }
+
+	/// <summary>A quad across the play field.</summary>
+	static GameObject BeatField(GameObject parent, string name, Material material, Vector3 at)
+	{
+		var quad = Obj(name, parent, typeof(MeshFilter));
+		quad.AddComponent<OneQuadMesh>().newVertices = BeatQuad(6.4f, 0.4f);
+		quad.AddComponent<MeshRenderer>().sharedMaterial = material;
+		quad.transform.position = at;
+		return quad;
 	}
 
 	static GameObject BeatNote(string name) { return (GameObject)Resources.Load("Prefabs/2DNoteTest/" + name); }
@@ -206,6 +243,9 @@ public static partial class SceneTable
 		var source = go.AddComponent<AudioSource>();
 		source.playOnAwake = false;
 		go.AddComponent<SoundEzPlay>().audioSrcObj = source;
+		var wave = go.AddComponent<EqualizerGauge>();
+		wave.audioSource = source;
+		wave.gauges = Enumerable.Range(0, 4).Select(i => BeatFill(go, "Wave" + i, "wave")).ToArray();
 		return go;
 	}
 
