@@ -105,6 +105,15 @@ public static partial class SceneTable
 		return label;
 	}
 
+	/// <summary>A title in a 60-pixel font that scrolls across once when wider than its 456-unit area (NGUIExUILabelScroll).</summary>
+	public static UILabel ScrollLabel(GameObject parent, string name)
+	{
+		UILabel label = Label(parent, name);
+		label.transform.localScale = new Vector3(60f, 60f, 1f);
+		label.gameObject.AddComponent<NGUIExUILabelScroll>();
+		return label;
+	}
+
 	/// <summary>A button: its click sends function to target, as a UIButtonMessage set in the inspector does.</summary>
 	public static GameObject Button(GameObject parent, string name, GameObject target, string function)
 	{
@@ -116,12 +125,12 @@ public static partial class SceneTable
 	}
 
 	/// <summary>
-	/// The UI root every scene has: the root with its camera, the language, the loading overlay and the
-	/// message box with its buttons.
+	/// The UI root every scene has: the root with its screen fit (NGUIExScalableUIRoot, or the one given), its camera,
+	/// the language, the loading overlay and the message box with its buttons.
 	/// </summary>
-	public static GameObject UI(string name = "UI Root")
+	public static GameObject UI(string name = "UI Root", Type fit = null)
 	{
-		var root = Obj(name, null, typeof(UIRoot), typeof(NGUIExLocalization));
+		var root = Obj(name, null, typeof(UIRoot), fit ?? typeof(NGUIExScalableUIRoot), typeof(NGUIExLocalization));
 		var camera = Add<Camera>(root, "Camera");
 		camera.tag = "MainCamera";
 		camera.orthographic = true;

@@ -68,6 +68,8 @@ public static class Show
 		if (renderer != null && renderer.sharedMaterial != null && renderer.sharedMaterial.mainTexture != null) parts.Add("texture " + renderer.sharedMaterial.mainTexture.name);
 		var slider = go.GetComponent<UISlider>();
 		if (slider != null) parts.Add("slider " + slider.sliderValue.ToString("0.00"));
+		var view = go.GetComponent<UIDraggableCamera>();
+		if (view != null) parts.Add(string.Format(CultureInfo.InvariantCulture, "view at {0:0},{1:0}", go.transform.localPosition.x, go.transform.localPosition.y));
 		var checkbox = go.GetComponent<UICheckbox>();
 		if (checkbox != null) parts.Add("checkbox " + (checkbox.isChecked ? "on" : "off") + (checkbox.enabled ? "" : " (disabled)"));
 		var button = go.GetComponent<UIButton>();

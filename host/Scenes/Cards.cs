@@ -1,5 +1,6 @@
 // The host's card scenes: the card box with its member tabs and evolution panel, the album, the CardDetail modal and
-// their prefabs. UI units are screen pixels from the centre; a parent is placed after its children are added.
+// their prefabs (an album card passes vertical drags up to its row). UI units are screen pixels from the centre; a parent
+// is placed after its children are added.
 using UnityEngine;
 
 public static partial class SceneTable
@@ -8,9 +9,9 @@ public static partial class SceneTable
 	static void Card()
 	{
 		// The tabs' selector raycasts the centred tab; a card dropped on the panel is raycast from the camera. The
-		// loader and ModalManager sit outside the root, which the Shop modal switches off.
+		// loader and ModalManager sit outside the root, which the Shop modal switches off. The thumbnails' window is
+		// 600 taller while the evolution panel is closed; on a tall screen 176 taller, its top 88 higher.
 		GameObject root = UI();
-		root.AddComponent<NGUIExScalableUIRoot>();
 		root.AddComponent<BeatSceneLogger>();
 		root.GetComponentInChildren<Camera>().nearClipPlane = -10f;
 		var card = root.AddComponent<CardController>();
@@ -37,6 +38,11 @@ public static partial class SceneTable
 		card.memberSelectItemHolder.scrollable = card.memberSelector;
 		CardsAt(members, 0, 360);
 		card.thumbCamera = Add<UIDraggableCamera>(root, "ThumbCamera");
+		card.cardWindow = CardsAt(Obj("CardWindow", root, typeof(UISprite), typeof(NGUIExAutoScaleExtender), typeof(NGUIExUIPanelOffset)), 0, 240).AddComponent<NGUIExScaleExtender>();
+		card.cardWindow.GetComponent<NGUIExUIPanelOffset>().offsetOnLongLayout = 88;
+		card.cardWindow.GetComponent<UISprite>().spriteName = "card_window";
+		card.cardWindow.transform.localScale = new Vector3(620f, 240f, 1f);
+		card.cardWindow.extendedScale = new Vector3(0f, 600f, 0f);
 		card.cardHolder = CardsAt(Obj("Cards", root, typeof(UIGrid)), -240, 240).AddComponent<CardHolder>();
 		CardsGrid(card.cardHolder.gameObject, 5, 120, 120);
 		card.cardHolder.cardPrefab = (GameObject)Resources.Load("Prefabs/Card/CardItem");
@@ -80,7 +86,7 @@ public static partial class SceneTable
 		GameObject tile = Button(null, "CardItem", null, "OnSelectCard");
 		tile.GetComponent<BoxCollider>().size = new Vector3(110f, 110f, 1f);
 		tile.AddComponent<UIButtonSound>();
-		tile.AddComponent<UIDragCamera>();
+		tile.AddComponent<NGUIExUIDragCamera>();
 		var item = tile.AddComponent<CardItem>();
 		var transportable = tile.AddComponent<NGUIExTransportable>();
 		transportable.texture = Add<UITexture>(tile, "Thumb");
@@ -170,7 +176,6 @@ public static partial class SceneTable
 	static void Album()
 	{
 		GameObject root = UI();
-		root.AddComponent<NGUIExScalableUIRoot>();
 		root.AddComponent<BeatSceneLogger>();
 		var controller = root.AddComponent<AlbumController>();
 		var album = CardsAt(Obj("Album", root, typeof(UIGrid)), -240, 300).AddComponent<Album>();
@@ -188,12 +193,14 @@ public static partial class SceneTable
 	[Prefab("Prefabs/Album/AlbumCardHolder")]
 	static GameObject AlbumHolderPrefab()
 	{
-		var holder = Obj("AlbumCardHolder", null, typeof(UIDragCamera));
+		var holder = Obj("AlbumCardHolder", null, typeof(BoxCollider), typeof(NGUIExUIDragCamera));
+		holder.GetComponent<BoxCollider>().size = new Vector3(600f, 280f, 1f);
 		Label(holder, "Title");
 		CardsGrid(CardsAt(Obj("Cards", holder, typeof(UIGrid)), 0, -60), 5, 120, 120);
 		var cardPrefab = Button(null, "AlbumCard", null, "OnSelectCard");
 		cardPrefab.GetComponent<BoxCollider>().size = new Vector3(110f, 110f, 1f);
 		cardPrefab.AddComponent<AlbumCard>();
+		cardPrefab.AddComponent<NGUIExThroughRaycastEvent>();
 		Add<UITexture>(cardPrefab, "Thumb");
 		holder.AddComponent<AlbumCardHolder>().cardPrefab = cardPrefab;
 		return holder;

@@ -1,5 +1,5 @@
-// The host's message scenes: the inbox (with its first-visit tutorial) and its item prefab, and one message with
-// its present; back by the scene history.
+// The host's message scenes: the inbox (with its first-visit tutorial; its list frame, list start and scroll bar follow
+// the layout and the list) and its item prefab, and one message with its present; back by the scene history.
 using UnityEngine;
 
 public static partial class SceneTable
@@ -13,6 +13,22 @@ public static partial class SceneTable
 		controller.draggableCamera = Add<UIDraggableCamera>(root, "MessageCamera");
 		controller.itemHolder = Add<NGUIExUIGrid>(inbox, "Items");
 		controller.itemHolder.cellHeight = 120f;
+		controller.itemHolder.maxPerLine = 1;
+		controller.itemHolder.transform.localPosition = new Vector3(0f, 300f, 0f);
+		controller.itemHolder.gameObject.AddComponent<NGUIExUIPanelOffset>().offsetOnLongLayout = 88;
+		var frame = Obj("ListFrame", inbox, typeof(UISprite)).AddComponent<NGUIExViewPortRect>();
+		frame.GetComponent<UISprite>().spriteName = "message_list_frame";
+		frame.topOnStandardLayout = frame.topOnLongLayout = -40;
+		frame.heightOnStandardLayout = 720;
+		frame.heightOnLongLayout = 896;
+		frame.transform.localScale = new Vector3(600f, 720f, 1f);
+		var bar = Obj("ScrollBar", inbox, typeof(UISprite)).AddComponent<NGUIExAutoFit>();
+		bar.GetComponent<UISprite>().spriteName = "scroll_bar";
+		bar.container = controller.itemHolder;
+		bar.maxHeight = 720f;
+		bar.draggableCamera = controller.draggableCamera;
+		bar.transform.localPosition = new Vector3(290f, -40f, 0f);
+		bar.transform.localScale = new Vector3(8f, 720f, 1f);
 		BackButtonIn(inbox);
 		var tutorial = Obj("Tutorial", root, typeof(TutorialController));
 		Add<UISprite>(tutorial, "TutorialImage").spriteName = "tutorial_message";
@@ -22,7 +38,7 @@ public static partial class SceneTable
 	[Prefab("Prefabs/Item(Message)")]
 	static GameObject MessageItemPrefab()
 	{
-		var item = Obj("Item(Message)", null, typeof(BoxCollider), typeof(UIButton), typeof(UIDragCamera));
+		var item = Obj("Item(Message)", null, typeof(BoxCollider), typeof(UIButton), typeof(NGUIExUIDragCamera));
 		item.AddComponent<UIButtonMessage>().functionName = "OnClickItem";
 		var message = item.AddComponent<MessageItem>();
 		var mark = item.AddComponent<NGUIExUIActivator>();

@@ -1,4 +1,4 @@
-// The host's MyPage scene: the hub every later screen comes back to.
+// The host's MyPage scene: the hub every later screen comes back to; its background and footer menu follow the layout.
 using System.Linq;
 using UnityEngine;
 
@@ -8,6 +8,8 @@ public static partial class SceneTable
 	static void MyPage()
 	{
 		GameObject root = UI();
+		Obj("Background", root, typeof(UISprite), typeof(NGUIExDestroyOnLongLayout)).GetComponent<UISprite>().spriteName = "mypage_bg";
+		Obj("BackgroundLong", root, typeof(UISprite), typeof(NGUIExDestroyOnStandardLayout)).GetComponent<UISprite>().spriteName = "mypage_bg_long";
 		Obj("Quit", root, typeof(SAQuit));
 		var page = Obj("MyPage", root);
 		page.AddComponent<BeatSceneLogger>().rootScene = true;
@@ -28,12 +30,17 @@ public static partial class SceneTable
 		controller.chargeButton = Activated(Button(page, "ChargeButton", page, "OnCharge"));
 		controller.playButton = Activated(Button(page, "PlayButton", page, "OnPlay"));
 		controller.messageButton = Activated(Button(page, "MessageButton", page, "OnShowMessage"));
-		Button(page, "SettingButton", page, "OnShowSetting");
-		Button(page, "CardButton", page, "OnShowCard");
-		Button(page, "ShopButton", page, "OnShowShop");
-		Button(page, "RankingButton", page, "OnShowRanking");
+		var menu = Obj("Menu", page, typeof(NGUIExUIOffset));
+		menu.GetComponent<NGUIExUIOffset>().topOnStandardLayout = -400;
+		menu.GetComponent<NGUIExUIOffset>().topOnLongLayout = -488;
+		Button(menu, "SettingButton", page, "OnShowSetting");
+		Button(menu, "CardButton", page, "OnShowCard");
+		Button(menu, "ShopButton", page, "OnShowShop");
+		Button(menu, "RankingButton", page, "OnShowRanking");
+		Obj("RankingBanner", page, typeof(BoxCollider), typeof(UIButton), typeof(ShowRankingButton));
 		var modals = Obj("ModalManager", root).AddComponent<ModalManager>();
 		modals.popupSceneName = new[] { "Shop", "RankingMusicList" };
 		Bgm(BeatBGMSelector.BgmType.Favorite);
+		Obj("FadeIn", null, typeof(fadeIn));
 	}
 }

@@ -23,7 +23,7 @@ public static partial class SceneTable
 		GameObject root = RankingModal("RankingDetail", "RankingDetailPanel");
 		GameObject panel = root.transform.Find("RankingDetailPanel").gameObject;
 		var c = root.AddComponent<RankingMusicDetailController>();
-		c.title = Label(panel, "MusicTitle");
+		c.title = ScrollLabel(panel, "MusicTitle");
 		c.topRankingDraggableCamera = Add<UIDraggableCamera>(panel, "TopCamera");
 		c.topRankingItemHolder = RankingGrid(panel, "TopRanking");
 		c.userRankingDraggableCamera = Add<UIDraggableCamera>(panel, "UserCamera");
@@ -41,7 +41,7 @@ public static partial class SceneTable
 	[Prefab("Prefabs/Ranking/Item(RankingList)")]
 	static GameObject RankingListRow()
 	{
-		var row = Obj("Item(RankingList)", null, typeof(BoxCollider), typeof(UIButton), typeof(UIDragCamera));
+		var row = Obj("Item(RankingList)", null, typeof(BoxCollider), typeof(UIButton), typeof(NGUIExUIDragCamera));
 		row.AddComponent<UIButtonMessage>().functionName = "OnClickItem";
 		var item = row.AddComponent<RankingListItem>();
 		item.titleLabel = Label(row, "Title");
@@ -53,7 +53,7 @@ public static partial class SceneTable
 	[Prefab("Prefabs/Ranking/Item(Ranking)")]
 	static GameObject RankingRow()
 	{
-		var row = Obj("Item(Ranking)", null, typeof(BoxCollider), typeof(UIDragCamera));
+		var row = Obj("Item(Ranking)", null, typeof(BoxCollider), typeof(NGUIExUIDragCamera));
 		var item = row.AddComponent<RankingItem>();
 		item.changeColorTargets = new[] { Add<UISprite>(row, "Frame") };
 		item.changeColorTargets[0].spriteName = "ranking_frame";
@@ -72,7 +72,6 @@ public static partial class SceneTable
 	static GameObject RankingModal(string name, string panelName)
 	{
 		GameObject root = UI(name);
-		root.AddComponent<NGUIExScalableUIRoot>();
 		root.AddComponent<ModalController>();
 		Camera camera = root.GetComponentInChildren<Camera>();
 		camera.name = "Modal Camera";

@@ -1,4 +1,5 @@
-// The host's result scenes: GameResult (score, exp bar, card draw) with its card-get animation, and the older ResultUpdate.
+// The host's result scenes: GameResult (score, exp bar, card draw) with its card-get animation, and the older ResultUpdate
+// on the older screen fit (NGUIUtilScalableUIRoot, for the 640x960 design).
 using System.Linq;
 using UnityEngine;
 
@@ -18,7 +19,7 @@ public static partial class SceneTable
 		bar.nextExpBar.sliderValue = 0f;
 		c.exp = Label(page, "Exp");
 		c.staminaFull = Label(page, "StaminaFull");
-		c.musicTitle = Label(page, "MusicTitle");
+		c.musicTitle = ScrollLabel(page, "MusicTitle");
 		c.baseScore = Label(page, "BaseScore");
 		c.excellentNum = Label(page, "ExcellentNum");
 		c.goodNum = Label(page, "GoodNum");
@@ -44,6 +45,7 @@ public static partial class SceneTable
 		c.modalManager = Obj("ModalManager", root).AddComponent<ModalManager>();
 		c.modalManager.popupSceneName = new[] { "Shop" };
 		Obj("ShowTipsOnLoad", null, typeof(ShowTipsOnLoad));
+		Obj("FadeIn", null, typeof(fadeIn));
 	}
 
 	// One clip a card: its image and rank at 0.5 s, a sound at 1 s, then NextCardButton (more cards) or OKButton.
@@ -76,7 +78,11 @@ public static partial class SceneTable
 	[Scene]
 	static void ResultUpdate()
 	{
-		var page = Obj("ResultUpdate", UI(), typeof(fadeOut));
+		GameObject root = UI("UI Root", typeof(NGUIUtilScalableUIRoot));
+		var fit = root.GetComponent<NGUIUtilScalableUIRoot>();
+		fit.manualWidth = 640;
+		fit.manualHeight = 960;
+		var page = Obj("ResultUpdate", root, typeof(fadeOut));
 		var c = page.AddComponent<ResultUpdate>();
 		c.m_TotalScore = Label(page, "TotalScore");
 		c.m_ExcellentNum = Label(page, "ExcellentNum");

@@ -43,13 +43,14 @@ public static partial class SceneTable
 	[Scene] static void Syoutori() { WebPageScene("Syoutori", "syoutori"); }
 	[Scene] static void UserPolicy() { WebPageScene("UserPolicy", "userpolicy"); }
 
-	/// <summary>A page of the server in a web view fitted to a 600x760 rectangle, with a back button.</summary>
+	/// <summary>A page of the server in a web view fitted to a 600x760 rectangle (176 taller on a tall screen), with a back button.</summary>
 	static void WebPageScene(string scene, string page)
 	{
 		var go = Obj(scene, UI(), typeof(BeatSceneLogger));
 		var view = Add<NGUIExWebView>(go, "WebView");
 		view.Url = new Uri(new Uri(BeatConfig.ApiServer), "/pages/" + page).ToString();
 		view.transform.localScale = new Vector3(600f, 760f, 1f);
+		view.autoExtendOnLongLayout = true;
 		BackButtonIn(go);
 	}
 }

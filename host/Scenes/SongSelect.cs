@@ -26,7 +26,7 @@ public static partial class SceneTable
 		Obj("Wheel", showCase.gameObject, typeof(BoxCollider)).AddComponent<NGUIExTouchWheel>().eventReceiver = showCase.gameObject;
 		var controller = page.AddComponent<MusicSelectController>();
 		controller.showCase = showCase;
-		controller.musicName = Label(page, "MusicName");
+		controller.musicName = ScrollLabel(page, "MusicName");
 		(controller.bestScoreTitle = Add<UISprite>(page, "BestScoreTitle")).spriteName = "title_best_score";
 		controller.bestScore = Label(page, "BestScore");
 		(controller.priceTitle = Add<UISprite>(page, "PriceTitle")).spriteName = "title_price";
@@ -47,7 +47,7 @@ public static partial class SceneTable
 		GameObject root = UI();
 		var page = Obj("ItemSelect", root, typeof(BeatSceneLogger));
 		var controller = page.AddComponent<ItemSelectController>();
-		controller.musicTitle = Label(page, "MusicTitle");
+		controller.musicTitle = ScrollLabel(page, "MusicTitle");
 		controller.exp = Label(page, "Exp");
 		controller.nextLevel = Add<UISlider>(page, "NextLevel");
 		controller.staminaFull = Label(page, "StaminaFull");
@@ -65,6 +65,7 @@ public static partial class SceneTable
 		controller.modalManager = Obj("ModalManager", root).AddComponent<ModalManager>();
 		controller.modalManager.popupSceneName = new[] { "Shop", "RankingDetail" };
 		Bgm(BeatBGMSelector.BgmType.Default);
+		Obj("FadeIn", null, typeof(fadeIn));
 	}
 
 	/// <summary>A stepped slider whose label shows values[index], sending the index to its parent's function.</summary>

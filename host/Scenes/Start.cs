@@ -25,6 +25,22 @@ public static partial class SceneTable
 		var controller = intro.AddComponent<IntroductionController>();
 		(controller.introductionTitle = Add<UISprite>(intro, "IntroductionTitle")).spriteName = "introduction_title";
 		(controller.howToPlayTitle = Add<UISprite>(intro, "HowToPlayTitle")).spriteName = "how_to_play_title";
+		// Three pages 540 apart, dragged a page at a time through the pager camera; the dots light the page shown.
+		var pager = Add<NGUIExUIPagenatedDraggableCamera>(intro, "PageCamera");
+		pager.indicator = Add<NGUIExExclusiveIndicatorController>(intro, "PageDots");
+		controller.indicatorController = pager.indicator;
+		controller.howToPlayImages = Obj("HowToPlayImages", intro);
+		pager.indicator.indicators = new NGUIExIndicator[3];
+		for (int i = 0; i < 3; i++) {
+			var page = Obj("Page" + (i + 1), controller.howToPlayImages, typeof(BoxCollider), typeof(UISprite));
+			page.GetComponent<UISprite>().spriteName = "how_to_play_" + (i + 1);
+			page.GetComponent<BoxCollider>().size = new Vector3(540f, 720f, 1f);
+			page.transform.localPosition = new Vector3(540f * i, 0f, 0f);
+			page.AddComponent<NGUIExUIPagenatedDragCamera>().draggableCamera = pager;
+			var dot = pager.indicator.indicators[i] = Add<NGUIExIndicator>(pager.indicator.gameObject, "Dot" + (i + 1));
+			dot.gameObject.AddComponent<UISprite>().spriteName = "page_dot_off";
+			(dot.indicatorOn = Add<UISprite>(dot.gameObject, "On").gameObject).GetComponent<UISprite>().spriteName = "page_dot_on";
+		}
 		Button(intro, "StartButton", intro, "OnStart");
 		Bgm(BeatBGMSelector.BgmType.Default);
 	}

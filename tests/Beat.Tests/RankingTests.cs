@@ -75,8 +75,7 @@ public class RankingTests : Fixture
 		Assert.Null(Commands.Find("ItemHolder"));
 
 		// ShowRankingButton opens the same cached modal again, and the list reloads.
-		SceneTable.Obj("ShowRanking", Commands.Find("RankingButton").transform.parent.gameObject, typeof(BoxCollider), typeof(ShowRankingButton));
-		Run("tap ShowRanking");
+		Run("tap RankingBanner");
 		Assert.True(WaitFor(() => Rows("ItemHolder").Length == 4 && Commands.Find("RankingButton") == null));
 		Assert.Single(Object.FindObjectsOfType(typeof(RankingMusicController)));
 	}

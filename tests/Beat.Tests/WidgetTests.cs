@@ -95,7 +95,7 @@ public class WidgetTests : Fixture
 		string last = fps.text;
 		float sum = 0f;
 		int frames = 0, shown = 0;
-		for (int i = 0; i < 90 && shown < 2; i++) {
+		for (int i = 0; i < 240 && shown < 2; i++) {
 			Engine.Step();
 			sum += Time.timeScale / Time.deltaTime;
 			frames++;
