@@ -124,6 +124,16 @@ public static partial class SceneTable
 		return go;
 	}
 
+	/// <summary>A panel that slides up from fromY in duration seconds, reporting to handler (SATransition).</summary>
+	public static void SlideIn(GameObject panel, float duration, float fromY, GameObject handler)
+	{
+		var slide = panel.AddComponent<SATransition>();
+		slide.type = SATransition.TransitionType.SlideVertical;
+		slide.duration = duration;
+		slide.initialPosition = new Vector2(0f, fromY);
+		slide.eventHandler = handler;
+	}
+
 	/// <summary>
 	/// The UI root every scene has: the root with its screen fit (NGUIExScalableUIRoot, or the one given), its camera,
 	/// the language, the loading overlay and the message box with its buttons.

@@ -48,11 +48,7 @@ public static partial class SceneTable
 		card.cardHolder.cardPrefab = (GameObject)Resources.Load("Prefabs/Card/CardItem");
 		card.cardHolder.draggableCamera = card.thumbCamera;
 		var panel = Obj("Evolution", root);
-		var slide = panel.AddComponent<SATransition>();
-		slide.type = SATransition.TransitionType.SlideVertical;
-		slide.duration = 0.3f;
-		slide.initialPosition = new Vector2(0f, -900f);
-		slide.eventHandler = root;
+		SlideIn(panel, 0.3f, -900f, root);
 		var drop = Obj("DropZone", panel, typeof(BoxCollider)).AddComponent<NGUIExTransportedImageReceiver>();
 		drop.GetComponent<BoxCollider>().size = new Vector3(640f, 360f, 1f);
 		drop.notifyTarget = root;
@@ -152,11 +148,7 @@ public static partial class SceneTable
 		camera.orthographic = true;
 		camera.orthographicSize = 1f;
 		var window = Obj("Window", root);
-		var slide = window.AddComponent<SATransition>();
-		slide.type = SATransition.TransitionType.SlideVertical;
-		slide.duration = 0.2f;
-		slide.initialPosition = new Vector2(0f, -960f);
-		slide.eventHandler = root;
+		SlideIn(window, 0.2f, -960f, root);
 		detail.cardImage = CardsAt(Add<UITexture>(window, "CardImage").gameObject, 0, 80).GetComponent<UITexture>();
 		detail.infoBox = Obj("InfoBox", window);
 		detail.level = Label(detail.infoBox, "Level");

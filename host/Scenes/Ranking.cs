@@ -76,11 +76,7 @@ public static partial class SceneTable
 		Camera camera = root.GetComponentInChildren<Camera>();
 		camera.name = "Modal Camera";
 		camera.tag = "Untagged";
-		var slide = Obj(panelName, root).AddComponent<SATransition>();
-		slide.type = SATransition.TransitionType.SlideVertical;
-		slide.duration = 0.4f;
-		slide.initialPosition = new Vector2(0f, -960f);
-		slide.eventHandler = root;
+		SlideIn(Obj(panelName, root), 0.4f, -960f, root);
 		return root;
 	}
 
