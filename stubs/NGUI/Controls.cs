@@ -6,14 +6,7 @@ using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
-	public class MouseOrTouch
-	{
-		public Vector2 pos;
-		public Vector2 delta;
-	}
-
 	public static Camera currentCamera;
-	public static MouseOrTouch currentTouch;
 	static readonly List<UICamera> mList = new List<UICamera>();
 
 	public static Camera mainCamera
@@ -132,20 +125,14 @@ public class UIDragCamera : IgnoreTimeScale
 		if (draggableCamera == null) draggableCamera = NGUITools.FindInParents<UIDraggableCamera>(gameObject);
 	}
 
-	void OnPress(bool isPressed)
-	{
-		if (enabled && NGUITools.GetActive(gameObject) && draggableCamera != null) draggableCamera.Press(isPressed);
-	}
+	// Events reach the camera only while this is enabled, its object active and a camera found.
+	bool Forwarding { get { return enabled && NGUITools.GetActive(gameObject) && draggableCamera != null; } }
 
-	void OnDrag(Vector2 delta)
-	{
-		if (enabled && NGUITools.GetActive(gameObject) && draggableCamera != null) draggableCamera.Drag(delta);
-	}
+	void OnPress(bool isPressed) { if (Forwarding) draggableCamera.Press(isPressed); }
 
-	void OnScroll(float delta)
-	{
-		if (enabled && NGUITools.GetActive(gameObject) && draggableCamera != null) draggableCamera.Scroll(delta);
-	}
+	void OnDrag(Vector2 delta) { if (Forwarding) draggableCamera.Drag(delta); }
+
+	void OnScroll(float delta) { if (Forwarding) draggableCamera.Scroll(delta); }
 }
 
 // Moves its camera against the drag (screen pixels times the root's pixel size, times scale); once

@@ -33,15 +33,5 @@ public static class NGUITools
 	}
 
 	// Both ends included.
-	public static int RandomRange(int min, int max) { return min == max ? min : Random.Range(min, max + 1); }
-
-	public static GameObject AddChild(GameObject parent, GameObject prefab = null)
-	{
-		GameObject go = prefab != null ? (GameObject)Object.Instantiate(prefab) : new GameObject("GameObject");
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		go.transform.localScale = new Vector3(1f, 1f, 1f);
-		go.layer = parent.layer;
-		return go;
-	}
+	public static int RandomRange(int min, int max) { return Random.Range(min, max + 1); }
 }

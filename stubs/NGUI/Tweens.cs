@@ -4,9 +4,6 @@ using UnityEngine;
 public class IgnoreTimeScale : MonoBehaviour
 {
 	float mLast = -1f;
-	float mDelta;
-
-	protected float realTimeDelta { get { return mDelta; } }
 
 	void OnEnable() { mLast = -1f; }
 
@@ -14,9 +11,9 @@ public class IgnoreTimeScale : MonoBehaviour
 	protected float UpdateRealTimeDelta()
 	{
 		float now = Time.realtimeSinceStartup;
-		mDelta = mLast < 0f ? 0f : now - mLast;
+		float delta = mLast < 0f ? 0f : now - mLast;
 		mLast = now;
-		return mDelta;
+		return delta;
 	}
 }
 
@@ -29,8 +26,6 @@ public abstract class UITweener : IgnoreTimeScale
 	float mFactor;
 	bool mForward = true;
 	float mWait = -1f;
-
-	public float factor { get { return mFactor; } }
 
 	void Update()
 	{

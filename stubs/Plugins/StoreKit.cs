@@ -1,5 +1,6 @@
 // Stand-in for the StoreKit billing plug-in: no store here, so products carry no price and every purchase fails unpaid.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -56,7 +57,6 @@ public class StoreKitManager : MonoBehaviour
 	public static Action<StoreKitTransaction> productPurchaseAwaitingConfirmationEvent;
 
 	static StoreKitManager mInstance;
-	readonly List<KeyValuePair<float, Action>> mQueue = new List<KeyValuePair<float, Action>>();
 
 	internal static void Later(Action answer)
 	{
@@ -65,16 +65,12 @@ public class StoreKitManager : MonoBehaviour
 			DontDestroyOnLoad(go);
 			mInstance = go.AddComponent<StoreKitManager>();
 		}
-		mInstance.mQueue.Add(new KeyValuePair<float, Action>(Time.realtimeSinceStartup + 0.5f, answer));
+		mInstance.StartCoroutine(Answer(answer));
 	}
 
-	void Update()
+	static IEnumerator Answer(Action answer)
 	{
-		for (int i = 0; i < mQueue.Count; i++) {
-			if (mQueue[i].Key > Time.realtimeSinceStartup) continue;
-			Action answer = mQueue[i].Value;
-			mQueue.RemoveAt(i--);
-			answer();
-		}
+		yield return new WaitForSeconds(0.5f);
+		answer();
 	}
 }

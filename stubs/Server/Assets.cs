@@ -88,7 +88,10 @@ namespace BeatServer
 			case "mid": return Zip((name + ".png", Png(256, 256)));
 			case "original": return Zip((name + ".png", Png(480, 640)));
 			case "description": return Zip((name + ".png", Png(480, 320)));
-			case "background": return Zip((name + "_1.png", Png(640, 960)), (name + "_2.png", Png(640, 960)));
+			case "background": {
+				var png = Png(640, 960);
+				return Zip((name + "_1.png", png), (name + "_2.png", png));
+			}
 			}
 			throw new ApiError(404, "No such image type: " + type);
 		}

@@ -46,6 +46,8 @@ namespace BeatServer
 		readonly Random _rand = new Random();
 		readonly List<Player> _players = new List<Player>();
 		readonly Dictionary<string, Player> _sids = new Dictionary<string, Player>();
+		// A player may have changed since the players were last written: set by Session and NewSid, which every call that changes one goes through.
+		bool _changed;
 		readonly Dictionary<string, Func<Query, object>> _api;
 
 		public Game()
@@ -83,7 +85,10 @@ namespace BeatServer
 				Func<Query, object> f;
 				if (!_api.TryGetValue(path, out f)) throw new ApiError(404, "No such API: " + path);
 				byte[] answer = JsonSerializer.SerializeToUtf8Bytes(f(q), Json);
-				if (SavePath != null) File.WriteAllText(SavePath, JsonSerializer.Serialize(_players, Store));
+				if (SavePath != null && _changed) {
+					File.WriteAllText(SavePath, JsonSerializer.Serialize(_players, Store));
+					_changed = false;
+				}
 				return answer;
 			} catch (ApiError e) {
 				return ErrorBody(e);
@@ -132,11 +137,19 @@ namespace BeatServer
 
 		string RandomText(int length, string chars) => new string(Enumerable.Range(0, length).Select(i => chars[_rand.Next(chars.Length)]).ToArray());
 
+		// The player whose session id the query carries, or null.
+		Player Known(Query q)
+		{
+			Player p;
+			_sids.TryGetValue(q.S("sid") ?? "", out p);
+			return p;
+		}
+
 		// Also brings stamina up to date: one point back per recovery interval since the timer started.
 		Player Session(Query q)
 		{
-			Player p;
-			if (!_sids.TryGetValue(q.S("sid") ?? "", out p)) throw new ApiError(400, "Unknown session id. Please register or restore your account.");
+			Player p = Known(q) ?? throw new ApiError(400, "Unknown session id. Please register or restore your account.");
+			_changed = true;
 			long n = (Now - p.StaminaTime) / D.StaminaRecovery;
 			if (p.Stamina < MaxStamina && n > 0) {
 				p.Stamina = (int)Math.Min(MaxStamina, p.Stamina + n);
@@ -159,6 +172,7 @@ namespace BeatServer
 
 		string NewSid(Player p)
 		{
+			_changed = true;
 			if (p.Sid != null) _sids.Remove(p.Sid);
 			p.Sid = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
 			_sids[p.Sid] = p;
@@ -169,6 +183,7 @@ namespace BeatServer
 		CardData CardData(int id) => D.Cards.FirstOrDefault(c => c.Id == id) ?? throw new ApiError(404, "No such card: " + id);
 		ShopData ShopItem(int id) => D.Shop.FirstOrDefault(s => s.Id == id) ?? throw new ApiError(404, "No such shop item: " + id);
 		static Card Owned(Player p, int userCardId) => p.Cards.FirstOrDefault(c => c.Ucid == userCardId) ?? throw new ApiError(400, "You do not have this card.");
+		static Card MyCard(Player p) => p.Cards.FirstOrDefault(c => c.Ucid == p.MyCard);
 		static int Count(Player p, int playItemId) => p.Items.GetValueOrDefault(playItemId);
 
 		static void Room(Player p, int n)
@@ -260,7 +275,7 @@ namespace BeatServer
 			var p = Session(q);
 			bool detail = q.I("detail", 1) != 0;
 			int level = Level(D.Levels, p.Exp);
-			var my = p.Cards.FirstOrDefault(c => c.Ucid == p.MyCard);
+			var my = MyCard(p);
 			return new {
 				nickname = p.Nickname, password = p.Password, invitation_id = p.InvitationId, sum_exp = p.Exp, coin = p.Coin,
 				stamina = p.Stamina, sum_card_box = p.CardBox, my_user_card_id = p.MyCard,
@@ -337,8 +352,7 @@ namespace BeatServer
 
 		object TitleMusic(Query q)
 		{
-			Player p;
-			_sids.TryGetValue(q.S("sid") ?? "", out p);
+			Player p = Known(q);
 			return new { music_id = p != null && p.LastMusic != 0 ? p.LastMusic : D.TitleMusic };
 		}
 
@@ -388,7 +402,7 @@ namespace BeatServer
 			string rank = q.S("clear_rank") ?? "", level = q.S("level") ?? "";
 			int speed = q.I("speed"), score = q.I("score");
 			if (!D.RankExp.ContainsKey(rank) || !D.Exp.ContainsKey(level) || speed < 1 || score < 0) throw new ApiError(400, "Invalid play result.");
-			var my = p.Cards.FirstOrDefault(c => c.Ucid == p.MyCard);
+			var my = MyCard(p);
 			int speedBonus = (int)(score * (speed - 1) * D.SpeedBonus);
 			int levelBonus = (int)(score * Level(D.Levels, p.Exp) * D.LevelBonus);
 			int cardBonus = my == null ? 0 : (int)(score * (Coefficient(my) - 1));
@@ -434,7 +448,7 @@ namespace BeatServer
 			if (from < 0) from = rows.Count;
 			return new {
 				rankings = rows.Skip(Math.Max(0, from + offset)).Take(Math.Max(0, limit)).Select(r => {
-					var my = r.p.Cards.FirstOrDefault(c => c.Ucid == r.p.MyCard);
+					var my = MyCard(r.p);
 					return new {
 						music_id = m.Id, nickname = r.p.Nickname, user_level = Level(D.Levels, r.p.Exp), my_card_id = my?.Id ?? 0,
 						rank = 1 + rows.Count(x => x.score > r.score), high_score = r.score, card_level = my?.Level ?? 0
@@ -447,8 +461,7 @@ namespace BeatServer
 
 		object CardList(Query q)
 		{
-			Player p;
-			_sids.TryGetValue(q.S("sid") ?? "", out p);
+			Player p = Known(q);
 			return new {
 				cards = D.Cards.Select(c => new {
 					card_id = c.Id, music_id = c.Music, card_rank = c.Rank, character_name = c.Character,

@@ -164,9 +164,13 @@ namespace UnityEngine
 					bytes = data.ToArray();
 					if (!r.IsSuccessStatusCode) {
 						error = (int)r.StatusCode + " " + r.ReasonPhrase;
-					} else if (cachePath != null && AssetBundle.Parse(bytes) != null) {
-						Directory.CreateDirectory(Path.GetDirectoryName(cachePath));
-						File.WriteAllBytes(cachePath, bytes);
+					} else if (cachePath != null) {
+						bundle = AssetBundle.Parse(bytes);
+						parsed = true;
+						if (bundle != null) {
+							Directory.CreateDirectory(Path.GetDirectoryName(cachePath));
+							File.WriteAllBytes(cachePath, bytes);
+						}
 					}
 				}
 			} catch (Exception e) {

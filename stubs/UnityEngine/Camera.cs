@@ -84,8 +84,7 @@ namespace UnityEngine
 			Vector3 min = center - size / 2, max = center + size / 2;
 			float near = float.NegativeInfinity, far = float.PositiveInfinity;
 			for (int i = 0; i < 3; i++) {
-				float oi = i == 0 ? o.x : i == 1 ? o.y : o.z, di = i == 0 ? d.x : i == 1 ? d.y : d.z;
-				float lo = i == 0 ? min.x : i == 1 ? min.y : min.z, hi = i == 0 ? max.x : i == 1 ? max.y : max.z;
+				float oi = o[i], di = d[i], lo = min[i], hi = max[i];
 				if (Mathf.Abs(di) < 1e-9f) {
 					if (oi < lo || oi > hi) return -1;
 					continue;

@@ -31,7 +31,7 @@ namespace UnityEngine
 		internal static readonly List<string> levels = new List<string>();
 		static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
 		static readonly List<Tuple<string, bool, AsyncOperation>> loads = new List<Tuple<string, bool, AsyncOperation>>();
-		static readonly Dictionary<Tuple<Type, string>, MethodInfo[]> methods = new Dictionary<Tuple<Type, string>, MethodInfo[]>();
+		static readonly Dictionary<(Type, string), MethodInfo[]> methods = new Dictionary<(Type, string), MethodInfo[]>();
 		internal static int templateDepth, hold;
 		static bool atEnd;
 		static double nextFrame;
@@ -39,7 +39,7 @@ namespace UnityEngine
 		/// <summary>Live objects (no templates), roots in creation order, each followed by its descendants.</summary>
 		public static IEnumerable<GameObject> SceneObjects
 		{
-			get { return objects.Where(g => !g.template && ReferenceEquals(g.tr.parentT, null)).ToList().SelectMany(g => g.Tree()).ToList(); }
+			get { return objects.Where(g => !g.template && ReferenceEquals(g.tr.parentT, null)).SelectMany(g => g.Tree()).ToList(); }
 		}
 
 		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
@@ -50,7 +50,7 @@ namespace UnityEngine
 			double wait = nextFrame - Time.Now;
 			if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
 			nextFrame = Math.Max(nextFrame, Time.Now) + 1.0 / fps;
-			Time.Advance();
+			Time.Advance(1f / fps);
 			Input.BeginFrame();
 			var now = loads.ToArray();
 			loads.Clear();
@@ -129,7 +129,7 @@ namespace UnityEngine
 		internal static MethodInfo Method(Type type, string name, object value)
 		{
 			if (name == null) return null;
-			var key = Tuple.Create(type, name);
+			var key = (type, name);
 			MethodInfo[] found;
 			if (!methods.TryGetValue(key, out found)) {
 				found = new MethodInfo[2];
@@ -187,7 +187,7 @@ namespace UnityEngine
 				c.on = on;
 				Call(c, on ? "OnEnable" : "OnDisable", None);
 			}
-			if (!act) foreach (Coroutine co in coroutines) if (ReferenceEquals(co.owner, c)) co.done = true;
+			if (!act) (c as MonoBehaviour)?.StopAllCoroutines();
 		}
 
 		internal static void RefreshTree(GameObject go)
@@ -307,8 +307,11 @@ namespace UnityEngine
 				c.on = false;
 				Call(c, "OnDisable", None);
 			}
-			foreach (Coroutine co in coroutines) if (ReferenceEquals(co.owner, c)) co.done = true;
-			foreach (Pending p in invokes) if (ReferenceEquals(p.owner, c)) p.cancelled = true;
+			var mb = c as MonoBehaviour;
+			if (mb != null) {
+				mb.StopAllCoroutines();
+				mb.CancelInvoke();
+			}
 			if (c.awoken) Call(c, "OnDestroy", None);
 			c.destroyed = true;
 		}
@@ -344,11 +347,14 @@ namespace UnityEngine
 				Debug.LogError("Level '" + name + "' couldn't be loaded: the scene table has no such scene");
 			} else {
 				foreach (GameObject g in old) DestroyNow(g);
-				if (LevelIndex(scene) < 0) levels.Add(scene);
+				int index = LevelIndex(scene);
+				if (index < 0) {
+					index = levels.Count;
+					levels.Add(scene);
+				}
 				if (!additive) {
 					Application.loadedLevelName = scene;
-					Application.loadedLevel = LevelIndex(scene);
-					Time.levelStart = Time.time;
+					Application.loadedLevel = index;
 				}
 			}
 			EndHold();

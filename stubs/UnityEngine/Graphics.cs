@@ -163,7 +163,8 @@ namespace UnityEngine
 		{
 			get {
 				AnimationState s;
-				if (name == null || states.TryGetValue(name, out s)) return name == null ? null : states[name];
+				if (name == null) return null;
+				if (states.TryGetValue(name, out s)) return s;
 				AnimationClip c = GetClip(name);
 				if (c == null) return null;
 				return states[name] = new AnimationState { name = name, clip = c, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode };

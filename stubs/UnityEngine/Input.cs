@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		static readonly Stopwatch clock = Stopwatch.StartNew();
 		internal static double last;
-		internal static float levelStart;
 		internal static double Now { get { return clock.Elapsed.TotalSeconds; } }
 
 		public static float time { get; private set; }
@@ -18,13 +17,12 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)Now; } }
-		public static float timeSinceLevelLoad { get { return time - levelStart; } }
 
-		internal static void Advance()
+		/// <summary>The next frame's clock; firstDelta is the first frame's deltaTime (one frame at the target rate).</summary>
+		internal static void Advance(float firstDelta)
 		{
 			double now = Now;
-			int fps = Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;
-			float dt = frameCount == 0 ? 1f / fps : (float)Math.Min(now - last, 1.0 / 3);
+			float dt = frameCount == 0 ? firstDelta : (float)Math.Min(now - last, 1.0 / 3);
 			last = now;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
@@ -73,7 +71,7 @@ namespace UnityEngine
 		class Finger { public int id, taps; public Vector2 pos, last; public bool live, released; }
 		static readonly Dictionary<int, KeyValuePair<float, int>> lastTap = new Dictionary<int, KeyValuePair<float, int>>();
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), hit = new HashSet<KeyCode>();
-		static HashSet<KeyCode> now = new HashSet<KeyCode>(), before = new HashSet<KeyCode>();
+		static HashSet<KeyCode> now = new HashSet<KeyCode>();
 		static readonly List<Finger> fingers = new List<Finger>();
 		static Touch[] frame = new Touch[0];
 		static Vector3 mouse;
@@ -106,7 +104,6 @@ namespace UnityEngine
 			held.Clear();
 			hit.Clear();
 			now.Clear();
-			before.Clear();
 			fingers.Clear();
 			lastTap.Clear();
 			frame = new Touch[0];
@@ -114,7 +111,6 @@ namespace UnityEngine
 
 		internal static void BeginFrame()
 		{
-			before = now;
 			now = new HashSet<KeyCode>(held);
 			now.UnionWith(hit);
 			hit.Clear();
@@ -142,20 +138,11 @@ namespace UnityEngine
 		}
 
 		public static bool GetKey(KeyCode key) { return now.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return now.Contains(key) && !before.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !now.Contains(key) && before.Contains(key); }
 
 		public static int touchCount { get { return frame.Length; } }
-		public static Touch[] touches { get { return (Touch[])frame.Clone(); } }
 		public static Touch GetTouch(int index) { return frame[index]; }
 
 		public static Vector3 mousePosition { get { return mouse; } }
-		static bool Mouse(int button, Func<TouchPhase, bool> phase)
-		{
-			return button == 0 && frame.Any(t => t.fingerId == 0 && phase(t.phase));
-		}
-		public static bool GetMouseButton(int button) { return Mouse(button, p => p != TouchPhase.Ended); }
-		public static bool GetMouseButtonDown(int button) { return Mouse(button, p => p == TouchPhase.Began); }
-		public static bool GetMouseButtonUp(int button) { return Mouse(button, p => p == TouchPhase.Ended); }
+		public static bool GetMouseButton(int button) { return button == 0 && frame.Any(t => t.fingerId == 0 && t.phase != TouchPhase.Ended); }
 	}
 }

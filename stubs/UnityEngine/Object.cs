@@ -229,22 +229,23 @@ namespace UnityEngine
 		public Vector3 localScale { get { return ls; } set { ls = value; } }
 		public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
 
-		public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-		public void SetParent(Transform parent, bool worldPositionStays)
+		/// <summary>Reparents, keeping the world position, rotation and scale.</summary>
+		public Transform parent
 		{
-			if (ReferenceEquals(parent, parentT)) return;
-			for (Transform t = parent; !ReferenceEquals(t, null); t = t.parentT) if (ReferenceEquals(t, this)) return;
-			Vector3 wp = position, wl = lossyScale;
-			Quaternion wr = rotation;
-			parentT?.children.Remove(this);
-			parentT = parent;
-			parent?.children.Add(this);
-			if (worldPositionStays) {
+			get { return parentT; }
+			set {
+				if (ReferenceEquals(value, parentT)) return;
+				for (Transform t = value; !ReferenceEquals(t, null); t = t.parentT) if (ReferenceEquals(t, this)) return;
+				Vector3 wp = position, wl = lossyScale;
+				Quaternion wr = rotation;
+				parentT?.children.Remove(this);
+				parentT = value;
+				value?.children.Add(this);
 				position = wp;
 				rotation = wr;
-				ls = parent == null ? wl : Div(wl, parent.lossyScale);
+				ls = value == null ? wl : Div(wl, value.lossyScale);
+				Engine.RefreshTree(go);
 			}
-			Engine.RefreshTree(go);
 		}
 		public Transform root { get { return parentT == null ? this : parentT.root; } }
 		public int childCount { get { return children.Count; } }
