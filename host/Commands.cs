@@ -109,8 +109,11 @@ public class Commands
 	{
 		int nth = 0, hash = name.LastIndexOf('#');
 		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
-		var found = Engine.SceneObjects.Where(go => go.activeInHierarchy && Show.Path(go).EndsWith(name)
-			&& (Show.Path(go) == name || Show.Path(go).EndsWith("/" + name))).ToList();
+		var found = Engine.SceneObjects.Where(go => {
+			if (!go.activeInHierarchy) return false;
+			string path = Show.Path(go);
+			return path == name || path.EndsWith("/" + name);
+		}).ToList();
 		if (nth > 0) return nth <= found.Count ? found[nth - 1] : null;
 		return found.FirstOrDefault(go => !Show.Hidden(go) && go.collider != null && go.collider.enabled)
 			?? found.FirstOrDefault(go => go.collider != null && go.collider.enabled) ?? found.FirstOrDefault();

@@ -105,6 +105,22 @@ public static partial class SceneTable
 		return label;
 	}
 
+	public static UISprite Sprite(GameObject parent, string name, string sprite)
+	{
+		var s = Add<UISprite>(parent, name);
+		s.spriteName = sprite;
+		return s;
+	}
+
+	/// <summary>An NGUIExIndicator: its own sprite shows it off, its child "On" sprite (switched on when lit) on.</summary>
+	public static NGUIExIndicator Indicator(GameObject parent, string name, string off, string on)
+	{
+		var indicator = Add<NGUIExIndicator>(parent, name);
+		indicator.gameObject.AddComponent<UISprite>().spriteName = off;
+		indicator.indicatorOn = Sprite(indicator.gameObject, "On", on).gameObject;
+		return indicator;
+	}
+
 	/// <summary>A title in a 60-pixel font that scrolls across once when wider than its 456-unit area (NGUIExUILabelScroll).</summary>
 	public static UILabel ScrollLabel(GameObject parent, string name)
 	{

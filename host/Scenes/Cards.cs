@@ -25,7 +25,7 @@ public static partial class SceneTable
 		Button(root, "MemberLeftButton", root, "OnMemberMoveLeft");
 		Button(root, "MemberRightButton", root, "OnMemberMoveRight");
 		Button(root, "EvolutionOpenButton", root, "OnOpenEvolution");
-		Obj("BackButton", root, typeof(BoxCollider), typeof(UIButton), typeof(BackButton));
+		BackButtonIn(root);
 		var members = Obj("Members", root);
 		card.memberSelectItemHolder = Obj("MemberTabs", members, typeof(UIGrid)).AddComponent<MemberSelectItemHolder>();
 		CardsGrid(card.memberSelectItemHolder.gameObject, 20, 160, 60);
@@ -89,8 +89,8 @@ public static partial class SceneTable
 		// None in the prefab (the controller sets owned cards'): a switched-off one outside the tile stands for it.
 		transportable.transporter = Obj("NoTransporter").AddComponent<NGUIExImageTransporter>();
 		transportable.transporter.enabled = false;
-		item.newNotice = CardSprite(tile, "New", "card_new");
-		item.grayout = CardSprite(tile, "Grayout", "card_grayout");
+		item.newNotice = Sprite(tile, "New", "card_new");
+		item.grayout = Sprite(tile, "Grayout", "card_grayout");
 		return tile;
 	}
 
@@ -101,7 +101,7 @@ public static partial class SceneTable
 		tab.GetComponent<BoxCollider>().size = new Vector3(150f, 60f, 1f);
 		var item = tab.AddComponent<MemberSelectItem>();
 		item.label = Label(tab, "Label");
-		item.focus = CardSprite(tab, "Focus", "member_focus");
+		item.focus = Sprite(tab, "Focus", "member_focus");
 		item.activeColor = Color.white;
 		item.inactiveColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 		return tab;
@@ -131,7 +131,7 @@ public static partial class SceneTable
 		controller.nextExp = Label(root, "NextExp");
 		controller.nextExpBar = Add<UISlider>(root, "NextExpBar");
 		controller.bonus = Label(root, "Bonus");
-		controller.success = CardSprite(root, "Success", "reinforce_success");
+		controller.success = Sprite(root, "Success", "reinforce_success");
 		controller.nextButton = Button(root, "NextButton", null, "OnCloseAnimation").GetComponent<UIButtonMessage>();
 		Add<Camera>(root, "AnimationCamera").gameObject.AddComponent<UIViewport>();
 		return root;
@@ -160,7 +160,7 @@ public static partial class SceneTable
 		detail.favoriteButton.moveTo = new Vector3(0f, -380f, 0f);
 		GameObject pick = CardsAt(Button(detail.infoBox, "EvolutionPickButton", root, "OnSetCardForEvolution"), 120, -380);
 		detail.reinforceButton = pick.AddComponent<NGUIExSpriteChanger>();
-		detail.reinforceButton.sprites = new[] { CardSprite(pick, "SetBase", "btn_set_base"), CardSprite(pick, "SetMaterial", "btn_set_material") };
+		detail.reinforceButton.sprites = new[] { Sprite(pick, "SetBase", "btn_set_base"), Sprite(pick, "SetMaterial", "btn_set_material") };
 		Obj("CloseButton", window, typeof(BoxCollider), typeof(UIButton), typeof(CloseButton));
 	}
 
@@ -177,7 +177,7 @@ public static partial class SceneTable
 		Button(root, "NameGroupButton", root, "OnSelectNameGroup");
 		Button(root, "RankGroupButton", root, "OnSelectRankGroup");
 		Button(root, "MusicGroupButton", root, "OnSelectMusicGroup");
-		Obj("BackButton", root, typeof(BoxCollider), typeof(UIButton), typeof(BackButton));
+		BackButtonIn(root);
 		controller.thumbnailLoader = Obj("ThumbnailLoader").AddComponent<BeatCachedAssetBundleLoader>();
 		Obj("ModalManager").AddComponent<ModalManager>().popupSceneName = new[] { "CardDetail" };
 	}
@@ -210,12 +210,5 @@ public static partial class SceneTable
 		grid.maxPerLine = perLine;
 		grid.cellWidth = width;
 		grid.cellHeight = height;
-	}
-
-	static UISprite CardSprite(GameObject parent, string name, string sprite)
-	{
-		var s = Add<UISprite>(parent, name);
-		s.spriteName = sprite;
-		return s;
 	}
 }

@@ -32,12 +32,7 @@ public static partial class SceneTable
 	{
 		var page = Obj("EffectTest", UI());
 		var test = page.AddComponent<EffectTest>();
-		var effects = Obj("EffectManager");
-		var camera = Add<Camera>(effects, "EffectCamera");
-		camera.orthographic = true;
-		camera.orthographicSize = 4.8f;
-		camera.enabled = false;
-		(test.__EffectManager = effects.AddComponent<EffectManager>()).gameObject_Camera = camera;
+		(test.__EffectManager = Effects()).gameObject_Camera.enabled = false;
 		test.effectData = new[] { "Shot_Excellent", "Shot_Good", "Release_Excellent", "Flick_Excellent", "JudgeBox", "Lane_Excellent", "Fever_Full", "Fever_Touch" }.Select(BeatEffect).ToArray();
 		Button(page, "EffectTestModeButton", page, "OnEffectTestMode");
 		(test.__SelectEffectLabel = Label(page, "SelectEffectLabel")).gameObject.SetActive(false);

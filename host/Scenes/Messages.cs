@@ -31,7 +31,7 @@ public static partial class SceneTable
 		bar.transform.localScale = new Vector3(8f, 720f, 1f);
 		BackButtonIn(inbox);
 		var tutorial = Obj("Tutorial", root, typeof(TutorialController));
-		Add<UISprite>(tutorial, "TutorialImage").spriteName = "tutorial_message";
+		Sprite(tutorial, "TutorialImage", "tutorial_message");
 		Button(tutorial, "TutorialCloseButton", tutorial, "OnClose");
 	}
 
@@ -42,8 +42,7 @@ public static partial class SceneTable
 		item.AddComponent<UIButtonMessage>().functionName = "OnClickItem";
 		var message = item.AddComponent<MessageItem>();
 		var mark = item.AddComponent<NGUIExUIActivator>();
-		mark.spriteOnEnabled = Add<UISprite>(item, "NewMark");
-		mark.spriteOnEnabled.spriteName = "icon_new";
+		mark.spriteOnEnabled = Sprite(item, "NewMark", "icon_new");
 		mark.spriteOnDisabled = Add<UISprite>(item, "OpenedMark");
 		Label(item, "Label(Sender)");
 		message.date = Label(item, "Label(Date)");

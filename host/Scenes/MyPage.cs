@@ -21,12 +21,7 @@ public static partial class SceneTable
 		controller.nextCardLevelLabel = Label(card, "NextCardLevelLabel");
 		var stamina = controller.staminaIndicator = Add<BeatStaminaIndicatorController>(page, "Stamina");
 		stamina.staminaRecoveryTime = Label(stamina.gameObject, "RecoveryTime");
-		stamina.indicators = Enumerable.Range(1, Stamina.MaxValue).Select(i => {
-			var pip = Add<NGUIExIndicator>(stamina.gameObject, "Pip" + i);
-			pip.gameObject.AddComponent<UISprite>().spriteName = "stamina_off";
-			(pip.indicatorOn = Add<UISprite>(pip.gameObject, "On").gameObject).GetComponent<UISprite>().spriteName = "stamina_on";
-			return pip;
-		}).ToArray();
+		stamina.indicators = Enumerable.Range(1, Stamina.MaxValue).Select(i => Indicator(stamina.gameObject, "Pip" + i, "stamina_off", "stamina_on")).ToArray();
 		controller.chargeButton = Activated(Button(page, "ChargeButton", page, "OnCharge"));
 		controller.playButton = Activated(Button(page, "PlayButton", page, "OnPlay"));
 		controller.messageButton = Activated(Button(page, "MessageButton", page, "OnShowMessage"));

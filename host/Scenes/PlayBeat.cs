@@ -59,11 +59,7 @@ public static partial class SceneTable
 		game.NoteModel_FlickMark = BeatNote("Cursor_Flick");
 		game.NoteModel_FlickMark_Disable = BeatNote("Cursor_Flick_Disable");
 		game.m_LaneModel = (GameObject)Resources.Load("Prefabs/GM_Field/Field_LaneLine");
-		var effects = Obj("EffectManager");
-		var effectCamera = Add<Camera>(effects, "EffectCamera");
-		effectCamera.orthographic = true;
-		effectCamera.orthographicSize = 4.8f;
-		effects.AddComponent<EffectManager>().gameObject_Camera = effectCamera;
+		Effects();
 		Obj("SoundManager", null, typeof(SoundManager));
 		GameObject[] hold = BeatEffects("Hold"), release = BeatEffects("Release"), flick = BeatEffects("Flick");
 		game.m_EffShot = BeatEffects("Shot");
@@ -137,6 +133,18 @@ public static partial class SceneTable
 		Obj("fadeout", null, typeof(fadeOut)).GetComponent<fadeOut>().hideObj = hud;
 	}
 
+	/// <summary>EffectManager (kept across scenes) and its camera, which sees the 640x960 screen as 6.4x9.6 as the input camera does.</summary>
+	static EffectManager Effects()
+	{
+		var effects = Obj("EffectManager");
+		var camera = Add<Camera>(effects, "EffectCamera");
+		camera.orthographic = true;
+		camera.orthographicSize = 4.8f;
+		var manager = effects.AddComponent<EffectManager>();
+		manager.gameObject_Camera = camera;
+		return manager;
+	}
+
 	static UIFilledSprite BeatFill(GameObject parent, string name, string sprite)
 	{
 		var fill = Add<UIFilledSprite>(parent, name);
@@ -168,10 +176,7 @@ public static partial class SceneTable
 	static UISprite[] BeatSprites(GameObject parent, string sprite, int count)
 	{
 		var sprites = new UISprite[count];
-		for (int i = 0; i < count; i++) {
-			sprites[i] = Add<UISprite>(parent, sprite + i);
-			sprites[i].spriteName = sprite;
-		}
+		for (int i = 0; i < count; i++) sprites[i] = Sprite(parent, sprite + i, sprite);
 		return sprites;
 	}
 

@@ -6,8 +6,8 @@ public static partial class SceneTable
 	[Scene]
 	static void RankingMusicList()
 	{
-		GameObject root = RankingModal("RankingMusicList", "RankingListPanel");
-		GameObject panel = root.transform.Find("RankingListPanel").gameObject;
+		GameObject panel;
+		GameObject root = RankingModal("RankingMusicList", "RankingListPanel", out panel);
 		var c = root.AddComponent<RankingMusicController>();
 		c.draggableCamera = Add<UIDraggableCamera>(panel, "ListCamera");
 		c.itemHolder = RankingGrid(panel, "ItemHolder");
@@ -20,8 +20,8 @@ public static partial class SceneTable
 	[Scene]
 	static void RankingDetail()
 	{
-		GameObject root = RankingModal("RankingDetail", "RankingDetailPanel");
-		GameObject panel = root.transform.Find("RankingDetailPanel").gameObject;
+		GameObject panel;
+		GameObject root = RankingModal("RankingDetail", "RankingDetailPanel", out panel);
 		var c = root.AddComponent<RankingMusicDetailController>();
 		c.title = ScrollLabel(panel, "MusicTitle");
 		c.topRankingDraggableCamera = Add<UIDraggableCamera>(panel, "TopCamera");
@@ -31,8 +31,8 @@ public static partial class SceneTable
 		Button(panel, "TodayButton", root, "OnSortToday");
 		Button(panel, "WeekButton", root, "OnSortWeek");
 		Button(panel, "MonthButton", root, "OnSortMonth");
-		c.backButton = Obj("BackButton", panel, typeof(BoxCollider), typeof(UIButton));
-		var back = c.backButton.AddComponent<BackButton>();
+		c.backButton = BackButtonIn(panel);
+		var back = c.backButton.GetComponent<BackButton>();
 		back.isBackToPreviousModal = true;
 		back.previousModalName = "RankingMusicList";
 		Obj("DetailCloseButton", panel, typeof(BoxCollider), typeof(UIButton), typeof(CloseButton));
@@ -55,8 +55,7 @@ public static partial class SceneTable
 	{
 		var row = Obj("Item(Ranking)", null, typeof(BoxCollider), typeof(NGUIExUIDragCamera));
 		var item = row.AddComponent<RankingItem>();
-		item.changeColorTargets = new[] { Add<UISprite>(row, "Frame") };
-		item.changeColorTargets[0].spriteName = "ranking_frame";
+		item.changeColorTargets = new[] { Sprite(row, "Frame", "ranking_frame") };
 		item.rankLabel = Label(row, "Rank");
 		item.nicknameLabel = Label(row, "Nickname");
 		item.levelLabel = Label(row, "Level");
@@ -68,15 +67,15 @@ public static partial class SceneTable
 	}
 
 	// A modal scene's root: named as the scene, its own UI (an untagged "Modal Camera", loading, message box),
-	// a ModalController, and a panel that slides in from below, reporting to the root.
-	static GameObject RankingModal(string name, string panelName)
+	// a ModalController, and a panel (given back in panel) that slides in from below, reporting to the root.
+	static GameObject RankingModal(string name, string panelName, out GameObject panel)
 	{
 		GameObject root = UI(name);
 		root.AddComponent<ModalController>();
 		Camera camera = root.GetComponentInChildren<Camera>();
 		camera.name = "Modal Camera";
 		camera.tag = "Untagged";
-		SlideIn(Obj(panelName, root), 0.4f, -960f, root);
+		SlideIn(panel = Obj(panelName, root), 0.4f, -960f, root);
 		return root;
 	}
 

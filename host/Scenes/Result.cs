@@ -31,9 +31,9 @@ public static partial class SceneTable
 		c.gameBonus = Label(page, "GameBonus");
 		c.totalScore = Label(page, "TotalScore");
 		c.clearRank = Label(page, "ClearRank");
-		c.highScore = ResultSprite(page, "HighScore");
-		c.stageClear = ResultSprite(page, "StageClear");
-		c.notCleared = ResultSprite(page, "NotCleared");
+		c.highScore = Sprite(page, "HighScore", "HighScore");
+		c.stageClear = Sprite(page, "StageClear", "StageClear");
+		c.notCleared = Sprite(page, "NotCleared", "NotCleared");
 		c.chargeButton = Activated(Button(page, "ChargeButton", page, "OnCharge"));
 		c.drawCardButton = Activated(Button(page, "DrawCardButton", page, "OnDrawCard"));
 		c.replayButton = Activated(Button(page, "ReplayButton", page, "OnReplay"));
@@ -57,7 +57,7 @@ public static partial class SceneTable
 		var anim = Obj("CardAnimation", go);
 		var a = c.animationController = anim.AddComponent<AnimationController>();
 		a.changeTarget = c.card = Add<MeshRenderer>(anim, "Card");
-		a.exclusiveSprites = new[] { "N", "R", "SR", "SSR" }.Select(r => ResultSprite(anim, "Rank" + r)).ToArray();
+		a.exclusiveSprites = new[] { "N", "R", "SR", "SSR" }.Select(r => Sprite(anim, "Rank" + r, "Rank" + r)).ToArray();
 		foreach (UISprite rank in a.exclusiveSprites) rank.gameObject.SetActive(false);
 		a.soundEffect = Add<AudioSource>(anim, "SoundEffect");
 		a.soundEffect.playOnAwake = false;
@@ -91,12 +91,5 @@ public static partial class SceneTable
 		c.m_Rank = Label(page, "Rank");
 		Button(page, "RetryButton", page, "OnRetry");
 		Button(page, "HomeButton", page, "OnHome");
-	}
-
-	static UISprite ResultSprite(GameObject parent, string name)
-	{
-		var sprite = Add<UISprite>(parent, name);
-		sprite.spriteName = name;
-		return sprite;
 	}
 }

@@ -1,5 +1,4 @@
 // The host's Setting scene and the scenes it leads to: Restore info and the web pages; back by the scene history.
-using System;
 using UnityEngine;
 
 public static partial class SceneTable
@@ -20,8 +19,7 @@ public static partial class SceneTable
 		var volume = Obj("VolumeSlider", setting, typeof(UISlider), typeof(VolumeSlider)).GetComponent<VolumeSlider>();
 		volume.indicator = Add<NGUIExExclusiveIndicatorController>(volume.gameObject, "Sound");
 		var sound = Add<NGUIExIndicator>(volume.indicator.gameObject, "SoundIndicator");
-		sound.indicatorOn = Add<UISprite>(sound.gameObject, "SoundOn").gameObject;
-		sound.indicatorOn.GetComponent<UISprite>().spriteName = "icon_sound_on";
+		sound.indicatorOn = Sprite(sound.gameObject, "SoundOn", "icon_sound_on").gameObject;
 		volume.indicator.indicators = new[] { sound };
 		BackButtonIn(setting);
 	}
@@ -47,10 +45,7 @@ public static partial class SceneTable
 	static void WebPageScene(string scene, string page)
 	{
 		var go = Obj(scene, UI(), typeof(BeatSceneLogger));
-		var view = Add<NGUIExWebView>(go, "WebView");
-		view.Url = new Uri(new Uri(BeatConfig.ApiServer), "/pages/" + page).ToString();
-		view.transform.localScale = new Vector3(600f, 760f, 1f);
-		view.autoExtendOnLongLayout = true;
+		WebPage(go, page, 600f, 760f).autoExtendOnLongLayout = true;
 		BackButtonIn(go);
 	}
 }

@@ -6,8 +6,8 @@ public static partial class SceneTable
 	[Scene]
 	static void Shop()
 	{
-		GameObject root = RankingModal("Shop", "ShopPanel");
-		GameObject panel = root.transform.Find("ShopPanel").gameObject;
+		GameObject panel;
+		GameObject root = RankingModal("Shop", "ShopPanel", out panel);
 		var c = root.AddComponent<ShopController>();
 		c.itemHolder = Add<UIGrid>(panel, "Items");
 		c.itemPrefab = (GameObject)Resources.Load("Prefabs/Shop/Item(Shop)");

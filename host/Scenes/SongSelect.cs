@@ -9,8 +9,7 @@ public static partial class SceneTable
 	static void MusicSelect()
 	{
 		GameObject root = UI();
-		Obj("SAInAppPurchaseManager", null, typeof(SAInAppPurchaseManager));
-		Obj("BeatInAppPurchase", null, typeof(BeatInAppPurchase));
+		Purchases();
 		Bgm(BeatBGMSelector.BgmType.Default);
 		var page = Obj("MusicSelect", root, typeof(BeatSceneLogger));
 		var showCase = Add<NGUIExUIShowCase>(page, "ShowCase");
@@ -27,9 +26,9 @@ public static partial class SceneTable
 		var controller = page.AddComponent<MusicSelectController>();
 		controller.showCase = showCase;
 		controller.musicName = ScrollLabel(page, "MusicName");
-		(controller.bestScoreTitle = Add<UISprite>(page, "BestScoreTitle")).spriteName = "title_best_score";
+		controller.bestScoreTitle = Sprite(page, "BestScoreTitle", "title_best_score");
 		controller.bestScore = Label(page, "BestScore");
-		(controller.priceTitle = Add<UISprite>(page, "PriceTitle")).spriteName = "title_price";
+		controller.priceTitle = Sprite(page, "PriceTitle", "title_price");
 		controller.price = Label(page, "Price");
 		controller.sort = Label(page, "Sort");
 		controller.playButton = Activated(Button(page, "PlayButton", page, "OnPlayOrBuy"));

@@ -23,8 +23,8 @@ public static partial class SceneTable
 	{
 		var intro = Obj("Introduction", UI());
 		var controller = intro.AddComponent<IntroductionController>();
-		(controller.introductionTitle = Add<UISprite>(intro, "IntroductionTitle")).spriteName = "introduction_title";
-		(controller.howToPlayTitle = Add<UISprite>(intro, "HowToPlayTitle")).spriteName = "how_to_play_title";
+		controller.introductionTitle = Sprite(intro, "IntroductionTitle", "introduction_title");
+		controller.howToPlayTitle = Sprite(intro, "HowToPlayTitle", "how_to_play_title");
 		// Three pages 540 apart, dragged a page at a time through the pager camera; the dots light the page shown.
 		var pager = Add<NGUIExUIPagenatedDraggableCamera>(intro, "PageCamera");
 		pager.indicator = Add<NGUIExExclusiveIndicatorController>(intro, "PageDots");
@@ -37,9 +37,7 @@ public static partial class SceneTable
 			page.GetComponent<BoxCollider>().size = new Vector3(540f, 720f, 1f);
 			page.transform.localPosition = new Vector3(540f * i, 0f, 0f);
 			page.AddComponent<NGUIExUIPagenatedDragCamera>().draggableCamera = pager;
-			var dot = pager.indicator.indicators[i] = Add<NGUIExIndicator>(pager.indicator.gameObject, "Dot" + (i + 1));
-			dot.gameObject.AddComponent<UISprite>().spriteName = "page_dot_off";
-			(dot.indicatorOn = Add<UISprite>(dot.gameObject, "On").gameObject).GetComponent<UISprite>().spriteName = "page_dot_on";
+			pager.indicator.indicators[i] = Indicator(pager.indicator.gameObject, "Dot" + (i + 1), "page_dot_off", "page_dot_on");
 		}
 		Button(intro, "StartButton", intro, "OnStart");
 		Bgm(BeatBGMSelector.BgmType.Default);
@@ -83,11 +81,13 @@ public static partial class SceneTable
 		TitlePush();
 	}
 
-	static void WebPage(GameObject parent, string page)
+	/// <summary>A page of the server in a web view fitted to a width x height rectangle.</summary>
+	static NGUIExWebView WebPage(GameObject parent, string page, float width = 560f, float height = 640f)
 	{
 		var view = Add<NGUIExWebView>(parent, "WebView");
 		view.Url = new Uri(new Uri(BeatConfig.ApiServer), "/pages/" + page).ToString();
-		view.transform.localScale = new Vector3(560f, 640f, 1f);
+		view.transform.localScale = new Vector3(width, height, 1f);
+		return view;
 	}
 
 	/// <summary>Title's push part past its genuine-app check: the token goes to a disabled TitleController.</summary>

@@ -7,11 +7,6 @@ public class CardTests : Fixture
 {
 	static string Sid { get { return BeatPrefs.GetSessionId(); } }
 
-	static string Api(string pathAndQuery)
-	{
-		return Get(pathAndQuery + "&sid=" + Sid).text;
-	}
-
 	static CardList Catalogue()
 	{
 		return CardList.Create(Api("cards/list?os=2"));
@@ -26,11 +21,11 @@ public class CardTests : Fixture
 		Register();
 		GetPresentResult.Create(Get("users/present?present_id=1&sid=" + Sid));
 		CardList catalogue = Catalogue();
-		for (int i = 0; i < 8 && StartTests.User().cards.Count(c => catalogue.Get(c.card_id).character_name != catalogue.Get(1).character_name) < others; i++) {
+		for (int i = 0; i < 8 && User().cards.Count(c => catalogue.Get(c.card_id).character_name != catalogue.Get(1).character_name) < others; i++) {
 			Api("musics/send_result?music_id=2&clear_rank=A&level=EASY&speed=1&score=100");
 			LotsCardResult.Create(Get("musics/lots_card?music_id=2&sid=" + Sid));
 		}
-		return StartTests.User();
+		return User();
 	}
 
 	/// <summary>The card box's tiles: card (or - for an empty slot), ! when NEW, # when greyed out.</summary>
@@ -51,7 +46,7 @@ public class CardTests : Fixture
 	}
 
 	/// <summary>The box a player's cards should fill: each in the server's order, NEW but card 1, then empty slots.</summary>
-	static string Box(UserInfo user)
+	static string BoxOf(UserInfo user)
 	{
 		return string.Join(" ", user.cards.Select(c => "card_" + c.card_id + (c.user_card_id > 1 ? "!" : "")).Concat(Enumerable.Repeat("-", user.sum_card_box - user.cards.Length)));
 	}
@@ -91,10 +86,10 @@ public class CardTests : Fixture
 		int other = user.cards.First(c => c.card_id == 4).user_card_id;
 		Api("cards/set_own?user_card_id=" + other);
 		Api("cards/evolute?base_card_id=2&children_card_id[]=" + user.cards.Last(c => c.card_id == 4).user_card_id);
-		user = StartTests.User();
+		user = User();
 		CardList catalogue = Catalogue();
 		string[] names = user.cards.Select(c => catalogue.Get(c.card_id).character_name).ToArray();
-		LoadCardBox(Box(user));
+		LoadCardBox(BoxOf(user));
 		Assert.Equal(new[] { "ALL", names[0], catalogue.Get(2).character_name }, Object.FindObjectsOfType(typeof(MemberSelectItem)).Cast<MemberSelectItem>().Select(m => m.MemberName));
 		Assert.Equal("ALL", Selected());
 
@@ -116,15 +111,15 @@ public class CardTests : Fixture
 	{
 		UserInfo user = Player(1);
 		Api("cards/evolute?base_card_id=2&children_card_id[]=" + user.cards.First(c => c.card_id == 4).user_card_id);
-		LoadCardBox(Box(StartTests.User()));
+		LoadCardBox(BoxOf(User()));
 		Run("tap CardItem(Clone)#2", "wait 0.5");
 		Assert.Equal(new[] { "2", "3", "0", "はじまりのビート" }, new[] { "Level", "Bonus", "NextExp", "MusicTitle" }.Select(n => Label("InfoBox/" + n)));
 		Assert.True(WaitFor(() => Image("CardDetail/Window/CardImage") == "card_3_original", 3));
 		Assert.Null(Commands.Find("EvolutionPickButton"));
 
 		Run("tap SetMyCardButton", "wait 1");
-		Assert.Equal(StartTests.Text("success_set_my_card"), StartTests.Box());
-		Assert.Equal(2, StartTests.User().my_user_card_id);
+		Assert.Equal(Text("success_set_my_card"), Box());
+		Assert.Equal(2, User().my_user_card_id);
 		Load("MyPage");
 		Assert.True(WaitFor(() => Image("CardBase/CardImage") == "card_3_original"));
 		Assert.Equal("2", Label("CardLevel"));
@@ -151,7 +146,7 @@ public class CardTests : Fixture
 		Run("tap NextButton");
 		Assert.True(WaitFor(() => Grid() == "card_1"));
 		Assert.Equal("1", Label("CardCount"));
-		UserInfo.MyCard raised = StartTests.User().cards.Single();
+		UserInfo.MyCard raised = User().cards.Single();
 		Assert.Equal(new[] { 1, 2, 100 }, new[] { raised.card_id, raised.level, raised.point });
 	}
 
@@ -159,7 +154,7 @@ public class CardTests : Fixture
 	public void DraggingACardOntoTheOpenPanelPicksItAndMovesTheTabsToItsMember()
 	{
 		UserInfo user = Player(1);
-		LoadCardBox(Box(user));
+		LoadCardBox(BoxOf(user));
 		string drag = "drag CardItem(Clone)#" + (user.cards.ToList().FindIndex(c => c.card_id == 4) + 1) + " 0 -540 0.5";
 		Run(drag, "wait 0.5");
 		Assert.Equal("-", Picked());
@@ -176,9 +171,9 @@ public class CardTests : Fixture
 	public void MaterialsMustBeOtherCardsOfTheBasesMemberAndNotMyCard()
 	{
 		UserInfo user = Player(1);
-		LoadCardBox(Box(user));
+		LoadCardBox(BoxOf(user));
 		Run("tap EvolutionOpenButton", "wait 0.5", "tap EvolutionButton");
-		Assert.Equal(StartTests.Text("evolution_button_description"), StartTests.Box());
+		Assert.Equal(Text("evolution_button_description"), Box());
 		Run("tap CloseButton");
 		Run("tap CardItem(Clone)#2", "wait 0.5");
 		Run("tap EvolutionPickButton", "wait 0.5");
@@ -186,15 +181,15 @@ public class CardTests : Fixture
 		Run("tap EvolutionPickButton", "wait 0.5");
 		Run("tap CardItem(Clone)#1", "wait 0.5");
 		Run("tap EvolutionPickButton", "wait 0.5");
-		Assert.Equal(StartTests.Text("mycard_cannot_be_sozai"), StartTests.Box());
+		Assert.Equal(Text("mycard_cannot_be_sozai"), Box());
 		Run("tap CloseButton", "tap MemberRightButton", "wait 0.5");
 		Run("tap CardItem(Clone)#1", "wait 0.5");
 		Run("tap EvolutionPickButton", "wait 0.5");
-		Assert.Equal(StartTests.Text("sozaicard_needs_to_equal_basecard"), StartTests.Box());
+		Assert.Equal(Text("sozaicard_needs_to_equal_basecard"), Box());
 		Run("tap CloseButton", "tap EvolutionButton", "wait 0.5");
 		Assert.Equal("3", Picked());
-		Assert.Equal(StartTests.Text("evolution_button_description"), StartTests.Box());
-		Assert.Equal(user.cards.Length, StartTests.User().cards.Length);
+		Assert.Equal(Text("evolution_button_description"), Box());
+		Assert.Equal(user.cards.Length, User().cards.Length);
 	}
 
 	[Fact]

@@ -3,7 +3,9 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
+using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -55,12 +57,30 @@ public abstract class Fixture : IDisposable
 		return www;
 	}
 
+	/// <summary>The answer to a GET of an API path for the game's session.</summary>
+	protected static string Api(string pathAndQuery)
+	{
+		return Get(pathAndQuery + "&sid=" + BeatPrefs.GetSessionId()).text;
+	}
+
+	/// <summary>A nickname no player has yet.</summary>
+	protected static string NewName()
+	{
+		return "p" + Guid.NewGuid().ToString("N").Substring(0, 8);
+	}
+
 	/// <summary>A new player made on the server, whose session the game then uses; returns its nickname.</summary>
 	protected static string Register()
 	{
-		string name = "p" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		string name = NewName();
 		BeatPrefs.SetSessionId(((LoginResult)new LoginResult().CreateNew(Get("users/login?nickname=" + name))).sid);
 		return name;
+	}
+
+	/// <summary>The server's view of the player of that session (the game's when none is given), read without the game's parser.</summary>
+	protected static UserInfo User(string sid = null)
+	{
+		return JsonMapper.ToObject<UserInfo>(Get("users/show?detail=1&sid=" + (sid ?? BeatPrefs.GetSessionId())).text);
 	}
 
 	/// <summary>Loads a scene as the host's start does and runs its first frame.</summary>
@@ -88,5 +108,17 @@ public abstract class Fixture : IDisposable
 	{
 		GameObject go = Commands.Find(name);
 		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+
+	/// <summary>The shown message box's text without colour tags, or null when no box shows.</summary>
+	protected static string Box()
+	{
+		return BeatMessageBox.IsShow ? Regex.Replace(Label("Message"), @"\[[0-9a-fA-F]{6}\]|\[-\]", "").Replace('\u00a0', ' ') : null;
+	}
+
+	/// <summary>A localized text with its written \n as line breaks.</summary>
+	protected static string Text(string key)
+	{
+		return Localization.instance.Get(key).Replace("\\n", "\n");
 	}
 }

@@ -26,8 +26,6 @@ public class MessageTests : Fixture
 		Assert.True(WaitFor(() => Application.loadedLevelName == "MessageDetail"));
 	}
 
-	static bool Loading() { return NGUIExUILoading.Instance.transform.localPosition == NGUIExUILoading.Instance.showPosition; }
-
 	[Fact]
 	public void ACardPresentIsReceivedOnceAndTheInboxThenReadsItOpened()
 	{
@@ -41,7 +39,7 @@ public class MessageTests : Fixture
 		Assert.True(first.transform.Find("NewMark").gameObject.activeSelf);
 
 		Run("tap Item(Message)(Clone)");
-		Assert.True(WaitFor(() => Commands.Find("CardImage") != null && !Loading()));
+		Assert.True(WaitFor(() => Commands.Find("CardImage") != null && !NGUIExUILoading.IsShow));
 		Assert.StartsWith("ようこそ", Label("MessageLabel"));
 		Assert.Equal("card_3_original", Commands.Find("CardImage").GetComponent<UITexture>().mainTexture.name);
 		Assert.Equal(cards + 1, CardCount());
@@ -53,7 +51,7 @@ public class MessageTests : Fixture
 
 		// Opened again: the card received is shown, nothing is given twice.
 		Run("tap Item(Message)(Clone)");
-		Assert.True(WaitFor(() => Commands.Find("CardImage") != null && !Loading()));
+		Assert.True(WaitFor(() => Commands.Find("CardImage") != null && !NGUIExUILoading.IsShow));
 		Assert.Equal(cards + 1, CardCount());
 		Assert.DoesNotContain("users/present", log.ToString().Split("users/present")[1]);
 	}
@@ -63,14 +61,14 @@ public class MessageTests : Fixture
 	{
 		Register();
 		OpenItem(2);
-		Assert.True(WaitFor(() => Commands.Find("ItemImage") != null && !Loading()));
+		Assert.True(WaitFor(() => Commands.Find("ItemImage") != null && !NGUIExUILoading.IsShow));
 		Assert.Equal("item_32_thumb", Commands.Find("ItemImage").GetComponent<UITexture>().mainTexture.name);
 		Assert.Contains("ボーナスプラス", Label("MessageLabel"));
 		var user = (UserInfo)new UserInfo().CreateNew(Get("users/show?detail=1&sid=" + Sid()));
 		Assert.Equal(4, user.play_items.First(i => i.play_item_id == 3).play_item_number);
 
 		OpenItem(3);
-		Assert.True(WaitFor(() => Label("MessageLabel") != null && !Loading()));
+		Assert.True(WaitFor(() => Label("MessageLabel") != null && !NGUIExUILoading.IsShow));
 		Assert.Null(Commands.Find("CardImage"));
 		Assert.Null(Commands.Find("ItemImage"));
 		Assert.Equal(480f, Commands.Find("MessageLabel").transform.localPosition.y);

@@ -8,11 +8,6 @@ using Xunit;
 /// <summary>MyPage and what sits around it: stamina, quit, News, the push token and the background music.</summary>
 public class MyPageTests : Fixture
 {
-	static string Api(string pathAndQuery)
-	{
-		return Get(pathAndQuery + "&sid=" + BeatPrefs.GetSessionId()).text;
-	}
-
 	static int LitPips()
 	{
 		return Enumerable.Range(1, 5).Count(i => Commands.Find("Pip" + i + "/On") != null);
@@ -37,7 +32,7 @@ public class MyPageTests : Fixture
 		Api("users/stamina?reduce_count=2");
 		LoadMyPage();
 		Assert.Equal(nickname, Label("nickName"));
-		UserInfo user = StartTests.User();
+		UserInfo user = User();
 		Assert.Equal(new[] { user.level, user.coin, 1, 1, 1 }.Select(n => n.ToString()), new[] { "level", "coin", "staminaFull", "boostFull", "bonusPlus" }.Select(Label));
 		Assert.Equal(3, LitPips());
 		Assert.Matches("^1[01]:[0-5][0-9]$", Label("RecoveryTime"));
@@ -45,17 +40,17 @@ public class MyPageTests : Fixture
 		var card = Commands.Find("CardImage").GetComponent<UITexture>();
 		Assert.True(WaitFor(() => card.mainTexture != null && card.mainTexture.name == "card_1_original", 3));
 		Assert.True(Commands.Find("MessageButton").GetComponent<UIButton>().enabled);
-		Assert.Matches("^ログイン1日目のボーナス：.+をプレゼント！$", StartTests.Box());
+		Assert.Matches("^ログイン1日目のボーナス：.+をプレゼント！$", Box());
 		Assert.True(WaitFor(() => Bgm() == "play_1", 3));
 
 		Run("tap CloseButton", "tap ChargeButton");
-		Assert.Equal(StartTests.Text("charge_button_description"), StartTests.Box());
+		Assert.Equal(Text("charge_button_description"), Box());
 
 		// The message shows once per login-day count: another player's first day on this device shows none.
 		Register();
 		LoadMyPage();
 		Run("wait 0.5");
-		Assert.Null(StartTests.Box());
+		Assert.Null(Box());
 		Assert.Equal(2, Regex.Matches(log.ToString(), "\"login_message\":\"ログイン1日目").Count);
 	}
 
@@ -64,7 +59,7 @@ public class MyPageTests : Fixture
 	{
 		Register();
 		Api("users/login_bonus?x=0");
-		for (int n = StartTests.User().CountPlayItem(PlayItem.Type.StaminaFull); n > 1; n--) Api("play_items/use?play_items_id[]=1");
+		for (int n = User().CountPlayItem(PlayItem.Type.StaminaFull); n > 1; n--) Api("play_items/use?play_items_id[]=1");
 		Api("users/stamina?reduce_count=5");
 		LoadMyPage();
 		Assert.Equal(0, LitPips());
@@ -76,7 +71,7 @@ public class MyPageTests : Fixture
 
 		StaminaManager.Instance.Stamina = new Stamina(0, (uint)SADateTimeUtil.ToUnixTime(DateTime.UtcNow.AddMinutes(12)));
 		Run("tap ChargeButton", "wait 0.5");
-		Assert.Equal(StartTests.Text("charge_button_description"), StartTests.Box());
+		Assert.Equal(Text("charge_button_description"), Box());
 		Assert.Equal("0", Label("staminaFull"));
 	}
 
@@ -86,7 +81,7 @@ public class MyPageTests : Fixture
 		Register();
 		LoadMyPage();
 		Run("tap CloseButton", "key Escape down", "key Escape up");
-		Assert.Equal(StartTests.Text("inquiry_quit_app"), StartTests.Box());
+		Assert.Equal(Text("inquiry_quit_app"), Box());
 		Run("tap NoButton", "wait 0.5");
 		Assert.False(Engine.QuitRequested);
 		Assert.NotNull(Commands.Find("MyPage"));

@@ -6,11 +6,6 @@ using Xunit;
 /// <summary>How answers of the server become BeatAPIResponse results, and what the jobs read from UserInfo.</summary>
 public class ResponseRulesTests : Fixture
 {
-	static string NewName()
-	{
-		return "p" + Guid.NewGuid().ToString("N").Substring(0, 8);
-	}
-
 	[Fact]
 	public void AnErrorInTheBodyIsShownAsTheServerWroteItAndKeepsThePlayerOnScreen()
 	{

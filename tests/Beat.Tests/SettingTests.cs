@@ -97,17 +97,15 @@ public class SettingTests : Fixture
 		return Engine.SceneObjects.Select(go => go.GetComponent<WebViewObject>()).FirstOrDefault(w => w != null);
 	}
 
-	static bool Loading() { return NGUIExUILoading.Instance.transform.localPosition == NGUIExUILoading.Instance.showPosition; }
-
 	[Fact]
 	public void HelpLoadsItsPageFittedToItsRectangleAndAFailedLoadIsReported()
 	{
 		Player();
 		Load("Setting");
 		Run("tap HelpButton");
-		Assert.True(Loading());
+		Assert.True(NGUIExUILoading.IsShow);
 		Assert.True(WaitFor(() => WebView().visible));
-		Assert.False(Loading());
+		Assert.False(NGUIExUILoading.IsShow);
 		Assert.Equal(200, WebView().status);
 		Assert.Equal("help", WebView().title);
 		Assert.Equal(new[] { 20, 100, 20, 100 }, new[] { WebView().left, WebView().top, WebView().right, WebView().bottom });
@@ -116,7 +114,7 @@ public class SettingTests : Fixture
 		Commands.Find("WebView").GetComponent<NGUIExWebView>().Url = "";
 		Engine.Step();
 		Assert.True(WaitFor(() => log.ToString().Contains("[WebView]OnError")));
-		Assert.False(Loading());
+		Assert.False(NGUIExUILoading.IsShow);
 		Assert.False(WebView().visible);
 	}
 

@@ -13,11 +13,6 @@ public class ShopTests : Fixture
 {
 	static string Sid { get { return WWW.EscapeURL(BeatPrefs.GetSessionId()); } }
 
-	static UserInfo Me()
-	{
-		return (UserInfo)new UserInfo().CreateNew(Get("users/show?sid=" + Sid + "&detail=1"));
-	}
-
 	static string[] Items()
 	{
 		GameObject grid = Commands.Find("ShopPanel/Items");
@@ -57,7 +52,7 @@ public class ShopTests : Fixture
 		Run("tap 51");
 		Assert.True(WaitFor(() => UnityEngine.Object.FindObjectOfType(typeof(CardGetAnimationController)) != null));
 		var got = (CardGetAnimationController)UnityEngine.Object.FindObjectOfType(typeof(CardGetAnimationController));
-		UserInfo me = Me();
+		UserInfo me = User();
 		Assert.Equal(270, me.coin);
 		Assert.Equal(2, me.cards.Length);
 		Assert.True(WaitFor(() => got.card.sharedMaterial != null && got.card.sharedMaterial.mainTexture != null));
@@ -85,7 +80,7 @@ public class ShopTests : Fixture
 		Assert.Contains("failed", Message());
 		Assert.False(NGUIExUILoading.IsShow);
 		Assert.False(Shop().IsUpdateUserInfo);
-		UserInfo me = Me();
+		UserInfo me = User();
 		Assert.Equal(300, me.coin);
 		Assert.Single(me.cards);
 	}
@@ -102,7 +97,7 @@ public class ShopTests : Fixture
 		Assert.True(WaitFor(() => UnityEngine.Object.FindObjectOfType(typeof(CardGetAnimationController)) != null));
 		var got = (CardGetAnimationController)UnityEngine.Object.FindObjectOfType(typeof(CardGetAnimationController));
 		Assert.Equal(3, got.animationController.textures.Length);
-		Assert.Equal(4, Me().cards.Length);
+		Assert.Equal(4, User().cards.Length);
 		// Each card in turn, then OK after the last.
 		for (int i = 0; i < 3; i++) {
 			string button = i < 2 ? "NextCardButton" : "OKButton";

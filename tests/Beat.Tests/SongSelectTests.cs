@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -8,25 +7,9 @@ public class SongSelectTests : Fixture
 {
 	static string Sid { get { return BeatPrefs.GetSessionId(); } }
 
-	static UserInfo User()
-	{
-		return UserInfo.Create(Get("users/show?detail=1&sid=" + Sid).text);
-	}
-
 	static void Clear(int music)
 	{
 		Get("musics/send_result?sid=" + Sid + "&music_id=" + music + "&clear_rank=A&level=EASY&speed=1&score=1234");
-	}
-
-	static string Text(string key)
-	{
-		return Localization.instance.Get(key).Replace("\\n", "\n");
-	}
-
-	// The message box's text without colour codes, or null while it is closed.
-	static string Message()
-	{
-		return BeatMessageBox.IsShow ? Regex.Replace(Label("Message"), @"\[[0-9a-fA-F]{6}\]|\[-\]", "").Replace('\u00a0', ' ') : null;
 	}
 
 	static T Find<T>(string name) where T : Component
@@ -127,13 +110,13 @@ public class SongSelectTests : Fixture
 		store.enabled = false;
 		Assert.True(WaitFor(() => Commands.Find("Wheel") != null));
 		Run("drag Wheel 100 0", "drag Wheel 100 0", "drag Wheel 100 0", "tap PlayButton");
-		Assert.Equal(Text("purchase_preparation_not_finished"), Message());
+		Assert.Equal(Text("purchase_preparation_not_finished"), Box());
 		store.enabled = true;
 
 		OpenMusicSelect(true);
 		Run("wait 1", "drag Wheel 100 0", "drag Wheel 100 0", "drag Wheel 100 0", "tap PlayButton");
-		Assert.True(WaitFor(() => Message() != null));
-		Assert.Contains("example.item.42", Message());
+		Assert.True(WaitFor(() => Box() != null));
+		Assert.Contains("example.item.42", Box());
 		Run("tap MessageBox/CloseButton", "wait 0.5");
 		Assert.Equal("MusicSelect", Application.loadedLevelName);
 		Assert.False(User().HasMusic(4));
@@ -142,7 +125,7 @@ public class SongSelectTests : Fixture
 		StoreKitManager.purchaseFailedEvent = null;
 		Run("tap PlayButton");
 		StoreKitManager.purchaseSuccessfulEvent(new StoreKitTransaction { productIdentifier = "example.item.42", transactionIdentifier = "t1", base64EncodedTransactionReceipt = "cmVjZWlwdA==", quantity = 1 });
-		Assert.True(WaitFor(() => Message() == Text("buy_music")));
+		Assert.True(WaitFor(() => Box() == Text("buy_music")));
 		Assert.Equal("0", Label("BestScore"));
 		Assert.True(User().HasMusic(4));
 	}
@@ -195,13 +178,13 @@ public class SongSelectTests : Fixture
 		Assert.Equal(5, StaminaManager.Instance.Stamina.stamina);
 		Assert.True(WaitFor(() => Find<UIButton>("PlayButton").enabled && !Find<UIButton>("ChargeButton").enabled));
 		Run("tap ChargeButton");
-		Assert.Equal(Text("charge_button_description"), Message());
+		Assert.Equal(Text("charge_button_description"), Box());
 		Run("tap MessageBox/CloseButton");
 
 		BeatPrefs.SetSessionId("expired");
 		Run("tap ItemSelect/PlayButton");
-		Assert.True(WaitFor(() => Message() != null));
-		Assert.StartsWith(Text("failed_to_get_data"), Message());
+		Assert.True(WaitFor(() => Box() != null));
+		Assert.StartsWith(Text("failed_to_get_data"), Box());
 		Assert.Null(GameObject.Find("SetupMusicalGameConfig"));
 	}
 
@@ -219,7 +202,7 @@ public class SongSelectTests : Fixture
 		Load("ItemSelect");
 		Assert.True(WaitFor(() => Label("MusicTitle") == "はじまりのビート" && ModalManager.Instance.GetModal("Shop") != null));
 		Run("check UseBoostFull on", "tap ItemSelect/PlayButton");
-		Assert.Equal(Text("card_box_full_onplay"), Message());
+		Assert.Equal(Text("card_box_full_onplay"), Box());
 		Run("tap MessageBox/ShopButton");
 		Assert.True(WaitFor(() => Run("show").Contains("カードボックス+5")));
 		ModalManager.Instance.GetModal("Shop").GetComponent<ModalController>().OnClose();

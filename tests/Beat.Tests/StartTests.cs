@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -6,23 +5,6 @@ using Xunit;
 /// <summary>The start: Title's genuine-app check, then a new player's way to MyPage, and restoring one.</summary>
 public class StartTests : Fixture
 {
-	/// <summary>The shown message box's text without colour tags, or null when no box shows.</summary>
-	internal static string Box()
-	{
-		return BeatMessageBox.IsShow ? Regex.Replace(Label("Message"), @"\[[0-9a-f]{6}\]|\[-\]", "").Replace('\u00a0', ' ') : null;
-	}
-
-	internal static string Text(string key)
-	{
-		return Localization.instance.Get(key).Replace("\\n", "\n");
-	}
-
-	/// <summary>The server's view of the player of that session.</summary>
-	internal static UserInfo User(string sid = null)
-	{
-		return JsonMapper.ToObject<UserInfo>(Get("users/show?detail=1&sid=" + (sid ?? BeatPrefs.GetSessionId())).text);
-	}
-
 	[Fact]
 	public void TitleStopsAtTheGenuineAppCheckAndItsButtonQuits()
 	{
