@@ -10,6 +10,9 @@ static class Program
 	static int Main(string[] args)
 	{
 		SceneTable.Install();
+		// The phone's screen, BEAT_SCREEN=WIDTHxHEIGHT (640x960 when unset).
+		string[] screen = (Environment.GetEnvironmentVariable("BEAT_SCREEN") ?? "640x960").Split('x');
+		Engine.SetScreen(int.Parse(screen[0]), int.Parse(screen[1]));
 		// The game's log goes to standard error; what a player would see (OpenURL...) to standard output.
 		Engine.Output = line => (line.StartsWith("[") ? Console.Error : Console.Out).WriteLine(line);
 		Engine.LoadScene(args.Length > 0 ? args[0] : BeatConfig.StartSceneName);

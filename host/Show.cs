@@ -80,7 +80,7 @@ public static class Show
 		if (web != null) parts.Add("web page " + web.url + (web.status != 0 ? " (" + web.status + ", \"" + web.title + "\", " + web.textLength + " chars)" : " (loading)")
 			+ (web.visible ? "" : " hidden") + " margins " + web.left + "," + web.top + "," + web.right + "," + web.bottom);
 		var audio = go.GetComponent<AudioSource>();
-		if (audio != null && audio.isPlaying && audio.clip != null) parts.Add(string.Format(CultureInfo.InvariantCulture, "playing {0} {1:0.0}/{2:0.0}s", audio.clip.name, audio.time, audio.clip.length));
+		if (audio != null && audio.isPlaying && audio.clip != null) parts.Add(string.Format(CultureInfo.InvariantCulture, "playing {0} {1:0.0}/{2:0.0}s vol {3:0.00}", audio.clip.name, audio.time, audio.clip.length, audio.volume));
 		if (go.GetComponent<XffectComponent>() != null) parts.Add(string.Format(CultureInfo.InvariantCulture, "effect at {0:0.00},{1:0.00}", go.transform.position.x, go.transform.position.y));
 		return parts.Count == 0 ? "" : " " + string.Join(" ", parts);
 	}

@@ -177,21 +177,18 @@ public class AlbumController : SceneController
 	private void OnSelectNameGroup()
 	{
 		NGUIExUILoading.Show(true);
-		StopAllCoroutines();
 		StartCoroutine(UpdateUI(Grouping.Name));
 	}
 	
 	private void OnSelectRankGroup()
 	{
 		NGUIExUILoading.Show(true);
-		StopAllCoroutines();
 		StartCoroutine(UpdateUI(Grouping.Rank));
 	}
 	
 	private void OnSelectMusicGroup()
 	{
 		NGUIExUILoading.Show(true);
-		StopAllCoroutines();
 		StartCoroutine(UpdateUI(Grouping.Music));
 	}
 }

@@ -1,5 +1,5 @@
 /*
- * Toggles this object's y scale between its Awake size and that size plus extendedScale.y. It
+ * Toggles this object's y scale between its Start size and that size plus extendedScale.y. It
  * shifts the object down by half the added height so the top edge stays put, and moves an optional
  * draggable camera by the same amount.
  */
@@ -15,7 +15,7 @@ public class NGUIExScaleExtender : MonoBehaviour {
 	private Vector3 _originalScale;
 	private Vector3 _originalPosition;
 
-	void Awake()
+	void Start()
 	{
 		_originalScale = transform.localScale;
 		_originalPosition = transform.localPosition;

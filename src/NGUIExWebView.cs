@@ -94,7 +94,6 @@ public class NGUIExWebView : SAWebView {
 	}
 	
 	protected override void OnLoadError(int errorCode, string errorDomain, string errorMessage) {
-		base.OnLoadError(errorCode, errorDomain, errorMessage);
 		NGUIExUILoading.Close(true);
 	}
 }

@@ -10,8 +10,15 @@ public static partial class SceneTable
 	{
 		// The tabs' selector raycasts the centred tab; a card dropped on the panel is raycast from the camera. The
 		// loader and ModalManager sit outside the root, which the Shop modal switches off. The thumbnails' window is
-		// 600 taller while the evolution panel is closed; on a tall screen 176 taller, its top 88 higher.
+		// 600 taller while the evolution panel is closed; on a tall screen 176 taller, its top 88 higher. The window comes
+		// first, so that its extender has taken its size when CardController.Start extends it.
+		var window = Obj("CardWindow", null, typeof(UISprite), typeof(NGUIExAutoScaleExtender), typeof(NGUIExUIPanelOffset)).AddComponent<NGUIExScaleExtender>();
 		GameObject root = UI();
+		window.transform.parent = root.transform;
+		CardsAt(window.gameObject, 0, 240).transform.localScale = new Vector3(620f, 240f, 1f);
+		window.GetComponent<NGUIExUIPanelOffset>().offsetOnLongLayout = 88;
+		window.GetComponent<UISprite>().spriteName = "card_window";
+		window.extendedScale = new Vector3(0f, 600f, 0f);
 		root.AddComponent<BeatSceneLogger>();
 		root.GetComponentInChildren<Camera>().nearClipPlane = -10f;
 		var card = root.AddComponent<CardController>();
@@ -38,11 +45,7 @@ public static partial class SceneTable
 		card.memberSelectItemHolder.scrollable = card.memberSelector;
 		CardsAt(members, 0, 360);
 		card.thumbCamera = Add<UIDraggableCamera>(root, "ThumbCamera");
-		card.cardWindow = CardsAt(Obj("CardWindow", root, typeof(UISprite), typeof(NGUIExAutoScaleExtender), typeof(NGUIExUIPanelOffset)), 0, 240).AddComponent<NGUIExScaleExtender>();
-		card.cardWindow.GetComponent<NGUIExUIPanelOffset>().offsetOnLongLayout = 88;
-		card.cardWindow.GetComponent<UISprite>().spriteName = "card_window";
-		card.cardWindow.transform.localScale = new Vector3(620f, 240f, 1f);
-		card.cardWindow.extendedScale = new Vector3(0f, 600f, 0f);
+		card.cardWindow = window;
 		card.cardHolder = CardsAt(Obj("Cards", root, typeof(UIGrid)), -240, 240).AddComponent<CardHolder>();
 		CardsGrid(card.cardHolder.gameObject, 5, 120, 120);
 		card.cardHolder.cardPrefab = (GameObject)Resources.Load("Prefabs/Card/CardItem");
@@ -74,6 +77,9 @@ public static partial class SceneTable
 		card.animationScreen.gameObject.SetActive(false);
 		card.thumbnailLoader = Obj("ThumbnailLoader").AddComponent<BeatCachedAssetBundleLoader>();
 		Obj("ModalManager").AddComponent<ModalManager>().popupSceneName = new[] { "CardDetail", "Shop" };
+		// Shown when the evolution panel has opened.
+		card.tutorialInOpen = Tutorial(root, "tutorial_evolution");
+		card.tutorialInOpen.showOnAwake = false;
 	}
 
 	[Prefab("Prefabs/Card/CardItem")]

@@ -30,9 +30,16 @@ public static partial class SceneTable
 		bar.transform.localPosition = new Vector3(290f, -40f, 0f);
 		bar.transform.localScale = new Vector3(8f, 720f, 1f);
 		BackButtonIn(inbox);
+		Tutorial(root, "tutorial_message");
+	}
+
+	/// <summary>A scene's tutorial overlay: its image and the close button that asks whether to show it next time.</summary>
+	static TutorialController Tutorial(GameObject root, string image)
+	{
 		var tutorial = Obj("Tutorial", root, typeof(TutorialController));
-		Sprite(tutorial, "TutorialImage", "tutorial_message");
+		Sprite(tutorial, "TutorialImage", image);
 		Button(tutorial, "TutorialCloseButton", tutorial, "OnClose");
+		return tutorial.GetComponent<TutorialController>();
 	}
 
 	[Prefab("Prefabs/Item(Message)")]

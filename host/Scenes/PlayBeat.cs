@@ -109,9 +109,10 @@ public static partial class SceneTable
 		game.m_lifeGauge.redGauges = BeatSprites(game.m_lifeGauge.gameObject, "life_red", 5);
 		game.m_feverGaugeLeft = BeatFever(hud, "FeverLeft", go);
 		game.m_feverGaugeRight = BeatFever(hud, "FeverRight", go);
-		game.m_EffFeverAnchorLeft = Obj("FeverAnchorLeft", game.m_feverGaugeLeft.gameObject);
+		// The fever effects play in the field's world, beside the top of the lanes.
+		game.m_EffFeverAnchorLeft = Obj("FeverAnchorLeft", go);
 		game.m_EffFeverAnchorLeft.transform.position = new Vector3(-2.6f, 2f, 0f);
-		game.m_EffFeverAnchorRight = Obj("FeverAnchorRight", game.m_feverGaugeRight.gameObject);
+		game.m_EffFeverAnchorRight = Obj("FeverAnchorRight", go);
 		game.m_EffFeverAnchorRight.transform.position = new Vector3(2.6f, 2f, 0f);
 		game.m_JudgeLabel = BeatFadeLabel(hud, "Judge", go, "ResultTextEnQueue");
 		game.m_ComboLabel = BeatFadeLabel(hud, "Combo", go, "ComboTextEnQueue");

@@ -25,16 +25,22 @@ public static partial class SceneTable
 		var controller = intro.AddComponent<IntroductionController>();
 		controller.introductionTitle = Sprite(intro, "IntroductionTitle", "introduction_title");
 		controller.howToPlayTitle = Sprite(intro, "HowToPlayTitle", "how_to_play_title");
-		// Three pages 540 apart, dragged a page at a time through the pager camera; the dots light the page shown.
+		// Three 540x720 pages side by side, dragged a page at a time through the pager camera, whose 540x720 view stays
+		// within them; the dots light the page shown.
 		var pager = Add<NGUIExUIPagenatedDraggableCamera>(intro, "PageCamera");
+		var view = pager.gameObject.AddComponent<Camera>();
+		view.orthographic = true;
+		view.orthographicSize = 0.75f;
+		view.rect = new Rect(50f / 640, 120f / 960, 540f / 640, 720f / 960);
 		pager.indicator = Add<NGUIExExclusiveIndicatorController>(intro, "PageDots");
 		controller.indicatorController = pager.indicator;
 		controller.howToPlayImages = Obj("HowToPlayImages", intro);
+		pager.rootForBounds = controller.howToPlayImages.transform;
 		pager.indicator.indicators = new NGUIExIndicator[3];
 		for (int i = 0; i < 3; i++) {
 			var page = Obj("Page" + (i + 1), controller.howToPlayImages, typeof(BoxCollider), typeof(UISprite));
 			page.GetComponent<UISprite>().spriteName = "how_to_play_" + (i + 1);
-			page.GetComponent<BoxCollider>().size = new Vector3(540f, 720f, 1f);
+			page.transform.localScale = new Vector3(540f, 720f, 1f);
 			page.transform.localPosition = new Vector3(540f * i, 0f, 0f);
 			page.AddComponent<NGUIExUIPagenatedDragCamera>().draggableCamera = pager;
 			pager.indicator.indicators[i] = Indicator(pager.indicator.gameObject, "Dot" + (i + 1), "page_dot_off", "page_dot_on");
@@ -69,7 +75,7 @@ public static partial class SceneTable
 		Bgm(BeatBGMSelector.BgmType.Default);
 	}
 
-	// The day's news page and Next to MyPage; the push token Title asked for arrives here (Title object).
+	// The day's news page and Next to MyPage.
 	[Scene]
 	static void News()
 	{
@@ -78,7 +84,6 @@ public static partial class SceneTable
 		WebPage(news, "news");
 		Button(news, "NextButton", news, "OnNext");
 		Bgm(BeatBGMSelector.BgmType.Default);
-		TitlePush();
 	}
 
 	/// <summary>A page of the server in a web view fitted to a width x height rectangle.</summary>
@@ -88,30 +93,6 @@ public static partial class SceneTable
 		view.Url = new Uri(new Uri(BeatConfig.ApiServer), "/pages/" + page).ToString();
 		view.transform.localScale = new Vector3(width, height, 1f);
 		return view;
-	}
-
-	/// <summary>Title's push part past its genuine-app check: the token goes to a disabled TitleController.</summary>
-	static void TitlePush()
-	{
-		Obj("SAPushNotificationManager", null, typeof(SAPushNotificationManager));
-		Obj("Title").AddComponent<TitleController>().enabled = false;
-		Obj("TokenQuery", null, typeof(TokenQuery));
-	}
-
-	class TokenQuery : MonoBehaviour
-	{
-		void Start()
-		{
-			SAPushNotificationManager manager = SAPushNotificationManager.Instance;
-			manager.eventReceiver = GameObject.Find("Title");
-			manager.ClearNotifications();
-			manager.QueryDeviceToken();
-		}
-
-		void Update()
-		{
-			if (SAPushNotificationManager.Instance.NeedTokenPolling) SAPushNotificationManager.Instance.CheckDeviceToken();
-		}
 	}
 
 	/// <summary>The BGM player (kept across scenes, its default clip a silent minute) and the scene's choice of music.</summary>

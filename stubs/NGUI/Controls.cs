@@ -136,22 +136,56 @@ public class UIDragCamera : IgnoreTimeScale
 }
 
 // Moves its camera against the drag (screen pixels times the root's pixel size, times scale); once
-// released, the camera keeps moving by mMomentum (UI units per 60th of a second), which decays.
+// released, the camera keeps moving by mMomentum (UI units per 60th of a second), which decays. With a
+// rootForBounds and a Camera, a released camera's view is kept inside the widgets under rootForBounds.
 public class UIDraggableCamera : IgnoreTimeScale
 {
+	public Transform rootForBounds;
 	public Vector2 scale = new Vector2(1f, 1f);
 	public float scrollWheelFactor;
 	public float momentumAmount = 35f;
 	protected Vector2 mMomentum;
 	UIRoot mRoot;
+	Camera mCam;
 	bool mPressed;
 
-	protected void Start() { mRoot = NGUITools.FindInParents<UIRoot>(gameObject); }
+	protected void Start()
+	{
+		mRoot = NGUITools.FindInParents<UIRoot>(gameObject);
+		mCam = GetComponent<Camera>();
+	}
 
 	public void Press(bool isPressed)
 	{
 		mPressed = isPressed;
 		if (isPressed) mMomentum = Vector2.zero;
+		else ConstrainToBounds();
+	}
+
+	// Moves the camera back so that its view lies within the world bounds of the widgets under rootForBounds (each
+	// widget covering its scale about its position), on each axis where the view is the smaller; stops its momentum.
+	void ConstrainToBounds()
+	{
+		if (rootForBounds == null || mCam == null) return;
+		Vector2 min = new Vector2(float.MaxValue, float.MaxValue), max = new Vector2(float.MinValue, float.MinValue);
+		foreach (UIWidget w in rootForBounds.GetComponentsInChildren<UIWidget>())
+			for (int c = 0; c < 4; c++) {
+				Vector3 p = w.transform.TransformPoint(new Vector3(c % 2 - 0.5f, c / 2 - 0.5f, 0f));
+				min = new Vector2(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y));
+				max = new Vector2(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y));
+			}
+		Rect r = mCam.pixelRect;
+		Vector3 lo = mCam.ScreenToWorldPoint(new Vector3(r.x, r.y, 0f)), hi = mCam.ScreenToWorldPoint(new Vector3(r.xMax, r.yMax, 0f));
+		var shift = new Vector3(Shift(lo.x, hi.x, min.x, max.x), Shift(lo.y, hi.y, min.y, max.y), 0f);
+		if (shift == Vector3.zero) return;
+		transform.position += shift;
+		mMomentum = Vector2.zero;
+	}
+
+	static float Shift(float lo, float hi, float min, float max)
+	{
+		if (hi - lo >= max - min) return 0f;
+		return lo < min ? min - lo : hi > max ? max - hi : 0f;
 	}
 
 	public void Drag(Vector2 delta)
@@ -175,6 +209,7 @@ public class UIDraggableCamera : IgnoreTimeScale
 		transform.localPosition += (Vector3)new Vector2(mMomentum.x * frames, mMomentum.y * frames);
 		float decay = Mathf.Pow(0.9f, frames);
 		mMomentum = new Vector2(mMomentum.x * decay, mMomentum.y * decay);
+		ConstrainToBounds();
 	}
 }
 

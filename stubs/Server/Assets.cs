@@ -15,11 +15,19 @@ namespace BeatServer
 		byte[] _key, _iv;
 		string _keyText;
 
-		void InitAssets()
+		// The bundle key: made at the first start and kept at keyPath (when given), so that the play clips a client
+		// has cached, whose version follows the key, stay valid across starts.
+		void InitAssets(string keyPath)
 		{
-			_key = RandomNumberGenerator.GetBytes(16);
-			_iv = RandomNumberGenerator.GetBytes(16);
-			_keyText = string.Join(",", _key) + "\n" + string.Join(",", _iv);
+			if (keyPath != null && File.Exists(keyPath)) {
+				_keyText = File.ReadAllText(keyPath);
+			} else {
+				_keyText = string.Join(",", RandomNumberGenerator.GetBytes(16)) + "\n" + string.Join(",", RandomNumberGenerator.GetBytes(16));
+				if (keyPath != null) File.WriteAllText(keyPath, _keyText);
+			}
+			string[] lines = _keyText.Split('\n');
+			_key = lines[0].Split(',').Select(byte.Parse).ToArray();
+			_iv = lines[1].Split(',').Select(byte.Parse).ToArray();
 		}
 
 		// Bundle version: positive, below 2^31, changing with what it is made from.

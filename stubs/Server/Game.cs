@@ -50,9 +50,11 @@ namespace BeatServer
 		bool _changed;
 		readonly Dictionary<string, Func<Query, object>> _api;
 
-		public Game()
+		// savePath: where the players are kept between starts, the bundle key beside them (none: in memory only).
+		public Game(string savePath = null)
 		{
-			InitAssets();
+			_savePath = savePath;
+			InitAssets(savePath == null ? null : savePath + ".key");
 			_api = new Dictionary<string, Func<Query, object>> {
 				["users/login"] = Login, ["users/reissue"] = Reissue, ["users/show"] = Show, ["users/invite"] = Invite,
 				["users/stamina"] = UseStamina, ["users/login_bonus"] = LoginBonus, ["users/present"] = Present,
@@ -68,14 +70,13 @@ namespace BeatServer
 			};
 		}
 
-		// Where the players are kept between starts (none: in memory only).
-		public string SavePath;
+		readonly string _savePath;
 		static readonly JsonSerializerOptions Store = new JsonSerializerOptions { IncludeFields = true };
 
 		public void LoadPlayers()
 		{
-			if (!File.Exists(SavePath)) return;
-			_players.AddRange(JsonSerializer.Deserialize<List<Player>>(File.ReadAllText(SavePath), Store));
+			if (!File.Exists(_savePath)) return;
+			_players.AddRange(JsonSerializer.Deserialize<List<Player>>(File.ReadAllText(_savePath), Store));
 			foreach (Player p in _players) _sids[p.Sid] = p;
 		}
 
@@ -85,8 +86,8 @@ namespace BeatServer
 				Func<Query, object> f;
 				if (!_api.TryGetValue(path, out f)) throw new ApiError(404, "No such API: " + path);
 				byte[] answer = JsonSerializer.SerializeToUtf8Bytes(f(q), Json);
-				if (SavePath != null && _changed) {
-					File.WriteAllText(SavePath, JsonSerializer.Serialize(_players, Store));
+				if (_savePath != null && _changed) {
+					File.WriteAllText(_savePath, JsonSerializer.Serialize(_players, Store));
 					_changed = false;
 				}
 				return answer;

@@ -35,7 +35,7 @@ namespace BeatServer
 			builder.Services.AddSingleton<IHostLifetime, NoLifetime>();
 			builder.WebHost.UseUrls("http://127.0.0.1:" + port);
 			var app = builder.Build();
-			var game = new Game { SavePath = savePath };
+			var game = new Game(savePath);
 			game.LoadPlayers();
 			app.Run(c => Answer(game, c));
 			app.StartAsync().Wait();

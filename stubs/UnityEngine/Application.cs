@@ -32,13 +32,11 @@ namespace UnityEngine
 		public static void Quit() { Engine.Quit(); }
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.IPhonePlayer; } }
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		/// <summary>The store's genuine-app check: available on the device, and this copy is not the store's.</summary>
 		public static bool genuineCheckAvailable { get { return true; } }
 		public static bool genuine { get { return false; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static string persistentDataPath { get { return Engine.DataPath; } }
 	}
 
 	/// <summary>Kept in PlayerPrefs.json under Engine.DataPath, written on every change.</summary>
@@ -124,7 +122,6 @@ namespace UnityEngine
 	{
 		static float registeredAt = -1f;
 		static byte[] token;
-		static readonly List<LocalNotification> local = new List<LocalNotification>();
 
 		public static void RegisterForRemoteNotificationTypes(RemoteNotificationType notificationTypes)
 		{
@@ -137,13 +134,10 @@ namespace UnityEngine
 				return token ?? (token = RandomNumberGenerator.GetBytes(32));
 			}
 		}
-		/// <summary>Registration on this device stand-in does not fail.</summary>
-		public static string registrationError { get { return null; } }
 		/// <summary>No remote notification reaches this device stand-in, so there are none to clear.</summary>
 		public static void ClearRemoteNotifications() { }
-		public static void PresentLocalNotificationNow(LocalNotification notification) { local.Add(notification); }
-		public static int localNotificationCount { get { return local.Count; } }
-		public static void ClearLocalNotifications() { local.Clear(); }
+		/// <summary>Would show a notification (here one that only sets the badge); this device stand-in has no badge.</summary>
+		public static void PresentLocalNotificationNow(LocalNotification notification) { }
 	}
 
 	public enum iPhoneGeneration { Unknown, iPhone4, iPhone4S, iPhone5, iPhone5C, iPhone5S }

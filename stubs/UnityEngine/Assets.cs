@@ -21,7 +21,6 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
-		Color[] pixels;
 		public Texture2D(int width, int height) { w = width; h = height; }
 
 		/// <summary>A texture of the PNG's size (read from its header), or null when the bytes are no PNG.</summary>
@@ -30,17 +29,9 @@ namespace UnityEngine
 			if (b == null || b.Length < 24 || b[0] != 0x89 || b[1] != 'P' || b[2] != 'N' || b[3] != 'G') return null;
 			return new Texture2D(b[16] << 24 | b[17] << 16 | b[18] << 8 | b[19], b[20] << 24 | b[21] << 16 | b[22] << 8 | b[23]);
 		}
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x < 0 || y < 0 || x >= w || y >= h) return;
-			if (pixels == null) pixels = new Color[w * h];
-			pixels[y * w + x] = color;
-		}
-		public Color GetPixel(int x, int y)
-		{
-			return pixels == null ? Color.clear : pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)];
-		}
-		/// <summary>Would upload SetPixel changes to the GPU; there is none, the pixels are already kept.</summary>
+		/// <summary>Nothing reads pixels back here (a drawn texture's colour is GUI.color's), so none are kept.</summary>
+		public void SetPixel(int x, int y, Color color) { }
+		/// <summary>Would upload SetPixel changes to the GPU; there is none.</summary>
 		public void Apply() { }
 	}
 

@@ -47,9 +47,9 @@ namespace UnityEngine
 		public static void Step()
 		{
 			int fps = Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;
-			double wait = nextFrame - Time.Now;
+			double wait = nextFrame - Time.Real;
 			if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
-			nextFrame = Math.Max(nextFrame, Time.Now) + 1.0 / fps;
+			nextFrame = Math.Max(nextFrame, Time.Real) + 1.0 / fps;
 			Time.Advance(1f / fps);
 			Input.BeginFrame();
 			var now = loads.ToArray();

@@ -171,7 +171,6 @@ namespace UnityEngine
 			}
 		}
 		public bool isPlaying { get { return states.Values.Any(s => s.enabled); } }
-		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
 		public bool Play() { return m_Clip != null && Play(m_Clip.name); }
 		public bool Play(string animation)

@@ -9,8 +9,13 @@ namespace UnityEngine
 	public static class Time
 	{
 		static readonly Stopwatch clock = Stopwatch.StartNew();
-		internal static double last;
-		internal static double Now { get { return clock.Elapsed.TotalSeconds; } }
+		/// <summary>Wall-clock seconds, by which frames are paced.</summary>
+		internal static double Real { get { return clock.Elapsed.TotalSeconds; } }
+		/// <summary>
+		/// The game's unscaled clock: each frame adds one frame's length at the target rate, however long the machine
+		/// took for it (as with Unity's Time.captureFramerate), so a busy machine slows the game but changes no result.
+		/// </summary>
+		internal static double Now { get; private set; }
 
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
@@ -18,12 +23,10 @@ namespace UnityEngine
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)Now; } }
 
-		/// <summary>The next frame's clock; firstDelta is the first frame's deltaTime (one frame at the target rate).</summary>
-		internal static void Advance(float firstDelta)
+		/// <summary>The next frame's clock, one frame of dt seconds later.</summary>
+		internal static void Advance(float dt)
 		{
-			double now = Now;
-			float dt = frameCount == 0 ? firstDelta : (float)Math.Min(now - last, 1.0 / 3);
-			last = now;
+			Now += dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
 			frameCount++;

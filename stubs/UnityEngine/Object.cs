@@ -10,13 +10,10 @@ namespace UnityEngine
 
 	public class Object
 	{
-		static int lastId;
-		internal int id = ++lastId;
 		internal bool destroyed;
 		string _name = "";
 
 		public virtual string name { get { return _name; } set { _name = value; } }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		static bool Dead(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -48,12 +45,7 @@ namespace UnityEngine
 		public static Object Instantiate(Object original) { return Engine.Clone(original, null, Quaternion.identity); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
 
-		internal Object Copy()
-		{
-			var o = (Object)MemberwiseClone();
-			o.id = ++lastId;
-			return o;
-		}
+		internal Object Copy() { return (Object)MemberwiseClone(); }
 	}
 
 	public sealed class GameObject : Object

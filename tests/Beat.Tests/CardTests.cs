@@ -130,7 +130,9 @@ public class CardTests : Fixture
 	{
 		Player();
 		LoadCardBox("card_1 card_3! - - - - - - - -");
+		Assert.Null(Commands.Find("TutorialImage"));
 		Run("tap EvolutionOpenButton", "wait 0.5");
+		Assert.NotNull(Commands.Find("TutorialImage"));
 		Run("tap CardItem(Clone)#1", "wait 0.5");
 		Assert.Equal("btn_set_base", Commands.Find("EvolutionPickButton/SetBase").GetComponent<UISprite>().spriteName);
 		Run("tap EvolutionPickButton", "wait 0.5");
@@ -199,7 +201,9 @@ public class CardTests : Fixture
 		LoadCardBox("card_1 card_3! - - - - - - - -");
 		Run("tap AlbumButton");
 		Assert.True(WaitFor(() => Application.loadedLevelName == "Album" && !NGUIExUILoading.IsShow));
-		Run("tap MusicGroupButton", "tap RankGroupButton", "wait 1");
+		Run("tap MusicGroupButton");
+		Assert.True(WaitFor(() => !NGUIExUILoading.IsShow));
+		Run("tap RankGroupButton");
 		Assert.True(WaitFor(() => !NGUIExUILoading.IsShow));
 		var groups = Object.FindObjectsOfType(typeof(AlbumCardHolder)).Cast<AlbumCardHolder>().Select(h => h.GetComponentInChildren<UILabel>().text + ":"
 			+ string.Join(",", h.GetComponentsInChildren<AlbumCard>().Select(c => c.CardId + (c.GetComponentInChildren<UITexture>().mainTexture != null ? "*" : ""))));

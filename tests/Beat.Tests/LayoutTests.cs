@@ -77,6 +77,9 @@ public class LayoutTests : Fixture
 		Assert.InRange(camera.localPosition.x, 535f, 545f);
 		Run("drag Page2 -300 0", "wait 1");
 		Assert.Equal(3, Page());
+		Run("drag Page3 -300 0", "wait 1");
+		Assert.Equal(3, Page());
+		Assert.InRange(camera.localPosition.x, 1075f, 1080f);
 		Run("drag Page3 300 0", "wait 1", "drag Page2 300 0", "wait 1");
 		Assert.Equal(1, Page());
 		Run("drag Page1 300 0", "wait 1");

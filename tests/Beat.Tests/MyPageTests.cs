@@ -55,6 +55,23 @@ public class MyPageTests : Fixture
 	}
 
 	[Fact]
+	public void AfterARestartMyPageAndItsSongBothGetTheKeyTheyWaitFor()
+	{
+		Register();
+		LoadMyPage();
+		// A new start with a cached player who has no card of their own: the song (the last downloaded one) and MyPage
+		// both wait for the key in the first frame.
+		Engine.Reset();
+		new GameObject("Language").AddComponent<NGUIExLocalization>();
+		UserInfo user = BeatCache.GetUserInfo();
+		user.my_user_card_id = 0;
+		BeatCache.SetUserInfo(user.ToJsonString());
+		BeatPrefs.SetLastDownloadMusicId(1);
+		LoadMyPage();
+		Assert.True(WaitFor(() => Bgm() == "play_1", 3));
+	}
+
+	[Fact]
 	public void ChargingWithEmptyStaminaUsesOneStaminaFullAndFillsTheStamina()
 	{
 		Register();
@@ -91,7 +108,7 @@ public class MyPageTests : Fixture
 	}
 
 	[Fact]
-	public void NewsShowsItsPageStoresDontShowAndThePushTokenIsRegisteredOnce()
+	public void NewsShowsItsPageAndStoresDontShow()
 	{
 		Register();
 		Load("News");
@@ -99,24 +116,35 @@ public class MyPageTests : Fixture
 		Assert.True(WaitFor(() => web.visible));
 		Assert.EndsWith("/pages/news", web.url);
 		Assert.Equal(200, web.status);
-		Assert.True(WaitFor(() => !string.IsNullOrEmpty(BeatPrefs.GetDeviceToken())));
-		string token = BeatPrefs.GetDeviceToken();
-		Assert.Matches("^[0-9A-F]{64}$", token);
-		Assert.False(BeatPrefs.IsNotificationRegistered);
-
-		// The title's rule: the same token keeps the registered flag, a new one is stored and registered again.
-		BeatPrefs.SetRegisteredNotification(true);
-		GameObject.Find("Title").SendMessage("OnNotificationRegistered", token);
-		Assert.True(BeatPrefs.IsNotificationRegistered);
-		GameObject.Find("Title").SendMessage("OnNotificationRegistered", "ABCD");
-		Assert.Equal("ABCD", BeatPrefs.GetDeviceToken());
-		Assert.False(BeatPrefs.IsNotificationRegistered);
-
 		Run("check DontShowCheckBox on", "tap NextButton", "wait 0.2");
 		Assert.Equal("MyPage", Application.loadedLevelName);
 		Assert.True(BeatPrefs.IsNewsDontShow());
+	}
+
+	[Fact]
+	public void APushTokenTitleReceivesIsStoredAndMyPageRegistersItOnce()
+	{
+		Register();
+		Load("Title");
+		Assert.Equal(Text("aplication_cracked"), Box());
+		// The push service hands Title the device's token, as it would once Title has passed the genuine-app check.
+		GameObject.Find("Title").SendMessage("OnNotificationRegistered", "0A1B2C");
+		Assert.Equal("0A1B2C", BeatPrefs.GetDeviceToken());
+		Assert.False(BeatPrefs.IsNotificationRegistered);
+		LoadMyPage();
 		Assert.True(WaitFor(() => BeatPrefs.IsNotificationRegistered));
-		Assert.Contains("pushes/regist", log.ToString());
+
+		// The same token keeps the registered flag, so MyPage does not register it again; a new one is stored unregistered.
+		Load("Title");
+		GameObject.Find("Title").SendMessage("OnNotificationRegistered", "0A1B2C");
+		Assert.True(BeatPrefs.IsNotificationRegistered);
+		LoadMyPage();
+		Run("wait 1");
+		Assert.Single(Regex.Matches(log.ToString(), "pushes/regist"));
+		Load("Title");
+		GameObject.Find("Title").SendMessage("OnNotificationRegistered", "3D4E5F");
+		Assert.Equal("3D4E5F", BeatPrefs.GetDeviceToken());
+		Assert.False(BeatPrefs.IsNotificationRegistered);
 	}
 
 	[Fact]
@@ -148,24 +176,8 @@ public class MyPageTests : Fixture
 		Run("wait 3");
 		Assert.Contains("[loading]", Run("show"));
 		Assert.Equal("", Label("nickName"));
-		Assert.True(WaitFor(() => Label("nickName") != "", 4));
+		Assert.True(WaitFor(() => Label("nickName") != ""));
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(ShowTipsOnLoad)));
-	}
-
-	class KeyWaiter : MonoBehaviour
-	{
-		public bool loaded;
-		void OnKeyLoad() { loaded = true; }
-	}
-
-	[Fact]
-	public void TheKeyReachesEveryoneWaitingForIt()
-	{
-		Register();
-		KeyWaiter[] waiters = { new GameObject("A").AddComponent<KeyWaiter>(), new GameObject("B").AddComponent<KeyWaiter>() };
-		foreach (KeyWaiter w in waiters) BeatEncryptionKey.Instance.Load(w.gameObject, "OnKeyLoad");
-		Assert.True(WaitFor(() => waiters.All(w => w.loaded), 3));
-		Assert.True(BeatEncryptionKey.Instance.IsLoaded);
 	}
 
 	[Fact]

@@ -194,6 +194,9 @@ public class PlayBeatTests : Fixture
 		JsonData items = User()["play_items"];
 		Assert.Equal(new[] { 1, 0, 0 }, new[] { (int)items[0]["play_item_number"], (int)items[1]["play_item_number"], (int)items[2]["play_item_number"] });
 		Assert.True(game.IsFeverGaugeFull());
+		string shown = Run("wait 0.1", "show");
+		Assert.Contains("Fever_Loop(Clone): effect at -2.60,2.00", shown);
+		Assert.Contains("Fever_Loop(Clone): effect at 2.60,2.00", shown);
 		Run("tap FeverRight/FeverButton");
 		At(0.5f, "key Z down", "key Z up");
 		At(0.8f, "key X down", "key X up");

@@ -113,8 +113,8 @@ public class SettingTests : Fixture
 		Engine.LoadScene("Faq");
 		Commands.Find("WebView").GetComponent<NGUIExWebView>().Url = "";
 		Engine.Step();
-		Assert.True(WaitFor(() => log.ToString().Contains("[WebView]OnError")));
-		Assert.False(NGUIExUILoading.IsShow);
+		Assert.True(NGUIExUILoading.IsShow);
+		Assert.True(WaitFor(() => !NGUIExUILoading.IsShow, 5));
 		Assert.False(WebView().visible);
 	}
 

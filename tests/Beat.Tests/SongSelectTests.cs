@@ -225,18 +225,4 @@ public class SongSelectTests : Fixture
 		Run("tap StartButton");
 		Assert.Equal("PlayBeat", Application.loadedLevelName);
 	}
-
-	[Fact]
-	public void ThePlayClipIsWrappedAndDecryptsUnderTheServedKey()
-	{
-		Register();
-		AssetBundle wrapped = Get("musics/audio/x.unity3d?os=2&audio_type=play&music_id=2&sid=" + Sid).assetBundle;
-		Assert.IsType<TextAsset>(wrapped.mainAsset);
-		BeatEncryptionKey.Instance.Load();
-		Assert.True(WaitFor(() => BeatEncryptionKey.Instance.IsLoaded));
-		AudioClip clip = null;
-		BeatAssetBundleLoader.Instance.LoadPlayBGM(2, 1, result => clip = result.data as AudioClip);
-		Assert.True(WaitFor(() => clip != null));
-		Assert.Equal(20f, clip.length, 1);
-	}
 }

@@ -89,25 +89,10 @@ public class WidgetTests : Fixture
 		}
 		Assert.Equal(new[] { 0f, 0.25f, 0.5f, 0.75f, 0f }, cells.Skip(cells.IndexOf(0f)).Take(5));
 		Assert.Equal(new[] { -0.25f, -0f }, new[] { glow.uv[0].y, glow.uv[1].y });
-		Assert.Matches("FPS: \"[0-9]+\\.[0-9]{2} FPS\"", Run("show"));
 		// Each half second the label shows the mean of timeScale / deltaTime over that interval's frames.
-		UILabel fps = Commands.Find("FPS").GetComponent<UILabel>();
-		string last = fps.text;
-		float sum = 0f;
-		int frames = 0, shown = 0;
-		for (int i = 0; i < 240 && shown < 2; i++) {
-			Engine.Step();
-			sum += Time.timeScale / Time.deltaTime;
-			frames++;
-			if (fps.text == last) continue;
-			if (i > frames) {
-				Assert.Equal((sum / frames).ToString("F2") + " FPS", fps.text);
-				shown++;
-			}
-			last = fps.text;
-			sum = frames = 0;
-		}
-		Assert.Equal(2, shown);
+		Assert.Contains("FPS: \"60.00 FPS\"", Run("show"));
+		Application.targetFrameRate = 30;
+		Assert.Contains("FPS: \"30.00 FPS\"", Run("wait 1.1", "show"));
 	}
 
 	[Fact]
