@@ -55,6 +55,7 @@ namespace BeatServer
 		{
 			_savePath = savePath;
 			InitAssets(savePath == null ? null : savePath + ".key");
+			LoadPlayers();
 			_api = new Dictionary<string, Func<Query, object>> {
 				["users/login"] = Login, ["users/reissue"] = Reissue, ["users/show"] = Show, ["users/invite"] = Invite,
 				["users/stamina"] = UseStamina, ["users/login_bonus"] = LoginBonus, ["users/present"] = Present,
@@ -73,7 +74,7 @@ namespace BeatServer
 		readonly string _savePath;
 		static readonly JsonSerializerOptions Store = new JsonSerializerOptions { IncludeFields = true };
 
-		public void LoadPlayers()
+		void LoadPlayers()
 		{
 			if (!File.Exists(_savePath)) return;
 			_players.AddRange(JsonSerializer.Deserialize<List<Player>>(File.ReadAllText(_savePath), Store));

@@ -36,7 +36,6 @@ namespace BeatServer
 			builder.WebHost.UseUrls("http://127.0.0.1:" + port);
 			var app = builder.Build();
 			var game = new Game(savePath);
-			game.LoadPlayers();
 			app.Run(c => Answer(game, c));
 			app.StartAsync().Wait();
 			return app;

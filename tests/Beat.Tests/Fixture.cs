@@ -36,11 +36,17 @@ public abstract class Fixture : IDisposable
 
 	protected Fixture()
 	{
-		Engine.Reset();
 		Engine.DataPath = Path.Combine(Path.GetTempPath(), "beat-tests", Guid.NewGuid().ToString("N"));
 		Engine.Output = line => { lock (log) log.AppendLine(line); };
-		new GameObject("Language").AddComponent<NGUIExLocalization>();
+		Restart();
 		commands = new Commands(output);
+	}
+
+	/// <summary>A fresh engine, as at the game's start on this device (its data folder kept), with the language loaded.</summary>
+	protected static void Restart()
+	{
+		Engine.Reset();
+		new GameObject("Language").AddComponent<NGUIExLocalization>();
 	}
 
 	public void Dispose()

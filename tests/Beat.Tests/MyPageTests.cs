@@ -61,8 +61,7 @@ public class MyPageTests : Fixture
 		LoadMyPage();
 		// A new start with a cached player who has no card of their own: the song (the last downloaded one) and MyPage
 		// both wait for the key in the first frame.
-		Engine.Reset();
-		new GameObject("Language").AddComponent<NGUIExLocalization>();
+		Restart();
 		UserInfo user = BeatCache.GetUserInfo();
 		user.my_user_card_id = 0;
 		BeatCache.SetUserInfo(user.ToJsonString());
