@@ -31,8 +31,8 @@ public static class BeatConfig {
     }
   }
 
-  public static readonly string AssetServer = ApiServer;
   public static readonly Environment ExecEnvironment = Environment.Development;
+  public static readonly string AssetServer = ApiServer;
   public static readonly bool NoCache = false;
   public static readonly bool ForceLongLayout = false;
 

@@ -114,6 +114,10 @@ public abstract partial class SAAssetBundleLoader : MonoBehaviour
 					continue;
 				}
 				
+				BeatErrorCode senderErrorCode = errorCode;
+				BeatErrorHandleType senderErrorType = errorType;
+				string senderMessage = message;
+				
 				if(assetBundle != null) {
 					
 					if(string.IsNullOrEmpty(sender.assetName)) {
@@ -125,18 +129,16 @@ public abstract partial class SAAssetBundleLoader : MonoBehaviour
 
 					//返ってきたバンドルから取得できなかった場合は失敗としておく
 					if(asset == null && errorCode == BeatErrorCode.NoError ) {
-						// errorCode and message are reassigned here rather than copied. After one
-						// sender's asset is missing, every later sender in the loop also receives
-						// AssetBundleEmpty, even if its own asset loads.
-						message = Localization.instance.Get("invalid_server_data");
-						errorCode = BeatErrorCode.AssetBundleEmpty;
-						errorType = BeatErrorHandleType.Exceptional;
+						// Only this sender fails; later senders whose assets load still succeed.
+						senderMessage = Localization.instance.Get("invalid_server_data");
+						senderErrorCode = BeatErrorCode.AssetBundleEmpty;
+						senderErrorType = BeatErrorHandleType.Exceptional;
 					}
 				}
 				
 				// Passing cmd as retryInfo lets Retry queue the same url, version, key and
 				// encryption setting again.
-				Result result = new Result(sender, asset, allAssets, sender.obj, cmd, errorCode, errorType, message);
+				Result result = new Result(sender, asset, allAssets, sender.obj, cmd, senderErrorCode, senderErrorType, senderMessage);
 				sender.callback.Invoke(result);
 			}
 		}
@@ -449,7 +451,7 @@ public abstract partial class SAAssetBundleLoader : MonoBehaviour
 					// The downloaded bundle only wraps the data: its TextAsset named EncryptedData
 					// holds the encrypted bytes. The bytes are copied out before Unload(true)
 					// destroys that TextAsset along with the wrapper.
-					byte[] encryptedData = textAsset.bytes;
+					byte[] encryptedData = textAsset != null ? textAsset.bytes : null;
 					www.assetBundle.Unload(true);
 
 					if (encryptedData != null) {
@@ -476,13 +478,13 @@ public abstract partial class SAAssetBundleLoader : MonoBehaviour
 					Debug.LogError( "AssetBundle is null." );
 					Debug.LogError( url + " [bundle version = " + version + "]");
 
-					cmd.www.Dispose();
+					www.Dispose();
 					
 					string msg = Localization.instance.Get( "failed_to_get_data" );
 					cmd.CallSenders(null, cmd, BeatErrorCode.AssetBundleEmpty, BeatErrorHandleType.Fatal, msg);
 				} else {
 					//ダウンロード成功
-					cmd.www.Dispose();
+					www.Dispose();
 					// Callbacks run before Unload(false), so they can still load from the bundle.
 					// Afterwards the bundle is freed, but the assets already loaded stay alive.
 					cmd.CallSenders(assetBundle, cmd, BeatErrorCode.NoError, BeatErrorHandleType.NotError, string.Empty);

@@ -48,16 +48,19 @@ public class SAStreamingAudio : MonoBehaviour {
 			if(www.error != null)
 			{
 				Debug.Log("############### ERROR!");
-				// An error only ends the wait loop; the code after the loop still starts playback
-				// and sets loadCompleted.
+				// An error ends the wait loop; the check after the loop then stops without playing.
 				break;
 			}
-			elapsedTime += Time.deltaTime;
+			elapsedTime += 0.1f;
 			if(!_audio.isPlaying && elapsedTime > 4f && _audio.clip.isReadyToPlay)
 			{
 					_audio.Play();
 					Debug.Log ("******************* START PLAY1");
 			}
+		}
+		if(www.error != null)
+		{
+			yield break;
 		}
 		Debug.Log ("******************* LOAD COMPLETE");
 		if(!_audio.isPlaying)

@@ -43,7 +43,7 @@ public class TipsList : BeatAPIResponse
 	public override BeatAPIResponse CreateFromCache(string id)
 	{
 		// キャッシュからレスポンスを生成する。
-		var response = BeatCache.GetPlayItemList();
+		var response = BeatCache.GetTipsList();
 		return response;
 	}
 

@@ -90,7 +90,7 @@ public class UserInfo : BeatAPIResponse
 	{
 		// 名前が"all"(大文字小文字問わず)の場合はすべてを返す
 		if (name.ToUpper () == "ALL") {
-			return cards;
+			return cards == null ? null : cards.OrderByDescending (n => n.level);
 		}
 		
 		if (cards == null) {
@@ -181,7 +181,7 @@ public class UserInfo : BeatAPIResponse
 	{
 		get
 		{
-			return CardCount == sum_card_box;
+			return CardCount >= sum_card_box;
 		}
 	}
 

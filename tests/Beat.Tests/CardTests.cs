@@ -45,10 +45,10 @@ public class CardTests : Fixture
 			.Concat(Object.FindObjectsOfType(typeof(AddingCard)).Cast<AddingCard>().Select(a => a.Card.card_id.ToString())));
 	}
 
-	/// <summary>The box a player's cards should fill: each in the server's order, NEW but card 1, then empty slots.</summary>
+	/// <summary>The box a player's cards should fill: highest level first (else the server's order), NEW but card 1, then empty slots.</summary>
 	static string BoxOf(UserInfo user)
 	{
-		return string.Join(" ", user.cards.Select(c => "card_" + c.card_id + (c.user_card_id > 1 ? "!" : "")).Concat(Enumerable.Repeat("-", user.sum_card_box - user.cards.Length)));
+		return string.Join(" ", user.cards.OrderByDescending(c => c.level).Select(c => "card_" + c.card_id + (c.user_card_id > 1 ? "!" : "")).Concat(Enumerable.Repeat("-", user.sum_card_box - user.cards.Length)));
 	}
 
 	static void LoadCardBox(string grid)
@@ -112,7 +112,7 @@ public class CardTests : Fixture
 		UserInfo user = Player(1);
 		Api("cards/evolute?base_card_id=2&children_card_id[]=" + user.cards.First(c => c.card_id == 4).user_card_id);
 		LoadCardBox(BoxOf(User()));
-		Run("tap CardItem(Clone)#2", "wait 0.5");
+		Run("tap CardItem(Clone)#1", "wait 0.5");
 		Assert.Equal(new[] { "2", "3", "0", "はじまりのビート" }, new[] { "Level", "Bonus", "NextExp", "MusicTitle" }.Select(n => Label("InfoBox/" + n)));
 		Assert.True(WaitFor(() => Image("CardDetail/Window/CardImage") == "card_3_original", 3));
 		Assert.Null(Commands.Find("EvolutionPickButton"));
