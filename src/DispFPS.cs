@@ -44,7 +44,10 @@ public class DispFPS : MonoBehaviour
 			string fpsString = System.String.Format("{0:F2} FPS",fps);
 			fpsTextLabel.text = fpsString;
 
-			gameObject.guiText.material.color = Color.white;
+			if (gameObject.guiText)
+			{
+				gameObject.guiText.material.color = Color.white;
+			}
 
 			timeleft     = updateInterval;
 			accum        = 0.0F;

@@ -161,6 +161,14 @@ public class EffectManager : MonoBehaviour
 				layer.OriScaleXMin = -Mathf.Abs(layer.OriScaleXMin);
 			}
 		}
+		else
+		{
+			foreach (EffectLayer layer in layers)
+			{
+				layer.OriScaleXMax = Mathf.Abs(layer.OriScaleXMax);
+				layer.OriScaleXMin = Mathf.Abs(layer.OriScaleXMin);
+			}
+		}
 
 		//スケール変更処理
 		if (!use && sizeRatio != 1)

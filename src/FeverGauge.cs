@@ -41,5 +41,6 @@ public class FeverGauge : MonoBehaviour {
         {
             gauge.gameObject.SetActive(false);
         }
+        _currentFever = 0;
     }
 }

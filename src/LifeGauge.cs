@@ -14,7 +14,7 @@ public class LifeGauge : MonoBehaviour {
         Reset();    
         maxLife = maxLife_;
         redThreashold = redThreashold_;
-        _lifesPerIndex = maxLife/gauges.Length;
+        _lifesPerIndex = (float)maxLife/gauges.Length;
         
         Set(maxLife);
     }
@@ -65,5 +65,6 @@ public class LifeGauge : MonoBehaviour {
         {
             gauge.gameObject.SetActive(false);
         }
+        _currentLife = 0;
     }
 }

@@ -121,6 +121,7 @@ public class OneQuadMesh : MonoBehaviour
 	void OnDestroy()
 	{
 		GetComponent<MeshFilter>().mesh = null;
+		Destroy(mesh);
 		mesh = null;
 		this.newVertices = null;
 		this.newUV = null;

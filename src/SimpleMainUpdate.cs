@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Collections.Generic;
 
@@ -690,12 +691,12 @@ public class SimpleMainUpdate : MonoBehaviour {
 					}
 					else if (items[0] == "bpm") {
 						Debug.Log("BPM:" + items[1]);
-						m_MusicBPM = float.Parse(items[1]);
+						m_MusicBPM = float.Parse(items[1], CultureInfo.InvariantCulture);
 					}
 					else if (items[0] == "marginTop") {
 					}
 					else if (items[0] == "ofsTime") {
-						m_MusicalScoreOffsetTime = float.Parse(items[1]);
+						m_MusicalScoreOffsetTime = float.Parse(items[1], CultureInfo.InvariantCulture);
 					}
 					else if (items[0] == "num") {
 						m_MusicalScoreNoteNum = int.Parse(items[1]);
@@ -714,15 +715,15 @@ public class SimpleMainUpdate : MonoBehaviour {
 						ScoreNoteType type = (ScoreNoteType)System.Enum.Parse(typeof(ScoreNoteType),items[5]);
                         if (type == ScoreNoteType.TempoChange)
                         {
-						    m_BPMData[bpmIndex].time = float.Parse(items[7]);
-						    double bpm = double.Parse(items[11]);
+						    m_BPMData[bpmIndex].time = float.Parse(items[7], CultureInfo.InvariantCulture);
+						    double bpm = double.Parse(items[11], CultureInfo.InvariantCulture);
 						    m_BPMData[bpmIndex].nextBPM = (float)bpm;
 						    Debug.Log("SetTempoChange:" + m_BPMData[bpmIndex].time + "/" + m_BPMData[bpmIndex].nextBPM);
 						    bpmIndex++;
                         }
                         else
                         {
-						    SetNoteData(m_MusicalScore, index, int.Parse(items[3]), type, int.Parse(items[7]),float.Parse(items[9]),float.Parse(items[11]),int.Parse(items[13]));
+						    SetNoteData(m_MusicalScore, index, int.Parse(items[3]), type, int.Parse(items[7]),float.Parse(items[9], CultureInfo.InvariantCulture),float.Parse(items[11], CultureInfo.InvariantCulture),int.Parse(items[13]));
 						    index++;
                         }
 					}
@@ -1185,6 +1186,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 							}
 						}
 
+						m_TouchCalcInfoTbl[j].beforeTouchPosition = m_TouchCalcInfoTbl[j].nowTouchPosition;
 						m_TouchCalcInfoTbl[j].nowTouchPosition = m_TouchData[m_TouchCalcInfoTbl[j].updateTouchDataIndex].position;
 
 						if (m_TouchCalcInfoTbl[j].flickedPosition.x < m_TouchCalcInfoTbl[j].nowTouchPosition.x) {
@@ -1225,7 +1227,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 						} else if (m_TouchCalcInfoTbl[j].nextWaveWay == -1) {
 							if (m_NowPlayTime - m_TouchCalcInfoTbl[j].lastWaveTime <= m_WaveLimitTime) {
 								if (m_TouchCalcInfoTbl[j].beforeTouchPosition.x - m_TouchCalcInfoTbl[j].nowTouchPosition.x >= 0) {
-									m_TouchCalcInfoTbl[j].wavePoint += m_TouchCalcInfoTbl[j].wavedPosition.x - m_TouchCalcInfoTbl[j].nowTouchPosition.x;
+									m_TouchCalcInfoTbl[j].wavePoint += m_TouchCalcInfoTbl[j].beforeTouchPosition.x - m_TouchCalcInfoTbl[j].nowTouchPosition.x;
 								}
 								if (m_TouchCalcInfoTbl[j].wavePoint >= Screen.width * m_WaveThreshold) {
 									Debug.Log("WAVE Way LEFT");
@@ -1849,7 +1851,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 									if (m_MusicalScore[i].slideToIndex != -1) {
 										NoteObjectCacheDequeue(i,NoteObjectType.Main,NoteModel_Slide,calcPos1,Quaternion.identity,NoteModel_Slide.transform.localScale);
 									} else {
-										NoteObjectCacheDequeue(i,NoteObjectType.Main,NoteModel_Shot,calcPos1,Quaternion.identity,NoteModel_Slide.transform.localScale);
+										NoteObjectCacheDequeue(i,NoteObjectType.Main,NoteModel_Shot,calcPos1,Quaternion.identity,NoteModel_Shot.transform.localScale);
 									}
 								} else {
 									NoteObjectCacheDequeue(i,NoteObjectType.Main,NoteModel_Flick,calcPos1,Quaternion.identity, NoteModel_Flick.transform.localScale);

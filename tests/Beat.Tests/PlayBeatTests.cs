@@ -1,3 +1,4 @@
+using System.Globalization;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -81,7 +82,14 @@ public class PlayBeatTests : Fixture
 	[Fact]
 	public void KeysOnTimeAreExcellentAndTheClipsEndHandsTheResultOn()
 	{
-		Play(2.3f, "Shot 0 0.5", "Shot 1 1.0", "Shot 2 1.5");
+		// The chart reads the same on a device whose language writes decimals with a comma.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			Play(2.3f, "Shot 0 0.5", "Shot 1 1.0", "Shot 2 1.5");
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 		Assert.Equal(4, (int)User()["stamina"]);
 		Run("tap FeverLeft/FeverButton");
 		At(0.5f, "key Z down", "key Z up");

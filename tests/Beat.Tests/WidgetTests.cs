@@ -52,6 +52,16 @@ public class WidgetTests : Fixture
 		Run("tap FeverLeft/FeverButton", "wait 1");
 		Assert.InRange(Fill("FeverFill"), 0.85f, 0.95f);
 		Assert.Contains("Fever: \"FEVER\" color ff00d1", Run("show"));
+		// The touch effect is mirrored on the left only: played again on the right, it is not.
+		Assert.True(TouchEffectScale() < 0f);
+		PlayFromMainMenu(true);
+		Run("tap FeverRight/FeverButton");
+		Assert.True(TouchEffectScale() > 0f);
+	}
+
+	static float TouchEffectScale()
+	{
+		return Engine.SceneObjects.Single(g => g.name == "Fever_Touch(Clone)").GetComponentsInChildren<EffectLayer>(true)[0].OriScaleXMax;
 	}
 
 	[Fact]
@@ -93,6 +103,12 @@ public class WidgetTests : Fixture
 		Assert.Contains("FPS: \"60.00 FPS\"", Run("show"));
 		Application.targetFrameRate = 30;
 		Assert.Contains("FPS: \"30.00 FPS\"", Run("wait 1.1", "show"));
+		// A label with no legacy GUI text beside it counts as well.
+		var label = new GameObject("PlainFPS").AddComponent<UILabel>();
+		label.gameObject.AddComponent<DispFPS>().fpsTextLabel = label;
+		Run("wait 1.1");
+		Assert.Equal("30.00 FPS", label.text);
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
 	[Fact]
