@@ -50,7 +50,7 @@ public class AddingCard : MonoBehaviour
 	
 	public Texture2D MainTexture {
 		get {
-			return _uiTexture.mainTexture as Texture2D;
+			return _uiTexture != null ? _uiTexture.mainTexture as Texture2D : null;
 		}
 	}
 }

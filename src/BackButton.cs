@@ -43,7 +43,7 @@ public class BackButton : MonoBehaviour
 	void Update()
 	{
 		if (Application.platform == RuntimePlatform.Android) {
-        	if (Input.GetKey(KeyCode.Escape)) {
+        	if (Input.GetKeyDown(KeyCode.Escape)) {
 				OnClick();
 			}
     	}

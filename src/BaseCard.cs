@@ -46,14 +46,15 @@ public class BaseCard : MonoBehaviour
 		
 		// The image stays hidden until the loader callback supplies a texture, so an earlier
 		// card's picture is not shown meanwhile; when the load returns no data it stays hidden.
+		// The card goes with the request, so a late callback for a card no longer set is ignored.
 		cardImage.enabled = false;
 		BeatAssetBundleLoader.Instance.LoadCardImage(LoadCardImageCallback, Card.card_id,
-			(int)cardInfo.last_changed_time_original, null);
+			(int)cardInfo.last_changed_time_original, Card);
 	}
 	
 	private void LoadCardImageCallback(SAAssetBundleLoader.Result result)
 	{
-		if (result.data != null) {
+		if (result.data != null && result.obj == Card) {
 			cardImage.mainTexture = result.data as Texture2D;
 			cardImage.enabled = true;
 		}

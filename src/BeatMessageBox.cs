@@ -148,7 +148,7 @@ public class BeatMessageBox : NGUIExMessageBox
 		ButtonType buttonType = ConvertFrom (response.ErrorType);
 		
 		string message = response.Message + "\nCODE:" + response.ErrorCode;
-		ShowPanel (buttonType, response.Message, errorColor);
+		ShowPanel (buttonType, message, errorColor);
 		
 	}
 	
@@ -260,6 +260,7 @@ public class BeatMessageBox : NGUIExMessageBox
 	
 	public override void ShowPanel (string message, string color = null)
 	{
+		ResetParams ();
 		ShowPanel (ButtonType.Close, message, color);
 	}
 		

@@ -135,7 +135,12 @@ public class MessageDetailController : SceneController
         if (response.Success)
         {
             GetPresentResult result = response as GetPresentResult;
-            LoadPresentItemImage(result.shop_item_id, result.cards);
+            if (!LoadPresentItemImage(result.shop_item_id, result.cards))
+            {
+                messageLabel.gameObject.SetActive(true);
+                messageLabel.transform.MoveLocalPositionY(cardImage.transform.localScale.y);
+                NGUIExUILoading.Close(true);
+            }
         }
         else
         {

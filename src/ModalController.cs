@@ -97,7 +97,7 @@ public class ModalController : MonoBehaviour
         {
             this.SetDisabled();
         }
-        if (destroyOnTransitionEnd)
+        if (reverse && destroyOnTransitionEnd)
         {
             Destroy(NGUITools.GetRoot(this.gameObject));
         }

@@ -97,6 +97,7 @@ public class ModalManager : MonoBehaviour
 			else
 			{
 				Destroy(obj);
+				_popups.Add(null);
 			}
 		}
 	}

@@ -213,7 +213,7 @@ public class MyPageController : SceneController {
             playButton.Activate(StaminaManager.Instance.Stamina.stamina > 0);
         }
 
-        if (Input.GetKey(KeyCode.Escape)) {
+        if (Input.GetKeyDown(KeyCode.Escape)) {
             BeatMessageBox.Show(Localization.instance.Get("inquiry_quit_app"), BeatMessageBox.ButtonType.YesNo, gameObject);
         }
 

@@ -13,7 +13,7 @@ public class NGUIExSpriteChanger : MonoBehaviour {
 
 	void Awake()
 	{
-		if(sprites != null)
+		if(sprites != null && sprites.Length > defaultActiveSpriteIndex)
 		{
 			Reset ();
 			sprites[defaultActiveSpriteIndex].gameObject.SetActive (true);

@@ -25,7 +25,7 @@ public class NGUIExStringSelectableSlider : MonoBehaviour {
 		var numberOfSteps = GetComponent<UISlider>().numberOfSteps;
 		// 0.5 * (5 - 1) = 2 maps back to index 2. An index with no matching string leaves the
 		// label unchanged but is still sent.
-		var index = (int)(stepValue * (numberOfSteps - 1));
+		var index = Mathf.RoundToInt(stepValue * (numberOfSteps - 1));
 		if(values.Length > index)
 		{
 			label.text = values[index];

@@ -10,7 +10,7 @@ public class NGUIExUIGrid : UIGrid
 		{
 			int count = this.transform.childCount;
 			if(count > 0){
-				int lineCount = Mathf.FloorToInt(count / (float)maxPerLine);
+				int lineCount = Mathf.CeilToInt(count / (float)maxPerLine);
 				return lineCount * cellHeight;
 			}else{
 				return 0;

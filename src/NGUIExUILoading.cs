@@ -142,7 +142,7 @@ public class NGUIExUILoading : MonoBehaviour
 			return;
 		}
 
-		if(!IsShow){
+		if(transform.localPosition != showPosition){
 			return;
 		}
 

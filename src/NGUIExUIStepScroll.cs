@@ -319,6 +319,7 @@ public class NGUIExUIStepScroll : MonoBehaviour {
 				}
 			}
 			
+			_totalDragAmount = _elapsedTime = 0;
 			_dragging = false;
 			NotifySelect();
 		}

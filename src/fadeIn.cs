@@ -38,9 +38,11 @@ public class fadeIn : MonoBehaviour {
 		if( nowFadeIn)
 		{
 			if(awakeToStart) {
-				// Each OnGUI call subtracts deltaTime/fadeTime; with fadeTime 0.5 and deltaTime
-				// 0.02 that is 0.04.
-				alphaRate -= (1/fadeTime)*Time.deltaTime;
+				// OnGUI runs for several events a frame; each repaint subtracts deltaTime/fadeTime,
+				// with fadeTime 0.5 and deltaTime 0.02 that is 0.04.
+				if(Event.current.type == EventType.Repaint) {
+					alphaRate -= (1/fadeTime)*Time.deltaTime;
+				}
 				//alphaRateがもし0以下になったらここで終わる
 				if(alphaRate <= 0)
 				{

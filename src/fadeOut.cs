@@ -52,7 +52,10 @@ public class fadeOut : MonoBehaviour {
 	{
 		if( nowFadeOut)
 		{
-			alphaRate += (1/fadeTime)*Time.deltaTime;
+			// OnGUI runs for several events a frame; the alpha rises once a frame, on repaint.
+			if(Event.current.type == EventType.Repaint) {
+				alphaRate += (1/fadeTime)*Time.deltaTime;
+			}
 			//alphaRateがもし1以上になったらここで終わる
 			if(alphaRate >= 1)
 			{

@@ -60,7 +60,10 @@ namespace UnityEngine
 			RunInvokes();
 			RunCoroutines();
 			Pass("LateUpdate");
-			Pass("OnGUI");
+			foreach (EventType e in new[] { EventType.Layout, EventType.Repaint }) {
+				Event.current = new Event { type = e };
+				Pass("OnGUI");
+			}
 			atEnd = true;
 			RunCoroutines();
 			atEnd = false;

@@ -98,6 +98,15 @@ namespace UnityEngine
 		public Material material = new Material((Shader)null);
 	}
 
+	public enum EventType { Repaint = 7, Layout = 8 }
+
+	/// <summary>The GUI event OnGUI is called for: each frame a layout event, then a repaint.</summary>
+	public sealed class Event
+	{
+		public static Event current { get; internal set; }
+		public EventType type { get; internal set; }
+	}
+
 	/// <summary>Immediate-mode GUI state; with no renderer, DrawTexture draws nothing.</summary>
 	public static class GUI
 	{

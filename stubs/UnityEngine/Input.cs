@@ -74,7 +74,7 @@ namespace UnityEngine
 		class Finger { public int id, taps; public Vector2 pos, last; public bool live, released; }
 		static readonly Dictionary<int, KeyValuePair<float, int>> lastTap = new Dictionary<int, KeyValuePair<float, int>>();
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), hit = new HashSet<KeyCode>();
-		static HashSet<KeyCode> now = new HashSet<KeyCode>();
+		static HashSet<KeyCode> now = new HashSet<KeyCode>(), before = new HashSet<KeyCode>();
 		static readonly List<Finger> fingers = new List<Finger>();
 		static Touch[] frame = new Touch[0];
 		static Vector3 mouse;
@@ -107,6 +107,7 @@ namespace UnityEngine
 			held.Clear();
 			hit.Clear();
 			now.Clear();
+			before.Clear();
 			fingers.Clear();
 			lastTap.Clear();
 			frame = new Touch[0];
@@ -114,6 +115,7 @@ namespace UnityEngine
 
 		internal static void BeginFrame()
 		{
+			before = now;
 			now = new HashSet<KeyCode>(held);
 			now.UnionWith(hit);
 			hit.Clear();
@@ -141,6 +143,7 @@ namespace UnityEngine
 		}
 
 		public static bool GetKey(KeyCode key) { return now.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return now.Contains(key) && !before.Contains(key); }
 
 		public static int touchCount { get { return frame.Length; } }
 		public static Touch GetTouch(int index) { return frame[index]; }

@@ -95,6 +95,9 @@ public class CardTests : Fixture
 
 		Run("tap MemberRightButton", "wait 0.5");
 		Assert.Equal(names[0], Selected());
+		// Drags under the threshold move nothing, however many there are.
+		Run("drag MemberItem(Clone) -30 0", "wait 0.5", "drag MemberItem(Clone) -30 0", "wait 0.5");
+		Assert.Equal(names[0], Selected());
 		// Card 3 was raised to level 2: it leads its member's cards, before card 1.
 		Assert.StartsWith("card_3! card_1 ", Grid() + " ");
 		Assert.Equal(names.Count(n => n == names[0]), Grid().Split(' ').Length);

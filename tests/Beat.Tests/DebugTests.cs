@@ -13,6 +13,8 @@ public class DebugTests : Fixture
 		Run("tap Songs/1", "tap Difficulty/0", "slide HiSpeedSlider 0.5");
 		Assert.Equal("36", Label("HiSpeedLabel"));
 		Run("tap PlayButton");
+		// The screen fades out over half a second before the play loads.
+		Assert.False(WaitFor(() => Application.loadedLevelName == "PlayBeat", 0.4f));
 		Assert.True(WaitFor(() => Application.loadedLevelName == "PlayBeat", 3f));
 		var game = GameObject.Find("MainGameUpdate").GetComponent<SimpleMainUpdate>();
 		Assert.True(WaitFor(() => game.m_MusicEndTime > 0f, 5f));

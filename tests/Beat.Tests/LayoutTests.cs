@@ -133,6 +133,7 @@ public class LayoutTests : Fixture
 		Register();
 		Load("MyPage");
 		Assert.Matches(@"^scene MyPage\nscreen faded 0\.\d\d\n", Run("show"));
+		Assert.Contains("screen faded", Run("wait 0.35", "show"));
 		Assert.DoesNotContain("screen faded", Run("wait 0.6", "show"));
 	}
 
