@@ -153,21 +153,12 @@ public class EffectManager : MonoBehaviour
 
 		EffectLayer[] layers = xffect.GetComponentsInChildren<EffectLayer>();
 
-		if (reverseX)
+		// A reused instance may have been mirrored before: the sign is set on every play.
+		float signX = reverseX ? -1f : 1f;
+		foreach (EffectLayer layer in layers)
 		{
-			foreach (EffectLayer layer in layers)
-			{
-				layer.OriScaleXMax = -Mathf.Abs(layer.OriScaleXMax);
-				layer.OriScaleXMin = -Mathf.Abs(layer.OriScaleXMin);
-			}
-		}
-		else
-		{
-			foreach (EffectLayer layer in layers)
-			{
-				layer.OriScaleXMax = Mathf.Abs(layer.OriScaleXMax);
-				layer.OriScaleXMin = Mathf.Abs(layer.OriScaleXMin);
-			}
+			layer.OriScaleXMax = signX * Mathf.Abs(layer.OriScaleXMax);
+			layer.OriScaleXMin = signX * Mathf.Abs(layer.OriScaleXMin);
 		}
 
 		//スケール変更処理
