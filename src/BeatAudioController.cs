@@ -23,6 +23,7 @@ public class BeatAudioController : MonoBehaviour {
   private MusicList _musicList;
   private int _playMusicId;
   private bool _cacheOnly;
+  private bool _stoppedBGM;
 
   private void Awake() {
     if (BeatUtil.DestroyIfAlreadyExists(gameObject, GetType())) {
@@ -78,6 +79,7 @@ public class BeatAudioController : MonoBehaviour {
     if (_audioSourceBGM == null) {
       return;
     }
+    _stoppedBGM = true;
     _audioSourceBGM.Stop();
   }
 
@@ -95,6 +97,7 @@ public class BeatAudioController : MonoBehaviour {
     _audioSourceBGM.clip = audioClip;
     _audioSourceBGM.loop = false;
     _audioSourceBGM.Play();
+    _stoppedBGM = false;
     while (_audioSourceBGM.isPlaying) {
       yield return 0;
       if (_audioSourceBGM.clip != audioClip) {
@@ -103,9 +106,12 @@ public class BeatAudioController : MonoBehaviour {
       }
     }
 
+    // A one-shot that StopBGM or SetEnabled(false) ended leaves the old clip set but not playing.
     _audioSourceBGM.clip = oldClip;
     _audioSourceBGM.loop = true;
-    _audioSourceBGM.Play();
+    if (!_stoppedBGM && _audioSourceBGM.enabled) {
+      _audioSourceBGM.Play();
+    }
   }
 
   public void PlayBGM(AudioClip audioClip) {

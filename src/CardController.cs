@@ -240,7 +240,7 @@ public class CardController : SceneController {
 
 	void LoadCardImageCallback(SAAssetBundleLoader.Result result)
 	{
-		if(result.data != null && result.obj != null)
+		if(result.data != null && (GameObject)result.obj != null)
 		{
 			GameObject gameObject = (GameObject)result.obj;
 			UITexture uiTexture = gameObject.GetComponentInChildren<UITexture>();

@@ -13,6 +13,7 @@ public class EqualizerGauge : MonoBehaviour {
 
     void Start()
 	{
+        numSamples = Mathf.Max(numSamples, gauges.Length);
         _samples = new float[numSamples];
         _samplesAverage = new float[numSamples];
         Reset();

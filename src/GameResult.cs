@@ -516,6 +516,8 @@ public class GameResult : SceneController
 		}
 		else
 		{
+			_cardDrawn = false;
+			drawCardButton.Activate(true);
 			BeatMessageBox.ShowError(response);
 		}
 	}

@@ -4,6 +4,7 @@ using UnityEngine;
 public class NGUIExThroughRaycastEvent : MonoBehaviour
 {
 	UIDragPanelContents dragContents;
+	bool resendingPress;	//ドラッグ用に送り直したOnPressを親へもう一度渡さない
 
 	void Awake()
 	{
@@ -30,6 +31,7 @@ public class NGUIExThroughRaycastEvent : MonoBehaviour
 
 	void OnPress(bool isPressed)
 	{
+		if(resendingPress)return;
 		Debug.Log("OnPress:"+isPressed);
 		BoxCollider[] boxs = GetColiders();
 		foreach (BoxCollider box in boxs)
@@ -41,7 +43,9 @@ public class NGUIExThroughRaycastEvent : MonoBehaviour
 		
 		if(!isPressed && dragContents != null && !dragContents.enabled){
 			dragContents.enabled = true;
+			resendingPress = true;
 			dragContents.gameObject.SendMessage("OnPress", isPressed, SendMessageOptions.DontRequireReceiver);
+			resendingPress = false;
 		}
 	}
 

@@ -36,7 +36,7 @@ public class NGUIExUILoading : MonoBehaviour
 	void Awake()
 	{
 		_originPosition = this.transform.localPosition;
-		Close(true);
+		ClosePanel(true);
 	}
 
 	void OnEnable() { Instance = this; }
@@ -64,12 +64,13 @@ public class NGUIExUILoading : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// 消して表示しないように。
+	/// 消して表示しないように。表示中のうち最後に登録されたものを消す(読み込み直後のモーダルのものではなく)。
 	/// </summary>
 	public static void Close(bool force = false)
 	{
-		if(Instance != null){
-			Instance.ClosePanel(force);
+		NGUIExUILoading shown = instances.LastOrDefault(loading => loading.transform.localPosition == loading.showPosition);
+		if(shown != null){
+			shown.ClosePanel(force);
 		}
 	}
 	

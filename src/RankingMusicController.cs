@@ -94,7 +94,8 @@ public class RankingMusicController : SceneController
 
     private void LoadMusicImageBundleCallback(SAAssetBundleLoader.Result result)
     {
-        if (result.data != null)
+        // 並べ替えで消えた項目には設定しない
+        if (result.data != null && (GameObject)result.obj != null)
         {
             ((GameObject)result.obj).GetComponent<RankingListItem>().thumbnail.mainTexture =
                 (Texture2D)result.data;

@@ -264,7 +264,8 @@ public class RankingMusicDetailController : SceneController
 
     private void LoadCardImageBundleCallback(SAAssetBundleLoader.Result result)
     {
-        if (result.data != null)
+        // 期間の切り替えで消えた項目には設定しない
+        if (result.data != null && (GameObject)result.obj != null)
         {
             ((GameObject)result.obj).GetComponent<RankingItem>().thumbnail.mainTexture =
                 (Texture2D)result.data;

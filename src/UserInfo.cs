@@ -429,23 +429,24 @@ public class Stamina : BeatAPIResponse
 	
 	public static Stamina Create(WWW www)
 	{
-		var result = Create(www.text);
-		result.ReadResponseResult(www);
-		return result;
+		var st = Create(www.text);
+		st.ReadResponseResult(www);
+		if (st.Success) {
+			UserInfo info = BeatCache.GetUserInfo();
+			if(info != null) {
+				info.UpdateStamina(st);
+				BeatCache.SetUserInfo(info.ToJsonString());
+			}
+			
+			// スタミナ回復バグ(#1968)
+			StaminaManager.Instance.Stamina = new Stamina (st.stamina, st.next_stamina_recovery_time);
+		}
+		return st;
 	}
 	
 	public static Stamina Create(string jsonText)
 	{
 		Stamina st = JsonMapper.ToObject<Stamina>(jsonText);
-		UserInfo info = BeatCache.GetUserInfo();
-		if(info != null) {
-			info.UpdateStamina(st);
-			BeatCache.SetUserInfo(info.ToJsonString());
-		}
-		
-		// スタミナ回復バグ(#1968)
-		StaminaManager.Instance.Stamina = new Stamina (st.stamina, st.next_stamina_recovery_time);
-
 		return st;
 	}
 

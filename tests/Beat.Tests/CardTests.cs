@@ -54,9 +54,11 @@ public class CardTests : Fixture
 	static void LoadCardBox(string grid)
 	{
 		Load("Card");
+		// The box is built behind its own loading overlay, which closes once every slot is there.
+		Assert.True(WaitFor(() => Show.Hidden(Commands.Find("UI Root/Loading"))));
+		Assert.Equal(grid.Split(' ').Length, Object.FindObjectsOfType(typeof(CardItem)).Length);
 		WaitFor(() => Grid() == grid);
 		Assert.Equal(grid, Grid());
-		Assert.False(NGUIExUILoading.IsShow);
 	}
 
 	static string Image(string name)
@@ -77,6 +79,10 @@ public class CardTests : Fixture
 		LoadCardBox("card_1 card_3! - - - - - - - -");
 		Assert.Equal(new[] { "2", "10" }, new[] { Label("CardCount"), Label("CardBoxCount") });
 		LoadCardBox("card_1 card_3 - - - - - - - -");
+		// Another player on this phone, with my card alone.
+		BeatCache.ClearUserInfo();
+		Register();
+		LoadCardBox("card_1 - - - - - - - - -");
 	}
 
 	[Fact]

@@ -158,7 +158,9 @@ public class MyPageTests : Fixture
 		Assert.True(StaminaManager.Instance.Stamina.minashi);
 		BeatPrefs.SetSessionId("unknown");
 		Assert.True(WaitFor(() => Regex.Matches(log.ToString(), "users/stamina").Count == 1, 4));
-		Assert.True(WaitFor(() => StaminaManager.Instance.Stamina.stamina != 3, 2));
+		// The failed answer leaves the recovered pip as it was.
+		Assert.True(WaitFor(() => log.ToString().Contains("Retry Start"), 2));
+		Assert.Equal(3, StaminaManager.Instance.Stamina.stamina);
 		BeatPrefs.SetSessionId(sid);
 		Assert.True(WaitFor(() => !StaminaManager.Instance.Stamina.minashi && StaminaManager.Instance.Stamina.stamina == 2, 6));
 	}
