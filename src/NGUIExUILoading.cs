@@ -68,7 +68,7 @@ public class NGUIExUILoading : MonoBehaviour
 	/// </summary>
 	public static void Close(bool force = false)
 	{
-		NGUIExUILoading shown = instances.LastOrDefault(loading => loading.transform.localPosition == loading.showPosition);
+		NGUIExUILoading shown = instances.LastOrDefault(loading => loading.IsPanelShow);
 		if(shown != null){
 			shown.ClosePanel(force);
 		}
@@ -83,6 +83,11 @@ public class NGUIExUILoading : MonoBehaviour
 	bool IsPanelTipsEnabled
 	{
 		get{ return tips.gameObject.activeSelf; }
+	}
+
+	bool IsPanelShow
+	{
+		get{ return transform.localPosition == showPosition; }
 	}
 
 	/// <summary>
@@ -143,7 +148,7 @@ public class NGUIExUILoading : MonoBehaviour
 			return;
 		}
 
-		if(transform.localPosition != showPosition){
+		if(!IsPanelShow){
 			return;
 		}
 
@@ -172,6 +177,6 @@ public class NGUIExUILoading : MonoBehaviour
 	/// </summary>
 	public static bool IsShow
 	{
-		get{ return Instance != null ? Instance.transform.localPosition == Instance.showPosition : false; }
+		get{ return Instance != null ? Instance.IsPanelShow : false; }
 	}
 }

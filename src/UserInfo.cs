@@ -429,19 +429,19 @@ public class Stamina : BeatAPIResponse
 	
 	public static Stamina Create(WWW www)
 	{
-		var st = Create(www.text);
-		st.ReadResponseResult(www);
-		if (st.Success) {
+		var result = Create(www.text);
+		result.ReadResponseResult(www);
+		if (result.Success) {
 			UserInfo info = BeatCache.GetUserInfo();
 			if(info != null) {
-				info.UpdateStamina(st);
+				info.UpdateStamina(result);
 				BeatCache.SetUserInfo(info.ToJsonString());
 			}
 			
 			// スタミナ回復バグ(#1968)
-			StaminaManager.Instance.Stamina = new Stamina (st.stamina, st.next_stamina_recovery_time);
+			StaminaManager.Instance.Stamina = new Stamina (result.stamina, result.next_stamina_recovery_time);
 		}
-		return st;
+		return result;
 	}
 	
 	public static Stamina Create(string jsonText)
