@@ -152,8 +152,7 @@ public abstract class BeatAPIResponse : BeatModel
 		// because the version part has no three-digit run.
 		string statusLine = www.responseHeaders["STATUS"];
         Match m = Regex.Match (statusLine, @"\d\d\d");
-        string result = m.Value;
-        return int.Parse(result);
+        return int.Parse(m.Value);
     }
 
     private void ReadStatusCode(int statusCode, string message)

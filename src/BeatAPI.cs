@@ -384,8 +384,8 @@ public class BeatAPI : MonoBehaviour
     public void GetMusicList(Callback callback, bool fromCache, bool showLoading = true)
     {
         // Needs no session; when fromCache is true, the cache may answer instead of the server.
-        var urlFormat = BeatConfig.ApiServer + "musics/list?os=" + OSID;
-        Send<MusicList>(urlFormat, callback, fromCache, null, showLoading);
+        var url = BeatConfig.ApiServer + "musics/list?os=" + OSID;
+        Send<MusicList>(url, callback, fromCache, null, showLoading);
     }
 
     public void GetMusicDetail(int musicId, Callback callback, bool fromCache, bool showLoading = true)
@@ -532,9 +532,9 @@ public class BeatAPI : MonoBehaviour
 
     public void GetTipsList(Callback callback, bool fromCache, bool showLoading = true)
     {
-        var urlFormat = BeatConfig.ApiServer + "tips/list";
+        var url = BeatConfig.ApiServer + "tips/list";
 
         // Needs neither session nor platform; fromCache decides whether a cached list may be used.
-        Send<TipsList>(urlFormat, callback, fromCache, null, showLoading);
+        Send<TipsList>(url, callback, fromCache, null, showLoading);
     }
 }

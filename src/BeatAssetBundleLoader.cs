@@ -11,7 +11,7 @@ public class BeatAssetBundleLoader : SAAssetBundleLoader
 	public static BeatAssetBundleLoader Instance
 	{
 		get {
-			if (mInstance == null && mInstance == null)
+			if (mInstance == null)
 			{
 				GameObject go = new GameObject("_BeatAssetBundleLoader");
 				mInstance = go.AddComponent<BeatAssetBundleLoader>();
@@ -35,8 +35,7 @@ public class BeatAssetBundleLoader : SAAssetBundleLoader
 
 	protected string GenerateUrl(string path, string fileName, string queries)
 	{
-		var url = string.Format("{0}{1}/{2}?{3}", BeatConfig.AssetServer, path, WWW.EscapeURL(fileName), queries);
-		return url;
+		return string.Format("{0}{1}/{2}?{3}", BeatConfig.AssetServer, path, WWW.EscapeURL(fileName), queries);
 	}
 
 	// ゲーム用プレビュー音楽
@@ -90,9 +89,7 @@ public class BeatAssetBundleLoader : SAAssetBundleLoader
 
 		queries = string.Format(queries, WWW.EscapeURL(sid), musicId, (int)BeatOs.IOS, "play");
 		var fileName = GenerateFileName(path, queries);
-		var url = GenerateUrl(path, fileName, queries);
-
-		return url;
+		return GenerateUrl(path, fileName, queries);
 	}
 
 	// ゲーム用プレイ音楽のキャッシュ有無

@@ -14,8 +14,7 @@ public static class BeatCache {
     if (string.IsNullOrEmpty(jsonText)) {
       return null;
     }
-    var userInfo = UserInfo.Create(jsonText);
-    return userInfo;
+    return UserInfo.Create(jsonText);
   }
 
   public static void ClearUserInfo() {
@@ -35,8 +34,7 @@ public static class BeatCache {
     if (string.IsNullOrEmpty(jsonText)) {
       return null;
     }
-    var musicList = MusicList.Create(jsonText);
-    return musicList;
+    return MusicList.Create(jsonText);
   }
 
   public static void SetMusicDetail(string musicId, string jsonText) {
@@ -48,8 +46,7 @@ public static class BeatCache {
     if (string.IsNullOrEmpty(jsonText)) {
       return null;
     }
-    var musicDetail = MusicDetail.Create(jsonText);
-    return musicDetail;
+    return MusicDetail.Create(jsonText);
   }
 
   public static void SetCoinList(string jsonText) {
@@ -61,8 +58,7 @@ public static class BeatCache {
     if (string.IsNullOrEmpty(jsonText)) {
       return null;
     }
-    var coinList = CoinList.Create(jsonText);
-    return coinList;
+    return CoinList.Create(jsonText);
   }
 
   public static void SetPlayItemList(string jsonText) {
@@ -74,8 +70,7 @@ public static class BeatCache {
     if (string.IsNullOrEmpty(jsonText)) {
       return null;
     }
-    var playItemList = PlayItemList.Create(jsonText);
-    return playItemList;
+    return PlayItemList.Create(jsonText);
   }
 
   public static void SetCardList(string jsonText) {
@@ -87,8 +82,7 @@ public static class BeatCache {
     if (string.IsNullOrEmpty(jsonText)) {
       return null;
     }
-    var cardList = CardList.Create(jsonText);
-    return cardList;
+    return CardList.Create(jsonText);
   }
 
   public static void SetCardDetail(string cardId, string jsonText) {
@@ -100,8 +94,7 @@ public static class BeatCache {
     if (string.IsNullOrEmpty(jsonText)) {
       return null;
     }
-    var cardDetail = CardDetail.Create(jsonText);
-    return cardDetail;
+    return CardDetail.Create(jsonText);
   }
 
   public static void SetShopItemList(string shopsId, string jsonText) {
@@ -117,8 +110,7 @@ public static class BeatCache {
     if (string.IsNullOrEmpty(jsonText)) {
       return null;
     }
-    var shopItemList = ShopItemList.Create(jsonText);
-    return shopItemList;
+    return ShopItemList.Create(jsonText);
   }
 
   public static void SetShopItemDetail(string shopItemId, string jsonText) {
@@ -130,8 +122,7 @@ public static class BeatCache {
     if (string.IsNullOrEmpty(jsonText)) {
       return null;
     }
-    var shopItemDetail = ShopItemDetail.Create(jsonText);
-    return shopItemDetail;
+    return ShopItemDetail.Create(jsonText);
   }
 
   public static void SetMessageList(string jsonText) {
@@ -143,8 +134,7 @@ public static class BeatCache {
     if (string.IsNullOrEmpty(jsonText)) {
       return null;
     }
-    var messageList = MessageList.Create(jsonText);
-    return messageList;
+    return MessageList.Create(jsonText);
   }
 
   public static void SetTipsList(string jsonText) {
@@ -156,8 +146,7 @@ public static class BeatCache {
     if (string.IsNullOrEmpty(jsonText)) {
       return null;
     }
-    var tipsList = TipsList.Create(jsonText);
-    return tipsList;
+    return TipsList.Create(jsonText);
   }
 
 }

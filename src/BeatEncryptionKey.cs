@@ -63,23 +63,23 @@ public class BeatEncryptionKey : MonoBehaviour {
     }
 
     TextAsset mainAsset = (TextAsset)loaderResult.data;
-    string jsonText = mainAsset.text;
+    string keyText = mainAsset.text;
 
     // Parsing
     char[] cs = { '\r', '\n' };
-    string[] kids = jsonText.Split(cs, StringSplitOptions.RemoveEmptyEntries);
-    if (kids.Length < 2) {
-      Debug.LogError("invalid format: " + jsonText);
+    string[] lines = keyText.Split(cs, StringSplitOptions.RemoveEmptyEntries);
+    if (lines.Length < 2) {
+      Debug.LogError("invalid format: " + keyText);
       return;
     }
 
     char[] divs = { ',' };
-    string[] keys = kids[0].Split(divs);
+    string[] keys = lines[0].Split(divs);
     foreach (string k in keys) {
       encryptionKey.Add(byte.Parse(k));
     }
 
-    string[] ivs = kids[1].Split(divs);
+    string[] ivs = lines[1].Split(divs);
     foreach (string iv in ivs) {
       encryptionIV.Add(byte.Parse(iv));
     }

@@ -18,8 +18,7 @@ public static class BeatPrefs
 
 	public static string GetSessionId ()
 	{
-		string sessionId = ZDatabase.instance.ReadEncString ("session_id");
-		return sessionId;
+		return ZDatabase.instance.ReadEncString ("session_id");
 	}
 	
 	public static bool ExistsSessionId ()

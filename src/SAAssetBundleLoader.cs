@@ -230,16 +230,16 @@ public abstract partial class SAAssetBundleLoader : MonoBehaviour
 	/// </summary>
 	public void CancelAllQueue()
 	{
-		foreach(Queue<LoadCommand> command in _loadCommands) {
-			if(command == null) {
+		foreach(Queue<LoadCommand> queue in _loadCommands) {
+			if(queue == null) {
 				continue;
 			}
 			
-			foreach(LoadCommand c in command) {
+			foreach(LoadCommand c in queue) {
 				c.ClearSenders();
 				c.isCanceled = true;
 			}
-			command.Clear();
+			queue.Clear();
 		}
 		
 		foreach(LoadCommand command in _currentCommands) {

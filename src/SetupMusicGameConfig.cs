@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class SetupMusicGameConfig : MonoBehaviour
 {
-    public float m_Calibration = -0.2f;
+    public float m_Calibration = m_CalibrationDefault;
     public const float m_CalibrationDefault = -0.2f;
 
     public string m_MusicName;

@@ -135,8 +135,7 @@ public class ShopItemList : BeatAPIResponse
 	public override BeatAPIResponse CreateFromCache(string id)
 	{
 		// キャッシュからレスポンスを生成する。
-		var response = BeatCache.GetShopItemList(id);
-		return response;
+		return BeatCache.GetShopItemList(id);
 	}
 
 	private int[] ReadShopIds()

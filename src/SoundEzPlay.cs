@@ -19,8 +19,7 @@ public class SoundEzPlay : MonoBehaviour {
 	public	float	GetNowTime(){
 		// Sample position divided by clip frequency gives seconds; 88200 samples at 44100 Hz is
 		// 2.0.
-		float nowTime = (float)audioSrcObj.timeSamples/(float)audioSrcObj.clip.frequency;
-		return nowTime;
+		return (float)audioSrcObj.timeSamples/(float)audioSrcObj.clip.frequency;
 	}
 
 	public	float	GetStartTime(){return startTime;}
@@ -56,16 +55,15 @@ public class SoundEzPlay : MonoBehaviour {
 		myName=string.Empty;
 		bAutoDestroy=sw;
 		
-		AudioClip clip = audioClip;
-		audioSrcObj.clip=clip;
+		audioSrcObj.clip=audioClip;
 		audioSrcObj.time=startTime;
 		audioSrcObj.Play();
-		Debug.Log("play:"+clip.length);
+		Debug.Log("play:"+audioClip.length);
 		if(bAutoDestroy){
-			Destroy( gameObject, clip.length );
+			Destroy( gameObject, audioClip.length );
 		}
 		
-		return clip.length;
+		return audioClip.length;
 	}
 	
 	public	void	Pause( bool sw )	{

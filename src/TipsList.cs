@@ -43,8 +43,7 @@ public class TipsList : BeatAPIResponse
 	public override BeatAPIResponse CreateFromCache(string id)
 	{
 		// キャッシュからレスポンスを生成する。
-		var response = BeatCache.GetTipsList();
-		return response;
+		return BeatCache.GetTipsList();
 	}
 
 	/// <summary>

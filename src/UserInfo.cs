@@ -226,7 +226,7 @@ public class UserInfo : BeatAPIResponse
 	/// </returns>
 	public static float CalcRatioToNextLevel(float point, float nextLevelSumPoint, float currentLevelSumPoint)
 	{
-		return 1.0f - (((float)nextLevelSumPoint - point) / ((float)nextLevelSumPoint - (float)currentLevelSumPoint));
+		return 1.0f - ((nextLevelSumPoint - point) / (nextLevelSumPoint - currentLevelSumPoint));
 	}
 
 	public MyMusic GetMusic(int musicId)
@@ -446,13 +446,12 @@ public class Stamina : BeatAPIResponse
 	
 	public static Stamina Create(string jsonText)
 	{
-		Stamina st = JsonMapper.ToObject<Stamina>(jsonText);
-		return st;
+		return JsonMapper.ToObject<Stamina>(jsonText);
 	}
 
 	public void RecoverOne()
 	{
-		if (!this.minashi && this.stamina < 5) {
+		if (!this.minashi && this.stamina < MaxValue) {
 			Debug.Log("recover stamina tempolary");
 			this.stamina++;
 			this.next_stamina_recovery_time = (uint)SADateTimeUtil.ToUnixTime(DateTime.Now.AddMinutes(RecoveryMinutes));
@@ -514,7 +513,7 @@ public class Stamina : BeatAPIResponse
 		get
 		{
 			TimeSpan remainTime = StaminaRecoveryRemainTime;
-			return string.Format("{0:00}:{1:00}", Mathf.FloorToInt((float)remainTime.TotalMinutes), Mathf.FloorToInt((float)remainTime.Seconds));
+			return string.Format("{0:00}:{1:00}", Mathf.FloorToInt((float)remainTime.TotalMinutes), Mathf.FloorToInt(remainTime.Seconds));
 		}
 	}
 }
@@ -832,8 +831,7 @@ public class MessageDetail : BeatAPIResponse
 
 	public static MessageDetail Create(string jsonText)
 	{
-		MessageDetail detail = JsonMapper.ToObject<MessageDetail>(jsonText);
-		return detail;
+		return JsonMapper.ToObject<MessageDetail>(jsonText);
 	}
 }
 
@@ -1007,8 +1005,7 @@ public class MusicDetail : BeatAPIResponse
 
 	public static MusicDetail Create(string jsonText)
 	{
-		MusicDetail detail = JsonMapper.ToObject<MusicDetail>(jsonText);
-		return detail;
+		return JsonMapper.ToObject<MusicDetail>(jsonText);
 	}
 }
 
