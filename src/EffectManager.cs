@@ -142,8 +142,8 @@ public class EffectManager : MonoBehaviour
 	public XffectComponent PlayEffect(GameObject effect, Vector3 pos, bool reverseX = false, float sizeRatio = 1)
 	{
 		GameObject obj;
-		bool use;
-		use = GetObject(effect, out obj);
+		bool reused;
+		reused = GetObject(effect, out obj);
 
 		obj.transform.parent = gameObject_Camera.gameObject.transform;
 
@@ -162,7 +162,7 @@ public class EffectManager : MonoBehaviour
 		}
 
 		//スケール変更処理
-		if (!use && sizeRatio != 1)
+		if (!reused && sizeRatio != 1)
 		{
 			foreach (EffectLayer layer in layers)
 			{
@@ -275,11 +275,11 @@ public class EffectManager : MonoBehaviour
 		{
 			for (int i = pair.Value.Count - 1; i >= 0; i--)
 			{
-				GameObject gameObject = (GameObject)pair.Value[i];
-				if (gameObject.activeInHierarchy == false)
+				GameObject cachedEffect = (GameObject)pair.Value[i];
+				if (cachedEffect.activeInHierarchy == false)
 				{
-					pair.Value.Remove(gameObject);
-					Destroy(gameObject);
+					pair.Value.Remove(cachedEffect);
+					Destroy(cachedEffect);
 				}
 			}
 		}

@@ -116,8 +116,8 @@ public class GameResult : SceneController
 			if (m != null)
 			{
 				ShopController c = m.GetComponent<ShopController>();
-				if( (c as ShopController).IsUpdateUserInfo ){
-					ReloadUserInfoCallback( (c as ShopController).UserInfo);
+				if( c.IsUpdateUserInfo ){
+					ReloadUserInfoCallback( c.UserInfo);
 				}
 			}
 		}
@@ -429,8 +429,8 @@ public class GameResult : SceneController
 	{
 		get
 		{
-			int stamina = int.Parse(staminaFull.text);
-			return (stamina > 0 && StaminaManager.Instance.Stamina.IsEmpty);
+			int staminaFullCount = int.Parse(staminaFull.text);
+			return (staminaFullCount > 0 && StaminaManager.Instance.Stamina.IsEmpty);
 		}
 	}
 

@@ -58,9 +58,9 @@ public class ResultUpdate : MonoBehaviour {
 
 	void OnRetry()
 	{
-		fadeOut component = GetComponent<fadeOut>();
-		component.nextLevel = "PlayBeat";
-		component.StartFadeOut();
+		fadeOut fadeOutObj = GetComponent<fadeOut>();
+		fadeOutObj.nextLevel = "PlayBeat";
+		fadeOutObj.StartFadeOut();
 
 		Destroy(m_ResultData.gameObject);
 		m_ResultData = null;
@@ -68,9 +68,9 @@ public class ResultUpdate : MonoBehaviour {
 
 	void OnHome()
 	{
-		fadeOut component = GetComponent<fadeOut>();
-		component.nextLevel = "MyPage";
-		component.StartFadeOut();
+		fadeOut fadeOutObj = GetComponent<fadeOut>();
+		fadeOutObj.nextLevel = "MyPage";
+		fadeOutObj.StartFadeOut();
 
 		GameObject setupMusicObj = GameObject.Find("SetupMusicalGameConfig");
 		Destroy(setupMusicObj);

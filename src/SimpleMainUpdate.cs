@@ -766,8 +766,8 @@ public class SimpleMainUpdate : MonoBehaviour {
 	}
 
 	private bool LoadMusicData() {
-		GameObject m_SoundEzPlayObj = Instantiate(Resources.Load("Prefabs/SoundEzPlay"), new Vector3(0,0,0), Quaternion.identity) as GameObject;
-		m_SoundEzPlay = m_SoundEzPlayObj.GetComponent<SoundEzPlay>();
+		GameObject soundEzPlayObj = Instantiate(Resources.Load("Prefabs/SoundEzPlay"), new Vector3(0,0,0), Quaternion.identity) as GameObject;
+		m_SoundEzPlay = soundEzPlayObj.GetComponent<SoundEzPlay>();
 		m_equalizer.audioSource = m_SoundEzPlay.audioSrcObj;
 		return true;
 	}
@@ -799,35 +799,35 @@ public class SimpleMainUpdate : MonoBehaviour {
 		ClearNoteData(noteTable,index);
 		noteTable[index].id = id;
 
-		ScoreNoteType type2 = type;
+		ScoreNoteType baseType = type;
 		int flickWay = 0;
-		switch (type2) {
+		switch (baseType) {
 			case ScoreNoteType.ShotL:
 				flickWay = -1;
-				type2 = ScoreNoteType.Shot;
+				baseType = ScoreNoteType.Shot;
 			break;
 			case ScoreNoteType.ShotR:
 				flickWay = 1;
-				type2 = ScoreNoteType.Shot;
+				baseType = ScoreNoteType.Shot;
 				break;
 			case ScoreNoteType.NormalL:
 				flickWay = -1;
-				type2 = ScoreNoteType.Normal;
+				baseType = ScoreNoteType.Normal;
 				break;
 			case ScoreNoteType.NormalR:
 				flickWay = 1;
-				type2 = ScoreNoteType.Normal;
+				baseType = ScoreNoteType.Normal;
 				break;
 			case ScoreNoteType.WaveL:
 				flickWay = -1;
-				type2 = ScoreNoteType.Wave;
+				baseType = ScoreNoteType.Wave;
 				break;
 			case ScoreNoteType.WaveR:
 				flickWay = 1;
-				type2 = ScoreNoteType.Wave;
+				baseType = ScoreNoteType.Wave;
 				break;
 		}
-		switch (type2) {
+		switch (baseType) {
 			case ScoreNoteType.Shot:
 				m_TotalJudgeNum++;
 			break;
@@ -836,7 +836,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 				m_TotalJudgeNum += 2;
 			break;
 		}
-		noteTable[index].type = type2;
+		noteTable[index].type = baseType;
 		noteTable[index].flickWay = flickWay;
 		noteTable[index].lane = lane;
 		noteTable[index].time = time;
@@ -858,8 +858,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 
 	void UpdateGame() {
 		//ステートがゲームアップデートの時
-		float nowplaytime = m_SoundEzPlay.GetNowTime();
-		m_NowPlayTime = nowplaytime;//現在の曲の再生時間を取得(秒)
+		m_NowPlayTime = m_SoundEzPlay.GetNowTime();//現在の曲の再生時間を取得(秒)
         m_NowPlayTime = m_NowPlayTime + m_JudgeOffset;
 		m_musicPlayTime = m_NowPlayTime;
 		UpdateTouch();
@@ -1015,7 +1014,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 					useXffectFeverFull = eff.PlayEffect(m_EffFeverFull[0],pos,false, m_effectSizeRatio);
 
 					pos = m_EffFeverAnchorLeft.transform.position;
-					XffectComponent rightEff = eff.PlayEffect(m_EffFeverFull[0],pos,true, m_effectSizeRatio);
+					XffectComponent leftEff = eff.PlayEffect(m_EffFeverFull[0],pos,true, m_effectSizeRatio);
 				}
 			}
 		}
@@ -1365,7 +1364,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 										isReleaseJudgeOnly = false;
 									} 
 									if (m_bFeverFlg) {
-										score = (int)((float)score * m_FeverCoefficient);
+										score = (int)(score * m_FeverCoefficient);
 									}
 									AddScore(score);
 								} else if (release == NoteJudgeRank.Good) {
@@ -1375,7 +1374,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 										isReleaseJudgeOnly = false;
 									}
 									if (m_bFeverFlg) {
-										score = (int)((float)score * m_FeverCoefficient);
+										score = (int)(score * m_FeverCoefficient);
 									}
 									AddScore(score);
 								}
@@ -1398,7 +1397,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 								SetJudgeLabel(m_missText);
 								int dscore = m_MusicalScore[i].stockHoldScore;
 								if (m_bFeverFlg) {
-									dscore = (int)((float)dscore * m_FeverCoefficient);
+									dscore = (int)(dscore * m_FeverCoefficient);
 								}
 								AddScore(dscore);	// Miss判定時でも加点
 								Debug.Log("MISS!!");
@@ -1439,7 +1438,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 								LifeDecrease();
 								int dscore = m_MusicalScore[i].stockHoldScore;
 								if (m_bFeverFlg) {
-									dscore = (int)((float)dscore * m_FeverCoefficient);
+									dscore = (int)(dscore * m_FeverCoefficient);
 								}
 								AddScore(dscore);
 								Debug.Log("MISS!!");
@@ -1567,8 +1566,8 @@ public class SimpleMainUpdate : MonoBehaviour {
 									FeverCountUp();
 
 									if (m_bFeverFlg) {
-										exScore = (int)((float)exScore * m_FeverCoefficient);
-										lastScore = (int)((float)lastScore * m_FeverCoefficient);
+										exScore = (int)(exScore * m_FeverCoefficient);
+										lastScore = (int)(lastScore * m_FeverCoefficient);
 									}
 									AddScore(exScore+lastScore);
 									SetResultText(isLaneChange,shotJudge,exScore+lastScore);//リザルト演出出す
@@ -1615,7 +1614,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 										}
 									}
 									if (m_bFeverFlg) {
-										baseScore = (int)((float)baseScore * m_FeverCoefficient);
+										baseScore = (int)(baseScore * m_FeverCoefficient);
 									}
 									AddScore(baseScore);
 									if (IsShotResultScore == false) {
@@ -2379,11 +2378,11 @@ public class SimpleMainUpdate : MonoBehaviour {
 	}
 
 	//入力されたタッチをキャッシュに保持
-	private bool SetTouchInfo(int index,Vector2 position) {
+	private bool SetTouchInfo(int touchID,Vector2 position) {
 		if (m_TouchInfoActiveNum + 1 > m_TouchData.Length) {
 			return false;
 		}
-		m_TouchData[m_TouchInfoActiveNum].id = index;
+		m_TouchData[m_TouchInfoActiveNum].id = touchID;
 		m_TouchData[m_TouchInfoActiveNum].position = position;
 		m_TouchInfoActiveNum++;
 		return true;
@@ -2419,7 +2418,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 		m_SoundEzPlay.Pause(true);
 
 		if (m_CalicrationSlider != null) {
-			m_CalicrationSlider.sliderValue = (((m_JudgeOffset - -0.2f) / m_OffsetScale) + 0.5f);
+			m_CalicrationSlider.sliderValue = (((m_JudgeOffset - SetupMusicGameConfig.m_CalibrationDefault) / m_OffsetScale) + 0.5f);
 			Debug.Log("NowCalib:" + m_JudgeOffset);
 		}
 
@@ -2550,7 +2549,7 @@ public class SimpleMainUpdate : MonoBehaviour {
 	public float m_effectSizeRatio = 0.9f;
 
 	private void EventCalibrationSet(float stepValue) {
-		m_JudgeOffset = ((stepValue - 0.5f) * m_OffsetScale) + -0.2f;
+		m_JudgeOffset = ((stepValue - 0.5f) * m_OffsetScale) + SetupMusicGameConfig.m_CalibrationDefault;
 		Debug.Log(m_JudgeOffset + "sec");
 	}
 }

@@ -62,7 +62,7 @@ public class SimpleMenu : MonoBehaviour {
 		if(PlayerPrefs.HasKey("Calibration"))
 		{
 			Debug.Log("Get");
-			setupConfig.m_Calibration =  (float)PlayerPrefs.GetFloat("Calibration");
+			setupConfig.m_Calibration =  PlayerPrefs.GetFloat("Calibration");
 			Debug.Log(setupConfig.m_Calibration.ToString());
 		}
 		else{

@@ -23,16 +23,16 @@ public class SpriteAnim : MonoBehaviour {
 				if(vertMesh==null) return;
 				
 
-				var vertTemplate = new Vector2[4];	
+				var uvs = new Vector2[4];	
 				// Pixels become UV fractions by dividing by texture size, with y negated;
 				// spriteTop (64, 32) on a 256x128 texture gives (0.25, -0.25).
-				vertTemplate[0] = new Vector2((float)spriteTop.x / material.mainTexture.width,(float)-spriteTop.y / material.mainTexture.height);
-				vertTemplate[1] = new Vector2((float)spriteTop.x / material.mainTexture.width,(float)-spriteBottom.y / material.mainTexture.height);
-				vertTemplate[2] = new Vector2((float)spriteBottom.x / material.mainTexture.width,(float)-spriteTop.y / material.mainTexture.height);
-				vertTemplate[3] = new Vector2((float)spriteBottom.x / material.mainTexture.width,(float)-spriteBottom.y / material.mainTexture.height);
+				uvs[0] = new Vector2(spriteTop.x / material.mainTexture.width,-spriteTop.y / material.mainTexture.height);
+				uvs[1] = new Vector2(spriteTop.x / material.mainTexture.width,-spriteBottom.y / material.mainTexture.height);
+				uvs[2] = new Vector2(spriteBottom.x / material.mainTexture.width,-spriteTop.y / material.mainTexture.height);
+				uvs[3] = new Vector2(spriteBottom.x / material.mainTexture.width,-spriteBottom.y / material.mainTexture.height);
 				
 				this.gameObject.renderer.material = material;
-				vertMesh.uv = vertTemplate;
+				vertMesh.uv = uvs;
 
 				Destroy(this);
 					

@@ -25,13 +25,11 @@ public class UIFever : MonoBehaviour {
 	void Update () {
 		if (!m_MainComponent.IsFeverGaugeFull())
 		{
-			UILabel component = GetComponent<UILabel>();
-			component.color = deactiveClr;
+			GetComponent<UILabel>().color = deactiveClr;
 		}
 		else
 		{
-			UILabel component = GetComponent<UILabel>();
-			component.color = activeClr;
+			GetComponent<UILabel>().color = activeClr;
 		}
 	}
 }
