@@ -61,8 +61,8 @@ public class AddingCardHolder : MonoBehaviour
 	public bool IsFull {
 		get {
 			// Counts slots including inactive ones, so full means every slot holds a card.
-			AddingCard[] activeCards = base.GetComponentsInChildren<AddingCard>(true);
-			return (activeCards.Length == _myCards.Count);
+			AddingCard[] slots = base.GetComponentsInChildren<AddingCard>(true);
+			return (slots.Length == _myCards.Count);
 		}
 	}
 	

@@ -118,7 +118,7 @@ public class AlbumController : SceneController
 					var cardView = holder.AddCard(card.card_id);
 					
 					// Only owned cards get a thumbnail; the others keep the prefab's look.
-					if (card.got_flag == 1) {
+					if (card.got_flag == CardList.CardInfo.YES_GOT) {
 						thumbnailLoader.LoadCardImageThumb(
 							LoadCardImageCallback,
 							card.card_id,
@@ -164,7 +164,7 @@ public class AlbumController : SceneController
 		CardList.CardInfo cardInfo = _cardList.Get(albumCard.CardId);
 		
 		// Unowned cards open no detail view.
-		if (cardInfo != null && cardInfo.got_flag == 1) {
+		if (cardInfo != null && cardInfo.got_flag == CardList.CardInfo.YES_GOT) {
 			GameObject modal = ModalManager.Instance.GetModal("CardDetail");
 			CardDetailController detailController = modal.GetComponent<CardDetailController>();
 			

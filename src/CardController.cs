@@ -64,10 +64,10 @@ public class CardController : SceneController {
 		if(ModalManager.Instance != null)
 		{
 			// Not changed on Card box shop
-			GameObject gameObject = ModalManager.Instance.GetModal("Shop");
-			if(gameObject != null)
+			GameObject shopModal = ModalManager.Instance.GetModal("Shop");
+			if(shopModal != null)
 			{
-				ShopController shopController = gameObject.GetComponent<ShopController>();
+				ShopController shopController = shopModal.GetComponent<ShopController>();
 				if(shopController.IsUpdateUserInfo)
 				{
 					GetUserInfoCallback(shopController.UserInfo);
@@ -242,8 +242,8 @@ public class CardController : SceneController {
 	{
 		if(result.data != null && (GameObject)result.obj != null)
 		{
-			GameObject gameObject = (GameObject)result.obj;
-			UITexture uiTexture = gameObject.GetComponentInChildren<UITexture>();
+			GameObject cardItem = (GameObject)result.obj;
+			UITexture uiTexture = cardItem.GetComponentInChildren<UITexture>();
 			if(uiTexture != null)
 			{
 				uiTexture.mainTexture = (Texture2D)result.data;
@@ -415,7 +415,7 @@ Debug.Log(card.user_card_id);
 			evolutionAnimation.transform.SetLocalPositionX(-10f);
 
 			// Setting parameters from result
-			ReinforceAnimationController ratController = evolutionAnimation.GetComponent<ReinforceAnimationController>();
+			ReinforceAnimationController reinforceController = evolutionAnimation.GetComponent<ReinforceAnimationController>();
 
 			// UIViewport setting
 			UIViewport viewPort = evolutionAnimation.GetComponentInChildren<UIViewport>();
@@ -427,7 +427,7 @@ Debug.Log(card.user_card_id);
 			int bonus = result.BonusPercentage();
 			float nextLevelMax = result.RatioToNextLevel();
 			float nextLevelCurrent = baseCard.Card.RatioToNextLevel();
-			ratController.Initialize(gameObject, baseCard.MainTexture, addingCardHolder.MainTextures,
+			reinforceController.Initialize(gameObject, baseCard.MainTexture, addingCardHolder.MainTextures,
 			                         baseCardInfo.character_name, baseCard.Card.level, result.card_level,
 			                         bonus, nextLevelMax, nextLevelCurrent);
 
@@ -493,13 +493,13 @@ Debug.Log(card.user_card_id);
 	void OnShowCardBoxShop()
 	{
 		GameObject shop = ModalManager.Instance.ShowModal("Shop");
-		shop.GetComponent<ShopController>().SetShopId(2); // CardBox Shop id is 2
+		shop.GetComponent<ShopController>().SetShopId(ShopId.CardBox);
 	}
 
 	void OnShowCardShop()
 	{
 		GameObject shop = ModalManager.Instance.ShowModal("Shop");
-		shop.GetComponent<ShopController>().SetShopId(5); // Card Shop id is 5
+		shop.GetComponent<ShopController>().SetShopId(ShopId.ExCard);
 	}
 
 	void OnMemberMoveLeft()

@@ -67,7 +67,6 @@ public class CardDetail : BeatAPIResponse
 
 	public static CardDetail Create(string jsonText)
 	{
-		CardDetail response = JsonMapper.ToObject<CardDetail>(jsonText);
-		return response;
+		return JsonMapper.ToObject<CardDetail>(jsonText);
 	}
 }

@@ -258,7 +258,7 @@ public class ItemSelectController : SceneController
 	private void OnMessageBoxShop()
 	{
 		GameObject shopObject = modalManager.GetModal("Shop");
-		shopObject.GetComponent<ShopController>().SetShopId(2);
+		shopObject.GetComponent<ShopController>().SetShopId(ShopId.CardBox);
 		modalManager.ShowModal("Shop");
 	}
 	
@@ -411,47 +411,47 @@ public class ItemSelectController : SceneController
 		}
 		setup = Instantiate(Resources.Load("Prefabs/MusicalGame/SetupMusicalGameConfig")) as GameObject;
 		setup.name = "SetupMusicalGameConfig";
-		SetupMusicGameConfig dt = setup.GetComponent<SetupMusicGameConfig>();
-		dt.m_MusicName = musicTitle.text;
-		dt.m_MusicalScoreLevel = _difficulty;
-		dt.m_HiSpeed = _speed;
-		dt.m_useBonusPlus = useBonusPlus.isChecked;
-		dt.m_useBoostFull = useBoostFull.isChecked;
-		dt.m_bgImages = _playBeatBGImages;
-		dt.m_jacketImage = _playBeatJacketImage;
-		dt.m_bgm = _playBeatAudio;
-		dt.m_musicScore = _playBeatScore;
+		SetupMusicGameConfig setupConfig = setup.GetComponent<SetupMusicGameConfig>();
+		setupConfig.m_MusicName = musicTitle.text;
+		setupConfig.m_MusicalScoreLevel = _difficulty;
+		setupConfig.m_HiSpeed = _speed;
+		setupConfig.m_useBonusPlus = useBonusPlus.isChecked;
+		setupConfig.m_useBoostFull = useBoostFull.isChecked;
+		setupConfig.m_bgImages = _playBeatBGImages;
+		setupConfig.m_jacketImage = _playBeatJacketImage;
+		setupConfig.m_bgm = _playBeatAudio;
+		setupConfig.m_musicScore = _playBeatScore;
 		if (_noteSetting != null) {
 			Debug.Log ("StartPlay: LoadNoteSetting from AssetBundle");
-			dt.m_noteSetting = _noteSetting;
+			setupConfig.m_noteSetting = _noteSetting;
 		}
-		Debug.Log(dt.m_HiSpeed);
+		Debug.Log(setupConfig.m_HiSpeed);
 		if (PlayerPrefs.HasKey("Calibration"))
 		{
 			Debug.Log("Get");
-			dt.m_Calibration = PlayerPrefs.GetFloat("Calibration");
-			Debug.Log(dt.m_Calibration.ToString());
+			setupConfig.m_Calibration = PlayerPrefs.GetFloat("Calibration");
+			Debug.Log(setupConfig.m_Calibration.ToString());
 		}
 		else
 		{
-			dt.m_Calibration = -0.2f;
+			setupConfig.m_Calibration = SetupMusicGameConfig.m_CalibrationDefault;
 		}
-		dt.m_NoteModel_Shot = Resources.Load("Prefabs/2DNoteTest/Note_Basic") as GameObject;
-		dt.m_NoteModel_Slide = Resources.Load("Prefabs/2DNoteTest/Note_Slide_Start") as GameObject;
-		dt.m_NoteModel_SlideBar = Resources.Load("Prefabs/2DNoteTest/Note_SlideBar") as GameObject;
-		dt.m_NoteModel_SlideBar_Disable = Resources.Load("Prefabs/2DNoteTest/Note_SlideBar") as GameObject;
-		dt.m_NoteModel_SlideConnector = Resources.Load("Prefabs/2DNoteTest/Note_Connecter") as GameObject;
-		dt.m_NoteModel_SlideConnector_Disable = Resources.Load("Prefabs/2DNoteTest/Note_Connecter") as GameObject;
-		dt.m_NoteModel_SlideEnd = Resources.Load("Prefabs/2DNoteTest/Note_Slide_End") as GameObject;
-		dt.m_NoteModel_SlideEnd_Disable = Resources.Load("Prefabs/2DNoteTest/Note_Slide_End") as GameObject;
-		dt.m_NoteModel_Wave = Resources.Load("Prefabs/2DNoteTest/Note_Wave_Start") as GameObject;
-		dt.m_NoteModel_WaveBar = Resources.Load("Prefabs/2DNoteTest/Note_SlideWave") as GameObject;
-		dt.m_NoteModel_WaveBar_Disable = Resources.Load("Prefabs/2DNoteTest/Note_SlideWave") as GameObject;
-		dt.m_NoteModel_WaveEnd = Resources.Load("Prefabs/2DNoteTest/Note_WaveEnd") as GameObject;
-		dt.m_NoteModel_WaveEnd_Disable = Resources.Load("Prefabs/2DNoteTest/Note_WaveEnd") as GameObject;
-		dt.m_NoteModel_Flick = Resources.Load("Prefabs/2DNoteTest/Note_Flick") as GameObject;
-		dt.m_NoteModel_FlickMark = Resources.Load("Prefabs/2DNoteTest/Cursor_Flick") as GameObject;
-		dt.m_LaneModel = Resources.Load("Prefabs/GM_Field/Field_LaneLine") as GameObject;
+		setupConfig.m_NoteModel_Shot = Resources.Load("Prefabs/2DNoteTest/Note_Basic") as GameObject;
+		setupConfig.m_NoteModel_Slide = Resources.Load("Prefabs/2DNoteTest/Note_Slide_Start") as GameObject;
+		setupConfig.m_NoteModel_SlideBar = Resources.Load("Prefabs/2DNoteTest/Note_SlideBar") as GameObject;
+		setupConfig.m_NoteModel_SlideBar_Disable = Resources.Load("Prefabs/2DNoteTest/Note_SlideBar") as GameObject;
+		setupConfig.m_NoteModel_SlideConnector = Resources.Load("Prefabs/2DNoteTest/Note_Connecter") as GameObject;
+		setupConfig.m_NoteModel_SlideConnector_Disable = Resources.Load("Prefabs/2DNoteTest/Note_Connecter") as GameObject;
+		setupConfig.m_NoteModel_SlideEnd = Resources.Load("Prefabs/2DNoteTest/Note_Slide_End") as GameObject;
+		setupConfig.m_NoteModel_SlideEnd_Disable = Resources.Load("Prefabs/2DNoteTest/Note_Slide_End") as GameObject;
+		setupConfig.m_NoteModel_Wave = Resources.Load("Prefabs/2DNoteTest/Note_Wave_Start") as GameObject;
+		setupConfig.m_NoteModel_WaveBar = Resources.Load("Prefabs/2DNoteTest/Note_SlideWave") as GameObject;
+		setupConfig.m_NoteModel_WaveBar_Disable = Resources.Load("Prefabs/2DNoteTest/Note_SlideWave") as GameObject;
+		setupConfig.m_NoteModel_WaveEnd = Resources.Load("Prefabs/2DNoteTest/Note_WaveEnd") as GameObject;
+		setupConfig.m_NoteModel_WaveEnd_Disable = Resources.Load("Prefabs/2DNoteTest/Note_WaveEnd") as GameObject;
+		setupConfig.m_NoteModel_Flick = Resources.Load("Prefabs/2DNoteTest/Note_Flick") as GameObject;
+		setupConfig.m_NoteModel_FlickMark = Resources.Load("Prefabs/2DNoteTest/Cursor_Flick") as GameObject;
+		setupConfig.m_LaneModel = Resources.Load("Prefabs/GM_Field/Field_LaneLine") as GameObject;
 				
 		Application.LoadLevel("Introduction");
 	}

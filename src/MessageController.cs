@@ -61,7 +61,7 @@ public class MessageController : SceneController
             item.GetComponent<UIDragCamera>().draggableCamera = draggableCamera;
             item.GetComponent<UIButtonMessage>().target = this.gameObject;
             MessageItem messageComponent = item.GetComponent<MessageItem>();
-            messageComponent.Opened = message.opened_flag == 1;
+            messageComponent.Opened = message.opened_flag == MessageList.MessageInfo.Opened;
             messageComponent.Message = message;
             UILabel body = BeatUtil.GetComponentByNameInChildren<UILabel>(item, "Label(Body)");
             UILabel date = BeatUtil.GetComponentByNameInChildren<UILabel>(item, "Label(Date)");

@@ -73,7 +73,7 @@ public class MessageDetailController : SceneController
             messageLabel.text = message.message_body;
             
             // 受取済みフラグをチェック
-            if (message.present_id != 0 && _acceptedFlag == 0)
+            if (message.present_id != 0 && _acceptedFlag == MessageList.MessageInfo.NotAccepted)
             {
                 // 未受取の場合
                 // プレゼント受取

@@ -111,8 +111,7 @@ public class ModalManager : MonoBehaviour
 	{
 		for (int i = 0; i < popupSceneName.Length; i++)
 		{
-			string str = popupSceneName[i];
-			if (str == sceneName)
+			if (popupSceneName[i] == sceneName)
 			{
 				return i;
 			}
@@ -184,7 +183,6 @@ public class ModalManager : MonoBehaviour
 			return null;
 		}
 		
-		GameObject obj = _popups[index];
-		return obj;
+		return _popups[index];
 	}
 }

@@ -65,7 +65,7 @@ public class MusicSelectController : SceneController {
 	{
 		if (response.Success) {
 			_musicList = (MusicList)response;
-			int[] shopIds = {4};
+			int[] shopIds = {ShopId.Music};
 			BeatAPI.Instance.GetShopItemList(shopIds, GetShopItemListCallback, false, true);
 		} else {
 			BeatMessageBox.ShowError(response);

@@ -190,9 +190,9 @@ public class MyPageController : SceneController {
     void FinishStartup ()
     {
         NGUIExUILoading.Close(true);
-        int userCardId = _userInfo.GetMyCardId();
-        if (userCardId != 0) {
-            BeatAssetBundleLoader.Instance.LoadCardImage(LoadCardImageBundleCallback, userCardId, (int)_cardList.Get(userCardId).last_changed_time_original, null);
+        int cardId = _userInfo.GetMyCardId();
+        if (cardId != 0) {
+            BeatAssetBundleLoader.Instance.LoadCardImage(LoadCardImageBundleCallback, cardId, (int)_cardList.Get(cardId).last_changed_time_original, null);
         }
         UpdateUI();
         ModalManager.Instance.Initialize(); // Initialize after Login/GetUserInfo is finished
@@ -293,7 +293,7 @@ public class MyPageController : SceneController {
     void OnShowShop()
     {
         ModalManager.Instance.ShowModal("Shop");
-        ModalManager.Instance.GetModal("Shop").GetComponent<ShopController>().SetShopId(5);
+        ModalManager.Instance.GetModal("Shop").GetComponent<ShopController>().SetShopId(ShopId.ExCard);
     }
    
     void OnShowCard()

@@ -16,8 +16,7 @@ public class NGUIExAutoScaleExtender : MonoBehaviour {
 		{
 			var h = (root.manualHeightOnLongLayout - root.manualHeightOnStandardLayout) * extendRatio;
 			transform.AddLocalScaleY (h);
-			var ch = h / 2;
-			transform.MoveLocalPositionY (-ch);
+			transform.MoveLocalPositionY (-h / 2);
 		}
 	}
 }

@@ -63,7 +63,7 @@ public class NGUIExScalableUIRoot : MonoBehaviour {
 			return;
 		}
 
-		int adjustedMaximumHeight = mh;
+		int adjustedManualHeight = mh;
 		
 		// A ratio above 1 means the screen is narrower than the design, so the height grows. For
 		// example, long layout on 1080x2340 gives 2340*640/(1080*1136) = 1.2207, and 1136 * 1.2207
@@ -71,7 +71,7 @@ public class NGUIExScalableUIRoot : MonoBehaviour {
 		var ratio = (float)Screen.height * manualWidth/((float)Screen.width * mh);
 		if(ratio > 1.0f)
 		{
-			adjustedMaximumHeight = (int)(adjustedMaximumHeight * ratio);
+			adjustedManualHeight = (int)(adjustedManualHeight * ratio);
 		}
 		
 		// Switches NGUI to fixed-height mode and opens the minimum and maximum height limits, so
@@ -81,9 +81,9 @@ public class NGUIExScalableUIRoot : MonoBehaviour {
 			_uiRoot.automatic = false;
 		}
 		
-		if(_uiRoot.manualHeight != adjustedMaximumHeight)
+		if(_uiRoot.manualHeight != adjustedManualHeight)
 		{
-			_uiRoot.manualHeight = adjustedMaximumHeight;
+			_uiRoot.manualHeight = adjustedManualHeight;
 		}
 		
 		if(_uiRoot.minimumHeight > 1)

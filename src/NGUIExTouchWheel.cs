@@ -51,7 +51,7 @@ public class NGUIExTouchWheel : MonoBehaviour
 
 	void OnDrag(Vector2 delta)
 	{
-		float slowDeltaMagnitude = SlowDown(delta.magnitude) * (float)GetDirection();
+		float slowDeltaMagnitude = SlowDown(delta.magnitude) * GetDirection();
 
 		_totalMagnitude += slowDeltaMagnitude;
 
@@ -113,8 +113,7 @@ public class NGUIExTouchWheel : MonoBehaviour
 		}
 		
 		//ステップを越えた分を保持して残す
-		float faze = Mathf.Sign(_totalMagnitude) * (Mathf.Abs(_totalMagnitude) - stepThreshold);
-		_totalMagnitude = faze;
+		_totalMagnitude = Mathf.Sign(_totalMagnitude) * (Mathf.Abs(_totalMagnitude) - stepThreshold);
 		_beforeAngle = Mathf.Round(transform.localEulerAngles.z);
 	}
 

@@ -138,8 +138,8 @@ public class NGUIExUIShowCase : MonoBehaviour {
 			bool darkColor = false;
 			foreach (NGUIExUIShowCaseItem item in items)
 			{
-				int index2 = GetIndex(i + index);
-				if (textures.Count <= index2)
+				int textureIndex = GetIndex(i + index);
+				if (textures.Count <= textureIndex)
 				{
 					i++;
 					continue;
@@ -147,12 +147,12 @@ public class NGUIExUIShowCase : MonoBehaviour {
 				
 				darkColor = false;
 
-				if (_darkColorTexture == textures[index2])
+				if (_darkColorTexture == textures[textureIndex])
 				{
 					darkColor = true;
 				}
 				
-				item.SetTexture(textures[index2], darkColor);
+				item.SetTexture(textures[textureIndex], darkColor);
 				i++;
 			}
 			

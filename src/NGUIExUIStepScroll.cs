@@ -122,7 +122,7 @@ public class NGUIExUIStepScroll : MonoBehaviour {
 				_movingDirection = Vector3.right;
 				_startLocalPosition = transform.localPosition;
 				_startPosition = transform.position;
-				_destination = _startLocalPosition + (Vector3.right * itemWidth * (float)count) + _scrollAmount;
+				_destination = _startLocalPosition + (Vector3.right * itemWidth * count) + _scrollAmount;
 				_startTime = Time.time;
 				_scrollAmount = Vector2.zero;
 				
@@ -154,7 +154,7 @@ public class NGUIExUIStepScroll : MonoBehaviour {
 				_movingDirection = Vector3.left;
 				_startLocalPosition = transform.localPosition;
 				_startPosition = transform.position;
-				_destination = _startLocalPosition + (Vector3.left * itemWidth * (float)count) + _scrollAmount;
+				_destination = _startLocalPosition + (Vector3.left * itemWidth * count) + _scrollAmount;
 				_startTime = Time.time;
 				_scrollAmount = Vector2.zero;
 				
@@ -210,7 +210,7 @@ public class NGUIExUIStepScroll : MonoBehaviour {
 	
 	GameObject FindItem(Vector3 direction, int count)
 	{
-		Vector3 offset = ((direction * itemWidth * (float)count) + _scrollAmount) * rootForBounds.transform.localScale.x;
+		Vector3 offset = ((direction * itemWidth * count) + _scrollAmount) * rootForBounds.transform.localScale.x;
 		Vector3 raycastPoint = (new Vector3(transform.position.x, transform.position.y, transform.position.z)) + offset;
 		
 		RaycastHit hit;

@@ -42,15 +42,15 @@ public class NGUIExWebView : SAWebView {
 		float pixelSizeAdjustment = _uiRoot.pixelSizeAdjustment;
 		Vector3 point = Camera.main.WorldToScreenPoint(transform.position);
 		
-		float vectorX = transform.localScale.x;
-		float vectorY = transform.localScale.y;
-		float axisX = point.x;
-		float axisY = point.y;
+		float width = transform.localScale.x;
+		float height = transform.localScale.y;
+		float screenX = point.x;
+		float screenY = point.y;
 		
-		_marginTop = (int)(Screen.height - axisY - ((vectorY / pixelSizeAdjustment) / 2));
-		_marginBottom = Screen.height - (int)(_marginTop + (vectorY / pixelSizeAdjustment));
-		_marginLeft = (int)(axisX - ((vectorX / pixelSizeAdjustment) / 2));
-		_marginRight = Screen.width - (int)(_marginLeft + (vectorX / pixelSizeAdjustment));
+		_marginTop = (int)(Screen.height - screenY - ((height / pixelSizeAdjustment) / 2));
+		_marginBottom = Screen.height - (int)(_marginTop + (height / pixelSizeAdjustment));
+		_marginLeft = (int)(screenX - ((width / pixelSizeAdjustment) / 2));
+		_marginRight = Screen.width - (int)(_marginLeft + (width / pixelSizeAdjustment));
 		
 		if (_beforeMarginTop != _marginTop || _beforeMarginBottom != _marginBottom
 			|| _beforeMarginLeft != _marginLeft || _beforeMarginRight != _marginRight)

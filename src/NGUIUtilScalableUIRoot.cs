@@ -38,7 +38,7 @@ public class NGUIUtilScalableUIRoot : MonoBehaviour
 
 		if(nowAspect > 1)
 		{
-			realManualHeight = (int)((float)manualHeight * nowAspect);
+			realManualHeight = (int)(manualHeight * nowAspect);
 		}
 		// UIRootのスケーリングスタイルをFixedSizeにし、
 		// manualHeightはNGUI側で制限がかかっている(327以下は無視される)ようだったので、minimumHeightをいじることで強引にmanualHeightを指定値にした

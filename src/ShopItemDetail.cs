@@ -57,7 +57,6 @@ public class ShopItemDetail : BeatAPIResponse
 
 	public static ShopItemDetail Create(string jsonText)
 	{
-		ShopItemDetail response = JsonMapper.ToObject<ShopItemDetail>(jsonText);
-		return response;
+		return JsonMapper.ToObject<ShopItemDetail>(jsonText);
 	}
 }

@@ -61,11 +61,10 @@ public class TitleController : SceneController {
 
             AppUpdateInfo info = (AppUpdateInfo)response;
 
-            // Only an update_flag of 1 shows the notice, passing url_scheme along; any other value
+            // Only an update_flag of NeedToUpdate shows the notice, passing url_scheme along; any other value
             // just marks the step as finished.
-            if (info.update_flag == 1) {
-                string text = Localization.instance.Get("inquiry_app_update");
-                BeatMessageBox.ShowUpdateNotice(text, info.url_scheme);
+            if (info.update_flag == BeatUpdateFlag.NeedToUpdate) {
+                BeatMessageBox.ShowUpdateNotice(Localization.instance.Get("inquiry_app_update"), info.url_scheme);
             }
             _finishUpdateInfo = true;
         } else {
